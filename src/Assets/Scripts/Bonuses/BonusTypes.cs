@@ -1,0 +1,37 @@
+namespace game
+{
+    public enum BonusTypes
+    {
+        FIELDS_COOLDOWN_DOWN,
+        MILL_SPEED_UP,
+        FIRE_PRICE_DOWN,
+        SKELETON_WOLF_SPEED_DOWN,
+        GREMLIN_SPEED_UP,
+        ALTAR_PRICE_DOWN,
+        WIFE_SPEED_UP,
+        SUCCUBUS_KNIGHT_SPEED_DOWN,
+        CHEST_WORKTIME_DOWN,
+        HERO_SPEED_UP,
+        DOG_SPEED_UP,
+        FREEZE_TIME_UP,
+        FACTORY_SPEED_UP,
+        TRAP_PRICE_DOWN,
+        LUMBERCAMP_SPEED_UP,
+        SUCCUBUS_CHARM_SPEED_DOWN,
+        SPIRIT_SPEED_DOWN,
+        DRUID_SPEED_UP,
+        GOLD_TIME_UP,
+        BOILER_PRICE_DOWN,
+        SCORPION_SPEED_DOWN,
+        BAD_SPELL_DURATION_DOWN,
+        MAGIC_BRIDGE_PRICE_DOWN,
+        TOWER_RADIUS_UP,
+        SPELL_DURATION_UP,
+        WORKER_SPEED_UP,
+        TENT_RADIUS_UP,
+        SCROLL_SPEED_DOWN,
+        WORKSHOP_SPEED_UP,
+        NEGATIVE_EFFECTS_COOLDOWN_DOWN,
+        RAVEN_SPEED_UP
+    }
+}

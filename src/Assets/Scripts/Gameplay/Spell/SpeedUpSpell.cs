@@ -1,0 +1,26 @@
+using Interactable;
+using UnityEngine;
+
+namespace game
+{
+    public class SpeedUpSpell : MonoBehaviour
+    {
+        public float SpeedUpPercent;
+        private InteractableObject _altar;
+    
+        private void Awake()
+        {
+            _altar = GetComponent<InteractableObject>();
+        }
+
+        public void Activate()
+        {
+            var duration = _altar.StatesApi.GetStateByName("cast_duration").WorkTime;
+            CLevelController.Instance.GetUnitController().GetWorkers().ForEach(w =>
+            {
+                w.CharacterController.ApplyEffect(new FastEffect(w.CharacterController, duration, SpeedUpPercent));
+            });
+        }
+    }
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace game
+{
+    public interface ILevelUnlockCondition
+    {
+        bool IsMet();
+    }
+}

@@ -1,0 +1,12 @@
+namespace game
+{
+    public enum BuildLang
+    {
+        ENG,
+        RUS,
+        GER,
+        KOR,
+        FRE,
+        NLD
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace game
+{
+    public interface IScare
+    {
+        bool ScareMe();
+        bool CanBeScared {get;}
+        bool WasScaredRecently {get;set;}
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace game
+{   
+    public interface ILevelVisibilityCondition
+    {
+        bool IsMet();
+    }
+
+}

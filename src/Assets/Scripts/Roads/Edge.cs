@@ -1,0 +1,9 @@
+namespace game
+{
+    [System.Serializable]
+    public struct Edge
+    {
+        public int Start;
+        public int End;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace game
+{
+    internal enum BAT_MOVE_TYPE
+    {
+        MOVE_DOWN=0,
+        MOVE_UP
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace game
+{
+    public class EnemyDefeatedEventTrigger : GameEventTrigger
+    {
+        public EnemyType Type;
+
+        public override void Init()
+        {
+            CLevelController.Instance.OnEnemyDefeated.AddListener(OnEnemyDefeated);
+        }
+
+        private void OnEnemyDefeated(IEnemy enemy)
+        {
+            if (IsTriggered)
+            {
+                return;
+            }
+            
+            AddDynamicObject(enemy.CharacterController.gameObject);
+            Trigger();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public enum ANIMAL_MOVE_TYPE
+{
+    LOOP,
+    SINGLE,
+    PING_PONG
+}

@@ -1,0 +1,9 @@
+namespace game
+{
+    public enum PuzzleStatus
+    {
+        NONE,
+        HIDDEN,
+        FOUND
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace game
+{
+    public class ManualEventTrigger : GameEventTrigger
+    {
+        public void ActivateTrigger()
+        {
+            Trigger();
+        }
+    }
+}

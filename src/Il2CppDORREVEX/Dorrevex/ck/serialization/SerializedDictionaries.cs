@@ -1,0 +1,9 @@
+using System;
+
+namespace game
+{
+    [Serializable]
+    public class PillarsQuestDict : UnitySerializedDictionary<Interactable.InteractableObject, LampsQuest.LampColors>
+    {
+    }
+}

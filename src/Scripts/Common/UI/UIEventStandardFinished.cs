@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace game
+{
+    public class UIEventStandardFinished : MonoBehaviour
+    {
+        public UnityEvent CeEnabled;
+        public UnityEvent CeDisabled;
+        
+        private CProfileManager _profileManager;
+
+        private void Start()
+        {
+            _profileManager = GameController.Instance.GetProfileManager();
+            
+            _profileManager.OnUserProfileChanged.AddListener(InvokeUiEvent);
+            _profileManager.OnUserDifficultyChanged.AddListener(InvokeUiEvent);
+            InvokeUiEvent();
+        }
+
+        private void InvokeUiEvent()
+        {
+            var eventStandard = _profileManager.GetLevelStats((int)ELevelList.LEVEL_E_STANDARD);
+            if (eventStandard.Medal > 0)
+                CeEnabled.Invoke();
+            else
+                CeDisabled.Invoke();
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace game
+{
+    public class BonusChapterButton : MonoBehaviour, IPointerClickHandler
+    {
+        public GameObject BonusChapterRequirementsTooltip;
+
+        private GameController _gameController;
+        private Button _button;
+        private Image _buttonImage;
+
+        private void Awake()
+        {
+            _gameController = GameController.Instance;
+            _button = GetComponent<Button>();
+            _buttonImage = GetComponent<Image>();
+        }
+
+
+        private void OnEnable()
+        {
+            if (!(_gameController.Profile.GetLevelStats(45).Medal > 0))
+            {
+                _button.interactable = false;
+            }
+            else
+            {
+                _button.interactable = true;
+                BonusChapterRequirementsTooltip.gameObject.SetActive(false);
+            }
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (_button.interactable || BonusChapterRequirementsTooltip.gameObject.activeSelf)
+            {
+                return;
+            }
+            
+            BonusChapterRequirementsTooltip.gameObject.SetActive(true);
+            this.ExecAfterDelay(() => BonusChapterRequirementsTooltip.gameObject.SetActive(false), 3);
+        }
+    }
+}
