@@ -22,7 +22,7 @@ namespace game
 
             _dragon.Animator.Play("start_fly");
             yield return null;
-            if (_dragon.Type == DragonType.ATTACKING)
+            if (_dragon.Type == Dragon.DragonBehaviorType.ATTACKING)
             {
                 _dragon.ExecAfterDelay(() => { _dragon.BoxesHolder.gameObject.SetActive(true); }, 3f);
             }

@@ -76,7 +76,7 @@ namespace game
                         _currentMoveIndex--;
                     }
                 }
-                else if (_moveSettings.MoveType == NpcMoveType.CYCLE)
+                else if (_moveSettings.MoveType == NpcMoveType.LOOP)
                 {
                     if (_currentMoveIndex >= _movePoints.Count)
                     {

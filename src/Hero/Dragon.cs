@@ -53,7 +53,7 @@ namespace game
 
         public enum DragonBehaviorType
         {
-            FLYING, CAGED, IDLE
+            FLYING, CAGED, IDLE, ATTACKING
         }
     }
 }

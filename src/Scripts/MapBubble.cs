@@ -254,7 +254,7 @@ namespace game
             {
                 puzzleStatus = profile.HasFlag(PuzzlePieceUI.PuzzlePiecePrefix + button.LevelNumber)
                     ? PuzzleStatus.FOUND
-                    : PuzzleStatus.NOT_FOUND;
+                    : PuzzleStatus.HIDDEN;
             }
             _puzzle.SetActive(puzzleStatus != PuzzleStatus.NONE);
             _puzzleOk.SetActive(puzzleStatus == PuzzleStatus.FOUND);

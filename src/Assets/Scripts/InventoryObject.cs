@@ -27,7 +27,7 @@ namespace game
         {
             _text.text = count.ToString();
 
-            if (Settings.Type != InventoryObjectType.BASE)
+            if (Settings.Type != InventoryObjectType.BaseResource)
             {
                 gameObject.SetActive(count != 0);
             }

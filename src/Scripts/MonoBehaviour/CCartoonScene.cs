@@ -1,6 +1,5 @@
 using DG.Tweening;
 using game;
-using PathCreation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

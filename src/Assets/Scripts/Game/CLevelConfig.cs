@@ -68,7 +68,7 @@ namespace game
 
         public float[] GetLevelTimings()
         {
-            float diffCoeff = GameController.Instance.Profile.Difficulty == Difficulty.Easy ? 1.1f : 1f;
+            float diffCoeff = GameController.Instance.Profile.Difficulty == DIFFICULTY_NAMES.EASY ? 1.1f : 1f;
             return new[]{ Timing.bronzeTime*diffCoeff, Timing.silverTime*diffCoeff, Timing.goldTime*diffCoeff };
         }
 

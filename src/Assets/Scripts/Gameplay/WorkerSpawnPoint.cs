@@ -19,7 +19,7 @@ namespace game
             var worker = go.GetComponent<IWorker>();
             var point = CWaypoints.Instance.GetClosestFreePointsTo(_spawnPoint, 1)[0];
 
-            if (worker.WorkerType != E_WORKER_TYPE.INIT)
+            if (worker.WorkerType != E_PEOPLE_TYPE.E_MAIN)
             {
                 worker.HomePoint = _spawnPoint;
                 worker.StayIdlePoint = point;

@@ -42,7 +42,7 @@ namespace game {
 		public bool CanBeScared {
 			get {
 				var currentStateType = CharacterController.StateMachine.CurrentState.GetType();
-				return WorkerType == E_WORKER_TYPE.DEFAULT
+				return WorkerType == E_PEOPLE_TYPE.E_WORKER
 				       && !CharacterController.HasActiveEffect(typeof(InvisibilityEffect))
 				       && !CharacterController.HasActiveEffect(typeof(ShieldEffect))
 				       && currentStateType != typeof(HomeIdleState)

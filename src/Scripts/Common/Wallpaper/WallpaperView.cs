@@ -116,7 +116,7 @@ namespace game
             }
             catch (Exception e)
             {
-                Debug.LogError("Error " + e.Message + " while loading wallpaper sprite.");
+                UnityEngine.Debug.LogError("Error " + e.Message + " while loading wallpaper sprite.");
             }
         }
 

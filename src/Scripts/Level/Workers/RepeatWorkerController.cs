@@ -1,3 +1,4 @@
+using game;
 using UnityEngine;
 using UnityEngine.Events;
 

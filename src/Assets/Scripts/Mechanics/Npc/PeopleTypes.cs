@@ -17,7 +17,9 @@ namespace game
         E_MILITIA,
         E_FLYING_CARPET,
         E_RAVEN,
-        E_MAGIC_BOOK
+        E_MAGIC_BOOK,
+        E_MAIN,
+        PLAYER
     }
 
     public enum E_UPGRADE_TYPE

@@ -36,7 +36,7 @@ namespace Assets.Scripts.Minigames.BattleShips
         private ShipDeployUi _deployUi;
         private Image _activeImage;
 
-        public void Init(ShipDeployUi deployUi)
+        public void Init(ShipDeployUi deployUi = null)
         {
             _activeImage = _imageHorizontal;
             _deployUi = deployUi;

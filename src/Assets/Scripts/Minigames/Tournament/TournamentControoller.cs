@@ -7,7 +7,6 @@ namespace tournament
     using UnityEngine;
     using game;
     using UnityEngine.UI;
-    using PathCreation;
     using CardGame;
 
     public class TournamentControoller : MonoBehaviour, ICheat

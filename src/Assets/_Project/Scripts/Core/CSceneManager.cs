@@ -71,7 +71,7 @@ namespace game
 	        MoveToScene($"MapScene", false);
         }
         
-        public void MoveToScene(string sceneName, bool immediately)
+        public void MoveToScene(string sceneName, bool immediately = false)
         {
 	        PreviousSceneName = ActiveScene.name;
 	        if (immediately)

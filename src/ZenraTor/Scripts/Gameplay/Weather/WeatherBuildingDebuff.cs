@@ -29,7 +29,7 @@ namespace game
             if (_firstStart)
             {
                 _firstStart = false;
-                _interactableObject.MainImage.DisableRenderers();
+                _interactableObject.MainImage.DisableRenderers(true);
                 gameObject.SetActive(false);
             }
         }

@@ -61,7 +61,7 @@ namespace game
             if (_timePassed >= Period)
             {
                 _levelController.AddResources(new ResourceList {{ResSprite, ResCount}}, transform.position);
-                if (AwardCollectableType != AwardCollectableType.None)
+                if (AwardCollectableType != AwardCollectableType.NONE)
                 {
                     GameController.Instance.GetAwardsController().AddAwardCollectableProgress(AwardCollectableType, ResCount);
                 }
