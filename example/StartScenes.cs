@@ -20,7 +20,8 @@ namespace Example
                 BuildLogoScene();
             });
             Host.RegisterScene(Loading, BuildLoadingScene);
-            Host.RegisterScene(MainMenu, BuildMainMenuScene);
+            Host.RegisterScene(MainMenu, MainMenuScene.Build);
+            MainMenuScene.RegisterWalkthroughs();
         }
 
         public static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(44100 * seconds), 2, 44100, false);
@@ -28,7 +29,7 @@ namespace Example
         public static GameObject BuildGameController()
         {
             var go = new GameObject("GameController");
-            go.AddComponent<GameController>();
+            go.AddComponent<GameController>().Config.GameCursor = new Texture2D(32, 32) { name = "game_cursor" };
             go.AddComponent<CSceneManager>();
             var sounds = ScriptableObject.CreateInstance<SoundManagerConfig>();
             sounds.MainMenuTheme = Clip("main_menu_theme", 120f);
@@ -45,46 +46,24 @@ namespace Example
             return go;
         }
 
-        public static GameObject Canvas(string name)
-        {
-            var canvas = new GameObject(name, typeof(RectTransform));
-            canvas.AddComponent<Canvas>();
-            return canvas;
-        }
-
-        public static T Ui<T>(string name, GameObject parent) where T : Component
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
-        }
-
         public static void BuildLogoScene()
         {
-            var canvas = Canvas("Canvas");
-            var image = Ui<Image>("logo", canvas);
-            var logo = new GameObject("LogoScene");
-            logo.AddComponent<CLogoScene>().mainImage = image;
+            var canvas = Ui.Object("Canvas", null);
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CLogoScene>().mainImage = Ui.Add<Image>("logo", canvas);
         }
 
         public static void BuildLoadingScene()
         {
-            var canvas = Canvas("Canvas");
-            var holder = new GameObject("images", typeof(RectTransform));
-            holder.transform.SetParent(canvas.transform, false);
+            var canvas = Ui.Object("Canvas", null, false);
+            canvas.AddComponent<Canvas>();
+            var holder = Ui.Object("images", canvas);
             for (int i = 1; i <= 3; i++)
-                Ui<Image>("loading_image_" + i, holder).gameObject.SetActive(false);
+                Ui.Add<Image>("loading_image_" + i, holder, false);
             var loading = canvas.AddComponent<CLoadingScene>();
-            loading.ProgressBar = Ui<Image>("progress_bar", canvas);
+            loading.ProgressBar = Ui.Add<Image>("progress_bar", canvas);
             loading.ImageHolder = holder;
-        }
-
-        public static void BuildMainMenuScene()
-        {
-            var canvas = Canvas("Canvas");
-            var extras = Ui<Panel>("extras_panel", canvas);
-            extras.gameObject.SetActive(false);
-            canvas.AddComponent<CMainMenuScene>().ExtrasPanel = extras;
+            canvas.SetActive(true);
         }
     }
 }

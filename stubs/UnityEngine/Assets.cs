@@ -443,9 +443,25 @@ namespace UnityEngine
 
     public static class Resources
     {
-        // assets under a "Resources" folder next to the build: textures are loaded from PNG files
+        internal static readonly Dictionary<string, Func<Object>> Registered = new Dictionary<string, Func<Object>>();
+        private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+
+        internal static void Reset()
+        {
+            Registered.Clear();
+            s_Loaded.Clear();
+        }
+
+        // assets the host's part registered (as the project's Resources folder holds them), else textures from PNG
+        // files under a "Resources" folder next to the build
         public static Object Load(string path)
         {
+            if (Registered.TryGetValue(path, out var make))
+            {
+                if (!s_Loaded.TryGetValue(path, out var asset) || asset == null)
+                    s_Loaded[path] = asset = make();
+                return asset;
+            }
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".png");
             if (!File.Exists(file))
                 return null;

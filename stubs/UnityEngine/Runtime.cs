@@ -142,7 +142,10 @@ namespace UnityEngine
 
         public static string dataPath => AppContext.BaseDirectory;
 
+        // the player quits at the end of the frame, telling every behaviour first
         public static void Quit() => IsQuitting = true;
+
+        internal static void Reset() => IsQuitting = false;
     }
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }

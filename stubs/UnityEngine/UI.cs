@@ -157,8 +157,25 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        public float value;
+        [Serializable]
+        public class ScrollEvent : UnityEvent<float> { }
+
+        public ScrollEvent onValueChanged = new ScrollEvent();
         public float size = 0.2f;
+        private float m_Value;
+
+        public float value
+        {
+            get => m_Value;
+            set
+            {
+                float v = Mathf.Clamp01(value);
+                if (v == m_Value)
+                    return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
     }
 
     public class ScrollRect : Behaviour

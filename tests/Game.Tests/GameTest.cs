@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using Example;
 using game;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -28,6 +32,50 @@ namespace Game.Tests
             var gc = StartScenes.BuildGameController().GetComponent<GameController>();
             Host.Frame();
             return gc;
+        }
+
+        // the GameController object of the first scene, then the main menu loaded and started
+        protected static GameController StartMainMenu()
+        {
+            StartScenes.Register();
+            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
+            Host.LoadScene(StartScenes.MainMenu);
+            Host.Frame();
+            return gc;
+        }
+
+        // profiles saved by an earlier run of the game; the last is the one used last
+        protected static void SavedProfiles(params string[] names)
+        {
+            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
+            foreach (var name in names)
+                gc.GetProfileManager().CreateProfile(name);
+            Host.Quit();
+            Host.Reset();
+        }
+
+        // an object of the active scene by its path from the root, inactive ones too
+        protected static T Find<T>(string path)
+        {
+            var parts = path.Split('/', 2);
+            var root = SceneManager.GetActiveScene().GetRootGameObjects().First(g => g.name == parts[0]).transform;
+            return (parts.Length == 1 ? root : root.Find(parts[1])).GetComponent<T>();
+        }
+
+        protected static bool IsActive(string path) => Find<Transform>(path).gameObject.activeInHierarchy;
+
+        // the player clicks the object, and a frame goes by
+        protected static void Click(string path)
+        {
+            ExecuteEvents.Execute(Find<Transform>(path).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Host.Frame();
+        }
+
+        protected static void TypeName(string name)
+        {
+            var input = Find<InputField>("Canvas/profiles_panel/create_panel/name_input");
+            input.text = "";
+            input.Type(name);
         }
 
         // texts of the test's own, in place of the shipped strings file

@@ -28,6 +28,15 @@ namespace game
 
         private WalkthroughItem _lastLoadedWalkthroughItem;
 
+        private void Awake()
+        {
+            _gc = GameController.Instance;
+            _textReplaceController = _gc.GetTextReplaceController();
+            _buttonsSlider.onValueChanged.AddListener(OnButtonsSliderChanged);
+            _textSlider.onValueChanged.AddListener(OnTextSliderChanged);
+            _buttonsScrollbar.onValueChanged.AddListener(OnButtonsScrollbarChanged);
+        }
+
         private void Init()
         {
             Button[] buttons = ButtonsTransform.GetComponentsInChildren<Button>(true);

@@ -48,6 +48,14 @@ namespace game
             _profileManager = new CProfileManager();
         }
 
+        // what the player set lives on to the next start
+        private void OnApplicationQuit()
+        {
+            _profileManager.SaveCommonData();
+            if (_profileManager.IsProfileLoaded)
+                _profileManager.SaveCurrentProfile();
+        }
+
         private static string GetFolder(string name)
         {
             string path = Path.Combine(Application.persistentDataPath, name);

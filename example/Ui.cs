@@ -1,0 +1,62 @@
+using game;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Example
+{
+    // Builds UI objects as a scene file holds them: the fields and the listeners the inspector sets.
+    public static class Ui
+    {
+        public static GameObject Object(string name, GameObject parent, bool active = true)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            if (parent != null)
+                go.transform.SetParent(parent.transform, false);
+            go.SetActive(active);
+            return go;
+        }
+
+        public static T Add<T>(string name, GameObject parent, bool active = true) where T : Component =>
+            Object(name, parent, active).AddComponent<T>();
+
+        public static Text Text(string name, GameObject parent, string text = "")
+        {
+            var t = Add<Text>(name, parent);
+            t.text = text;
+            return t;
+        }
+
+        public static Button Button(string name, GameObject parent, UnityAction onClick)
+        {
+            var button = Add<Button>(name, parent);
+            Text("text", button.gameObject);
+            if (onClick != null)
+                button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        public static Toggle Toggle(string name, GameObject parent, UnityAction<bool> onChanged)
+        {
+            var toggle = Add<Toggle>(name, parent);
+            toggle.onValueChanged.AddListener(onChanged);
+            return toggle;
+        }
+
+        public static Slider Slider(string name, GameObject parent, float min, float max)
+        {
+            var slider = Add<Slider>(name, parent);
+            slider.minValue = min;
+            slider.maxValue = max;
+            return slider;
+        }
+
+        // a panel, closed, that opens from its parent panel
+        public static T Panel<T>(string name, GameObject parent, Panel parentPanel) where T : Panel
+        {
+            var panel = Add<T>(name, parent, false);
+            Host.SetField(panel, "_parent", parentPanel);
+            return panel;
+        }
+    }
+}
