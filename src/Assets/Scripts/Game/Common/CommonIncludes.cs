@@ -65,9 +65,10 @@ namespace game
             action();
         }
 
+        // in real time: it runs on while the game is paused (a dialog stops the time)
         public static IEnumerator UniversalTimeLerp(float from, float to, float time, Action<float> setter)
         {
-            return Lerp(from, to, time, Mathf.Lerp, setter);
+            return Lerp(from, to, time, Mathf.Lerp, setter, () => Time.unscaledDeltaTime);
         }
 
         public static IEnumerator UniversalLerp(float from, float to, float time, Action<float> setter)
@@ -90,9 +91,10 @@ namespace game
             } while (!once);
         }
 
-        private static IEnumerator Lerp<T>(T from, T to, float time, Func<T, T, float, T> lerp, Action<T> setter)
+        private static IEnumerator Lerp<T>(T from, T to, float time, Func<T, T, float, T> lerp, Action<T> setter,
+            Func<float> deltaTime = null)
         {
-            for (float passed = 0f; passed < time; passed += Time.deltaTime)
+            for (float passed = 0f; passed < time; passed += deltaTime?.Invoke() ?? Time.deltaTime)
             {
                 setter(lerp(from, to, passed / time));
                 yield return null;
