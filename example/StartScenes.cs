@@ -22,6 +22,7 @@ namespace Example
             Host.RegisterScene(Loading, BuildLoadingScene);
             Host.RegisterScene(MainMenu, MainMenuScene.Build);
             MainMenuScene.RegisterWalkthroughs();
+            Host.RegisterScene(MapScene.Name, MapScene.Build);
         }
 
         public static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(44100 * seconds), 2, 44100, false);

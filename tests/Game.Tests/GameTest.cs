@@ -18,9 +18,13 @@ namespace Game.Tests
     {
         protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
+        // what the game's code threw inside the engine's calls, which the engine only logs
+        private readonly System.Collections.Generic.List<string> _exceptions = new System.Collections.Generic.List<string>();
+
         protected GameTest()
         {
             Host.Reset();
+            Application.logMessageReceived += OnLog;
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(DataPath, "persistent"));
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null);
@@ -35,21 +39,34 @@ namespace Game.Tests
         }
 
         // the GameController object of the first scene, then the main menu loaded and started
-        protected static GameController StartMainMenu()
+        protected static GameController StartMainMenu() => StartScene(StartScenes.MainMenu);
+
+        // the GameController object of the first scene, then the given scene loaded and started
+        protected static GameController StartScene(string scene)
         {
             StartScenes.Register();
             var gc = StartScenes.BuildGameController().GetComponent<GameController>();
-            Host.LoadScene(StartScenes.MainMenu);
+            Host.LoadScene(scene);
             Host.Frame();
             return gc;
         }
 
-        // profiles saved by an earlier run of the game; the last is the one used last
-        protected static void SavedProfiles(params string[] names)
+        protected static void PointerEnter(string path) =>
+            ExecuteEvents.Execute(Find<Transform>(path).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+
+        protected static void PointerExit(string path) =>
+            ExecuteEvents.Execute(Find<Transform>(path).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerExitHandler);
+
+        // profiles saved by an earlier run of the game; the last is the one used last, and gets the stats given
+        protected static void SavedProfiles(params string[] names) => SavedProfile(names, new LevelStatistics[0]);
+
+        protected static void SavedProfile(string[] names, params LevelStatistics[] stats)
         {
             var gc = StartScenes.BuildGameController().GetComponent<GameController>();
             foreach (var name in names)
                 gc.GetProfileManager().CreateProfile(name);
+            foreach (var level in stats)
+                gc.Profile.SetLevelStats(level.LevelNumber, level);
             Host.Quit();
             Host.Reset();
         }
@@ -87,8 +104,16 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", folder);
         }
 
+        private void OnLog(string message, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+                _exceptions.Add(message);
+        }
+
         public void Dispose()
         {
+            Application.logMessageReceived -= OnLog;
+            Assert.True(_exceptions.Count == 0, string.Join("\n", _exceptions));
             Host.Reset();
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null);

@@ -385,7 +385,7 @@ namespace game
 
 		public LevelStatistics GetLevelStats(int levelNumber)
 		{
-			if (_currentProfile.Current.LevelsStats.ContainsKey(levelNumber))
+			if (_currentProfile != null && _currentProfile.Current.LevelsStats.ContainsKey(levelNumber))
 				return _currentProfile.Current.LevelsStats[levelNumber];
 			return new LevelStatistics(levelNumber);
 		}
