@@ -94,7 +94,8 @@ namespace UnityEngine
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
         public bool activeSelf => m_ActiveSelf;
-        public bool activeInHierarchy => !m_Destroyed && m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !m_Destroyed && m_ActiveSelf && m_Scene != Engine.AssetScene &&
+                                         (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy);
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public Scene scene => new Scene(m_Scene);

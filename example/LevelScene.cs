@@ -1,0 +1,193 @@
+using System.Collections.Generic;
+using game;
+using Interactable;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Example
+{
+    // A level as Level_N holds it: the level's root with its controllers and road, the interface (resources, bubble,
+    // timer, result), the door the workers come out of, a tree to chop, a house to build and a stone on the road.
+    public static class LevelScene
+    {
+        public static readonly Sprite Food = MapScene.MakeSprite("food");
+        public static readonly Sprite Wood = MapScene.MakeSprite("wood");
+        public static readonly Sprite Gold = MapScene.MakeSprite("gold");
+        public static readonly Sprite Mana = MapScene.MakeSprite("mana");
+
+        // the road: the door (0), a crossing (2), the tree's end (3), the stone's point (4) and the house (5)
+        public static readonly Vector3[] RoadPoints =
+        {
+            new Vector3(0f, 0f), new Vector3(2f, 0f), new Vector3(4f, 0f), new Vector3(6f, 0f), new Vector3(4f, 2f), new Vector3(4f, 4f)
+        };
+
+        public static void Register(int levelNumber)
+        {
+            Host.RegisterScene("Level_" + levelNumber, () => Build());
+        }
+
+        public static ResourceList Resources(params (Sprite sprite, int count)[] items)
+        {
+            var list = new ResourceList();
+            foreach (var (sprite, count) in items)
+                list.AddResource(sprite, count);
+            return list;
+        }
+
+        // a state as the inspector leaves it: every list and resource list there, if empty
+        public static StateData State(string name, float workTime, E_PEOPLE_TYPE worker, string animation = "",
+            ResourceList price = null, ResourceList income = null, bool incomeAtOnce = false)
+        {
+            return new StateData
+            {
+                StateName = name,
+                WorkTime = workTime,
+                RequiredWorkers = new List<RequiredWorker> { new RequiredWorker { WorkerType = worker, Animation = animation } },
+                Price = new StatePrice { Resources = price ?? new ResourceList() },
+                Income = new StateIncome { Resources = income ?? new ResourceList(), AddImmediately = incomeAtOnce },
+                Interaction = new Interaction { StartInteraction = new UnityEvent(), EndInteraction = new UnityEvent() }
+            };
+        }
+
+        public static GameObject Build()
+        {
+            var level = Ui.Object("Level", null, false);
+            level.AddComponent<Canvas>();
+            ((RectTransform)level.transform).sizeDelta = new Vector2(1920f, 1080f);
+            var graph = level.AddComponent<Graph>();
+            foreach (var p in RoadPoints)
+                graph.Points.Add(new GraphPoint { Point = p, Property = "" });
+            foreach (var (start, end) in new[] { (0, 1), (1, 2), (2, 3), (2, 4), (4, 5) })
+                graph.Edges.Add(new Edge { Start = start, End = end });
+            level.AddComponent<CWaypoints>();
+            var config = level.AddComponent<CLevelConfig>();
+            config.Timing = new LevelTimingData { goldTime = 60f, silverTime = 90f, bronzeTime = 150f };
+            config.InitialWorkersCount = 2;
+            config.StartResources = Resources((Food, 10));
+            config.WeatherCycles = new List<WeatherData>();
+            config.StartLevelEvent = new UnityEvent();
+            config.EndLevelEvent = new UnityEvent();
+            var units = level.AddComponent<CUnitController>();
+            Host.SetField(units, "_workerPrefab", WorkerPrefab());
+            new GameObject("waypoint").transform.SetParent(level.transform, false);
+            level.AddComponent<BonusesController>();
+            var controller = level.AddComponent<CLevelController>();
+            controller.BaseResources = new[] { Food, Wood, Gold, Mana };
+            controller.IncomeTextPrefab = IncomeTextPrefab();
+            controller.IncomeParent = Ui.Object("income", level).transform;
+            controller.DefaultCheckMark = Host.NewPrefab("check_mark");
+            controller.SkipCutsceneButton = Ui.Object("skip_cutscene", level, false);
+
+            BuildInterface(level);
+            Workplace(level, "tree", "tree", RoadPoints[3] + new Vector3(0.5f, 0f),
+                State("chop", 2f, E_PEOPLE_TYPE.E_WORKER, "chop", income: Resources((Wood, 5))));
+            Workplace(level, "house", "house", RoadPoints[5] + new Vector3(0f, 0.5f),
+                State("build", 3f, E_PEOPLE_TYPE.E_WORKER, "build", price: Resources((Wood, 5))),
+                State("ready", 0f, E_PEOPLE_TYPE.E_TIME, income: Resources((Gold, 3)), incomeAtOnce: true));
+            var stone = Workplace(level, "stone", "stone", RoadPoints[4],
+                State("clear", 1f, E_PEOPLE_TYPE.E_WORKER, "dig"));
+            stone.gameObject.SetActive(false);
+
+            level.SetActive(true);
+            return level;
+        }
+
+        private static void BuildInterface(GameObject level)
+        {
+            var bubble = Ui.Add<CBubble>("bubble", level);
+            bubble.Title = Ui.Text("title", bubble.gameObject);
+            bubble.AdditionalText = Ui.Text("additional", bubble.gameObject);
+            bubble.PostfixText = Ui.Text("postfix", bubble.gameObject);
+            bubble.NeedRow = ResourceRow("need_row", bubble.gameObject);
+            bubble.IncomeRow = ResourceRow("income_row", bubble.gameObject);
+            bubble.Pictures = Ui.Object("pictures", bubble.gameObject);
+
+            var panel = Ui.Add<ResourcesPanel>("resources_panel", level);
+            var cell = Host.NewPrefab("inventory_object", typeof(RectTransform));
+            Host.SetField(cell.AddComponent<InventoryObject>(), "_icon", Ui.Add<Image>("icon", cell));
+            cell.AddComponent<Button>();
+            Ui.Text("count", cell);
+            Host.SetField(panel, "_inventoryObjectPrefab", cell.GetComponent<InventoryObject>());
+            Host.SetField(panel, "_baseResourcesTransform", Ui.Object("base", panel.gameObject).transform);
+            Host.SetField(panel, "_inventoryTransform", Ui.Object("inventory", panel.gameObject).transform);
+            Host.SetField(panel, "_heroesTransform", Ui.Object("heroes", panel.gameObject).transform);
+            panel.PeopleTypesToShow = new PeopleTypeToSpriteDict();
+            panel.ApplicableResources = new SpriteToActionDict();
+            panel.NonSpendableResources = new SpriteToActionDict();
+
+            var timer = Ui.Add<LevelTimer>("timer", level);
+            timer.MedalImages = new[] { Ui.Add<Image>("bronze", timer.gameObject), Ui.Add<Image>("silver", timer.gameObject), Ui.Add<Image>("gold", timer.gameObject) };
+            timer.MedalAnimator = new Animator[0];
+            timer.FreezeAnimation = Ui.Object("freeze", timer.gameObject, false);
+            Ui.Add<CurrentLevelText>("level_name", level).gameObject.AddComponent<Text>();
+
+            var result = Ui.Add<CLevelResult>("result_panel", level, false);
+            result.TitleText = Ui.Text("title", result.gameObject);
+            result.TimeText = Ui.Text("time", result.gameObject);
+            result.ScoreText = Ui.Text("score", result.gameObject);
+            result.ResourcesText = Ui.Text("resources", result.gameObject);
+            result.BuildingsText = Ui.Text("buildings", result.gameObject);
+            result.MedalTransform = Ui.Object("medals", result.gameObject).transform;
+        }
+
+        // a label, then cells with an icon and a count
+        private static GameObject ResourceRow(string name, GameObject parent)
+        {
+            var row = Ui.Object(name, parent);
+            Ui.Text("label", row);
+            for (int i = 0; i < 4; i++)
+            {
+                var cell = Ui.Object("cell_" + i, row);
+                Ui.Add<Image>("icon", cell);
+                Ui.Text("count", cell);
+            }
+            return row;
+        }
+
+        private static CIncomeText IncomeTextPrefab()
+        {
+            var text = Host.NewPrefab("income_text", typeof(RectTransform));
+            text.AddComponent<Text>();
+            Ui.Add<Image>("icon", text);
+            return text.AddComponent<CIncomeText>();
+        }
+
+        public static GameObject WorkerPrefab()
+        {
+            var worker = Host.NewPrefab("worker");
+            worker.AddComponent<CharacterStateMachine>();
+            worker.AddComponent<game.CharacterController>();
+            worker.AddComponent<SphereCollider>().radius = 0.3f;
+            var image = new GameObject("image");
+            image.transform.SetParent(worker.transform, false);
+            image.AddComponent<Animator>();
+            image.AddComponent<AnimationHelper>();
+            image.AddComponent<SpriteRenderer>();
+            var w = worker.AddComponent<Worker>();
+            Host.SetField(w, "_workerType", E_PEOPLE_TYPE.E_WORKER);
+            Host.SetField(w, "_config", new WorkerConfig { IdleWaitTime = 1f });
+            return worker;
+        }
+
+        // an object the player clicks: its states, its click area, its image that lights up, its workplace
+        public static InteractableObject Workplace(GameObject level, string name, string tag, Vector3 position, params StateData[] states)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(level.transform, false);
+            go.transform.position = position;
+            var io = go.AddComponent<InteractableObject>();
+            Host.SetField(io, "_tag", tag);
+            Host.SetField(io, "_nameTitle", name);
+            go.AddComponent<StateController>().GetStates.AddRange(states);
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<InteractionController>();
+            go.AddComponent<WorkerController>();
+            var image = new GameObject("image");
+            image.transform.SetParent(go.transform, false);
+            image.AddComponent<SpriteRenderer>().material = new Material((Shader)null) { name = "hit_material" };
+            image.AddComponent<HitImage>();
+            return io;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System.Linq;
+using Example;
+using game;
+using Interactable;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelTests : GameTest
+    {
+        // the level loaded from the map's way in, through the loading scene, its start waited for
+        protected static GameController StartLevel()
+        {
+            SavedProfiles("Anna");
+            StartScenes.Register();
+            LevelScene.Register(1);
+            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
+            gc.GetSceneManager().LoadLevel(1);
+            Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_1", 200);
+            Host.Run(3f, 0.05f);
+            return gc;
+        }
+
+        protected static InteractableObject LevelObject(string name) => Find<InteractableObject>("Level/" + name);
+
+        protected static int Count(Sprite resource) => CLevelController.Instance.GetResourceCount(resource);
+
+        // the player presses and lets go of a mouse button over the object
+        protected static void ClickObject(string name, int button = 0)
+        {
+            Host.SetMouseButton(button, true);
+            Host.Frame();
+            Host.SetMouseButton(button, false);
+            Host.Frame();
+            ExecuteEvents.Execute(LevelObject(name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+        }
+
+        protected static void Hover(string name) =>
+            ExecuteEvents.Execute(LevelObject(name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+
+        [Fact]
+        public void WorkersChopTheTreeCarryTheWoodHomeAndBuildTheHouseWithIt()
+        {
+            StartLevel();
+            Assert.Equal("Level 1", Find<Text>("Level/level_name").text);
+            Assert.Equal(10, Count(LevelScene.Food));
+            Assert.Equal(2, CLevelController.Instance.GetUnitController().GetWorkers().Count);
+
+            Hover("tree");
+            Assert.Equal("tree", Find<Text>("Level/bubble/title").text);
+            Assert.Equal("5", Find<Text>("Level/bubble/income_row/cell_0/count").text);
+
+            ClickObject("house");
+            Host.Run(1f, 0.05f);
+            Assert.Equal("build", LevelObject("house").CurrentStateData.StateName);
+            Assert.Equal(0f, LevelObject("house").CurrentStateData.Transition.Progress);
+
+            ClickObject("tree");
+            Assert.True(Host.RunUntil(() => Count(LevelScene.Wood) == 5, 600, 0.05f));
+            Assert.Null(LevelObject("tree").CurrentStateData);
+            Assert.True(LevelObject("tree").MouseEvents.IsInteractionDisabled);
+
+            ClickObject("house");
+            Assert.Equal(0, Count(LevelScene.Wood));
+            Assert.True(Host.RunUntil(() => LevelObject("house").CurrentStateData == null, 600, 0.05f));
+            Assert.Equal(3, Count(LevelScene.Gold));
+        }
+    }
+}
