@@ -29,11 +29,11 @@ namespace UnityEngine
             frameCount++;
         }
 
+        // the frame count goes on, as scripts keep frame numbers in static fields
         internal static void Reset()
         {
             time = deltaTime = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = timeSinceLevelLoad = 0f;
             timeScale = 1f;
-            frameCount = 0;
         }
     }
 

@@ -10,7 +10,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelTests : GameTest
+    // a level started as the player reaches it, and the player's hand in it
+    public abstract class LevelTest : GameTest
     {
         // the level loaded from the map's way in, through the loading scene, its start waited for
         protected static GameController StartLevel()
@@ -42,6 +43,10 @@ namespace Game.Tests
         protected static void Hover(string name) =>
             ExecuteEvents.Execute(LevelObject(name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
 
+    }
+
+    public class LevelTests : LevelTest
+    {
         [Fact]
         public void WorkersChopTheTreeCarryTheWoodHomeAndBuildTheHouseWithIt()
         {
