@@ -22,9 +22,10 @@ namespace Example
             new Vector3(0f, 0f), new Vector3(2f, 0f), new Vector3(4f, 0f), new Vector3(6f, 0f), new Vector3(4f, 2f), new Vector3(4f, 4f)
         };
 
+        // level 2 opens and closes with a dialog and has a hint; level 1 has neither
         public static void Register(int levelNumber)
         {
-            Host.RegisterScene("Level_" + levelNumber, () => Build());
+            Host.RegisterScene("Level_" + levelNumber, () => Build(levelNumber == 2));
         }
 
         public static ResourceList Resources(params (Sprite sprite, int count)[] items)
@@ -50,7 +51,7 @@ namespace Example
             };
         }
 
-        public static GameObject Build()
+        public static GameObject Build(bool dialogsAndHint = false)
         {
             var level = Ui.Object("Level", null, false);
             level.AddComponent<Canvas>();
@@ -78,8 +79,11 @@ namespace Example
             controller.IncomeParent = Ui.Object("income", level).transform;
             controller.DefaultCheckMark = Host.NewPrefab("check_mark");
             controller.SkipCutsceneButton = Ui.Object("skip_cutscene", level, false);
+            level.AddComponent<CLevelCheats>().cheatsResources = new[] { Food, Wood, Gold, Mana };
 
             BuildInterface(level);
+            BuildObjectives(level);
+            BuildResultAndMenu(level);
             Workplace(level, "tree", "tree", RoadPoints[3] + new Vector3(0.5f, 0f),
                 State("chop", 2f, E_PEOPLE_TYPE.E_WORKER, "chop", income: Resources((Wood, 5))));
             Workplace(level, "house", "house", RoadPoints[5] + new Vector3(0f, 0.5f),
@@ -88,6 +92,13 @@ namespace Example
             var stone = Workplace(level, "stone", "stone", RoadPoints[4],
                 State("clear", 1f, E_PEOPLE_TYPE.E_WORKER, "dig"));
             stone.gameObject.SetActive(false);
+            if (dialogsAndHint)
+            {
+                BuildDialog(level);
+                config.StartDialog = Dialog(("olivia", "Dialog_start_1", false), ("john", "Dialog_start_2", true));
+                config.EndDialog = Dialog(("olivia", "Dialog_end_1", false));
+                BuildHint(level);
+            }
 
             level.SetActive(true);
             return level;
@@ -129,6 +140,95 @@ namespace Example
             result.ResourcesText = Ui.Text("resources", result.gameObject);
             result.BuildingsText = Ui.Text("buildings", result.gameObject);
             result.MedalTransform = Ui.Object("medals", result.gameObject).transform;
+        }
+
+        // the level's goal: 3 gold, listed on the objectives panel
+        private static void BuildObjectives(GameObject level)
+        {
+            var objective = new GameObject("objective_gold").AddComponent<CObjective>();
+            objective.transform.SetParent(level.transform, false);
+            objective.TranslationKey = "Goal_gold";
+            var gold = new GameObject("gold").AddComponent<CSubObjectiveResource>();
+            gold.transform.SetParent(objective.transform, false);
+            gold.ResourceSprite = Gold;
+            gold.ResourceCount = 3;
+
+            var panel = Ui.Add<CObjectivesController>("objectives", level);
+            panel.TasksLayout = panel.transform;
+            panel.TaskPrefab = Host.NewPrefab("task", typeof(RectTransform));
+            panel.TaskPrefab.AddComponent<Text>();
+            panel.TaskReady = StartScenes.Clip("task_ready", 1f);
+        }
+
+        // the result panel with its way on, and the in-game menu the menu button or Esc opens
+        private static void BuildResultAndMenu(GameObject level)
+        {
+            var nav = level.AddComponent<SceneNavAdapter>();
+            var result = level.GetComponentInChildren<CLevelResult>(true);
+            result.gameObject.AddComponent<Panel>();
+            for (int medal = 1; medal <= 3; medal++)
+                Ui.Add<Image>("medal_" + medal, result.MedalTransform.gameObject).enabled = false;
+            Ui.Button("continue_button", result.gameObject, nav.LevelResultContinue);
+            Ui.Button("restart_button", result.gameObject, nav.RestartCurrentScene);
+
+            var hud = level.AddComponent<Panel>();
+            var menu = Ui.Panel<Panel>("menu_panel", level, hud);
+            menu.PauseTimeWhileOpened = true;
+            menu.gameObject.AddComponent<InGameMenu>();
+            Ui.Button("resume_button", menu.gameObject, menu.Close);
+            Ui.Button("restart_button", menu.gameObject, nav.RestartCurrentScene);
+            Ui.Button("exit_button", menu.gameObject, nav.MoveToLatestMapScene);
+            var menuButton = Ui.Button("menu_button", level, menu.Open);
+            menuButton.gameObject.AddComponent<InGameMenuButton>().InGameMenuPanel = menu;
+        }
+
+        public static ScriptableObjects.DialogSO Dialog(params (string character, string key, bool right)[] statements)
+        {
+            var dialog = ScriptableObject.CreateInstance<ScriptableObjects.DialogSO>();
+            foreach (var (character, key, right) in statements)
+                dialog.Statements.Add(new ScriptableObjects.DialogStatement { CharacterAssetKey = character, ReplicaTranslationKey = key, ShowFromRight = right });
+            return dialog;
+        }
+
+        // the dialog panel: a side for each speaker, with the speaker's picture and words
+        private static void BuildDialog(GameObject level)
+        {
+            var dialog = Ui.Add<CDialog>("dialog", level);
+            var panel = Ui.Object("panel", dialog.gameObject);
+            Ui.Button("next_button", panel, dialog.Next);
+            foreach (var side in new[] { "left", "right" })
+            {
+                var sidePanel = Ui.Object(side + "_panel", panel);
+                Host.SetField(dialog, "_" + side + "Panel", sidePanel);
+                Host.SetField(dialog, "_text" + (side == "left" ? "Left" : "Right"), Ui.Text("text", sidePanel));
+                Host.SetField(dialog, "_character" + (side == "left" ? "Left" : "Right") + "Transform", Ui.Object("character", sidePanel).transform);
+            }
+            var characters = ScriptableObject.CreateInstance<ScriptableObjects.DialogCharactersSO>();
+            foreach (var name in new[] { "olivia", "john" })
+            {
+                var picture = Host.NewPrefab(name, typeof(RectTransform));
+                picture.AddComponent<Image>();
+                characters.Characters[name] = new ScriptableObjects.DialogCharacterData { DialogPrefab = picture, RightSidePosDefault = name == "john" };
+            }
+            Host.SetField(dialog, "_charactersDataSo", characters);
+        }
+
+        // a hint shown a second after the level starts, pointing at the tree, and hidden once the chopping starts
+        private static void BuildHint(GameObject level)
+        {
+            var tutorial = Ui.Object("tutorial", level);
+            tutorial.AddComponent<Canvas>();
+            tutorial.AddComponent<CTutorialControl>().TutorialStartDelay = 0f;
+            var hint = Ui.Add<CTutorialHint>("hint", tutorial);
+            Ui.Text("text", Ui.Object("bubble", hint.gameObject, false));
+            hint.ObjectsToPoint.Add(level.transform.Find("tree").gameObject);
+            var arrow = Host.NewPrefab("arrow", typeof(RectTransform));
+            hint.TutorialArrowPrefab = arrow.AddComponent<CTutorialArrow>();
+            hint.gameObject.AddComponent<TimeoutEventTrigger>().Timeout = 1f;
+            var chopping = hint.gameObject.AddComponent<StateStartedEventTrigger>();
+            chopping.HideTrigger = true;
+            chopping.Object = level.transform.Find("tree").GetComponent<InteractableObject>();
+            chopping.StateName = "chop";
         }
 
         // a label, then cells with an icon and a count

@@ -397,6 +397,7 @@ namespace UnityEngine
         private bool m_Enabled = true;
         internal bool m_Awoken;
         internal bool m_EnableCalled;
+        internal bool m_PendingDestroy;
 
         public bool enabled
         {

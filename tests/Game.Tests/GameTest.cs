@@ -24,6 +24,9 @@ namespace Game.Tests
         protected GameTest()
         {
             Host.Reset();
+            // a new start of the player: the game's static state too
+            typeof(Panel).GetProperty(nameof(Panel.SomePanelOpened)).SetValue(null, false);
+            CMainMenuScene.OpenExtrasOnLoad = false;
             Application.logMessageReceived += OnLog;
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(DataPath, "persistent"));

@@ -14,16 +14,38 @@ namespace Game.Tests
     public abstract class LevelTest : GameTest
     {
         // the level loaded from the map's way in, through the loading scene, its start waited for
-        protected static GameController StartLevel()
+        protected static GameController StartLevel(int number = 1)
         {
             SavedProfiles("Anna");
+            return LoadLevel(number);
+        }
+
+        protected static GameController LoadLevel(int number)
+        {
             StartScenes.Register();
-            LevelScene.Register(1);
+            LevelScene.Register(number);
             var gc = StartScenes.BuildGameController().GetComponent<GameController>();
-            gc.GetSceneManager().LoadLevel(1);
-            Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_1", 200);
+            gc.GetSceneManager().LoadLevel(number);
+            Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + number, 200);
             Host.Run(3f, 0.05f);
             return gc;
+        }
+
+        // chopping the tree, then building the house with its wood
+        protected static void BuildTheHouse()
+        {
+            ClickObject("tree");
+            Host.RunUntil(() => Count(LevelScene.Wood) == 5, 600, 0.05f);
+            ClickObject("house");
+            Host.RunUntil(() => LevelObject("house").CurrentStateData == null, 600, 0.05f);
+        }
+
+        protected static void PressKey(KeyCode key)
+        {
+            Host.PressKey(key);
+            Host.Frame();
+            Host.ReleaseKey(key);
+            Host.Frame();
         }
 
         protected static InteractableObject LevelObject(string name) => Find<InteractableObject>("Level/" + name);
@@ -56,7 +78,7 @@ namespace Game.Tests
             Assert.Equal(2, CLevelController.Instance.GetUnitController().GetWorkers().Count);
 
             Hover("tree");
-            Assert.Equal("tree", Find<Text>("Level/bubble/title").text);
+            Assert.Equal("Tree", Find<Text>("Level/bubble/title").text);
             Assert.Equal("5", Find<Text>("Level/bubble/income_row/cell_0/count").text);
 
             ClickObject("house");

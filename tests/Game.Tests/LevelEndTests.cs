@@ -1,0 +1,208 @@
+using System.Linq;
+using Example;
+using game;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelEndTests : LevelTest
+    {
+        [Fact]
+        public void TheGoalIsCountedAndMetTheResultIsShownAndKeptAndThePlayerGoesBackToTheMap()
+        {
+            var gc = StartLevel();
+            Assert.Equal("Collect 3 gold", Find<Text>("Level/objectives/task(Clone)").text);
+
+            BuildTheHouse();
+            Assert.False(IsActive("Level/objectives/task(Clone)"));
+            Host.Run(10f, 0.1f);
+
+            Assert.True(IsActive("Level/result_panel"));
+            Assert.Equal("Level 1", Find<Text>("Level/result_panel/title").text);
+            Assert.Equal("Total: 11065", Find<Text>("Level/result_panel/score").text);
+            Assert.True(Find<Image>("Level/result_panel/medals/medal_3").enabled);
+            var stats = gc.Profile.GetLevelStats(1);
+            Assert.Equal(3, stats.Medal);
+            Assert.Equal(11065, stats.BestScore);
+            Assert.Equal(1, stats.CompleteCount);
+            Assert.Equal(11065, gc.Profile.TotalScore);
+            Assert.Equal($"0:{(int)stats.LastCompleteTime:00}", Find<Text>("Level/result_panel/time").text);
+
+            Click("Level/result_panel/continue_button");
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == MapScene.Name, 200));
+        }
+
+        [Fact]
+        public void TheSandwatchFreezesTheTimerForItsPrice()
+        {
+            StartLevel();
+            ClickObject("tree");
+            Host.Run(1f, 0.1f);
+            var timer = LevelTimer.Instance;
+            float before = timer.GameMainTimer;
+
+            CLevelController.Instance.ApplyTimeFreeze(LevelScene.Food);
+            Host.Run(5f, 0.1f);
+            Assert.Equal(before, timer.GameMainTimer, 1);
+            Assert.Equal(9, Count(LevelScene.Food));
+            Host.Run(6f, 0.1f);
+            Assert.True(timer.GameMainTimer > before + 0.5f);
+        }
+
+        [Fact]
+        public void TheStartDialogShowsEachStatementBesideItsSpeakerAndGoesOnByClick()
+        {
+            StartLevel(2);
+            Assert.True(IsActive("Level/dialog/panel/left_panel"));
+            Assert.False(IsActive("Level/dialog/panel/right_panel"));
+            Assert.Equal("The winter is coming: we need gold for the new house.", Find<Text>("Level/dialog/panel/left_panel/text").text);
+            Assert.Equal("olivia(Clone)", Find<Transform>("Level/dialog/panel/left_panel/character").GetChild(0).name);
+            Assert.Equal(0f, Time.timeScale);
+
+            Click("Level/dialog/panel/next_button");
+            Assert.True(IsActive("Level/dialog/panel/right_panel"));
+            Assert.Equal("Then let us get to work!", Find<Text>("Level/dialog/panel/right_panel/text").text);
+
+            Click("Level/dialog/panel/next_button");
+            Assert.False(IsActive("Level/dialog/panel"));
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void TheInGameMenuPausesTimeAndSoundResumesAndRestartsTheLevel()
+        {
+            StartLevel();
+            PressKey(KeyCode.Escape);
+            Assert.True(IsActive("Level/menu_panel"));
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(AudioListener.pause);
+
+            Click("Level/menu_panel/resume_button");
+            Assert.False(IsActive("Level/menu_panel"));
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(AudioListener.pause);
+
+            CLevelController.Instance.AddResources(LevelScene.Resources((LevelScene.Gold, 1)));
+            Click("Level/menu_button");
+            Click("Level/menu_panel/restart_button");
+
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_1" && CLevelController.Instance != null, 200));
+            Assert.Equal(0, Count(LevelScene.Gold));
+        }
+
+        [Fact]
+        public void AHintShowsWhenItsTriggerFiresPointsAtTheTreeAndHidesOnceTheWorkStarts()
+        {
+            StartLevel(2);
+            Click("Level/dialog/panel/next_button");
+            Click("Level/dialog/panel/next_button");
+            Host.SetMouseButton(0, true);
+            Host.Run(1.5f, 0.1f);
+            Host.SetMouseButton(0, false);
+
+            Assert.True(IsActive("Level/tutorial/hint/bubble"));
+            Assert.Equal("Click the tree to send a worker to chop it.", Find<Text>("Level/tutorial/hint/bubble/text").text);
+            Assert.Equal((Vector2)LevelObject("tree").transform.position, (Vector2)Find<Transform>("Level/tutorial/arrow(Clone)").position);
+
+            ClickObject("tree");
+            Assert.True(Host.RunUntil(() => !IsActive("Level/tutorial/hint/bubble"), 300, 0.05f));
+        }
+
+        [Fact]
+        public void HintsOffInTheProfileKeepTheTutorialAway()
+        {
+            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
+            gc.GetProfileManager().CreateProfile("Anna");
+            gc.Profile.IsHintsEnabled = false;
+            Host.Quit();
+            Host.Reset();
+            LoadLevel(2);
+
+            Assert.False(IsActive("Level/tutorial"));
+        }
+
+        [Fact]
+        public void TheFinishCheatWorksOnlyWithGamePlayCheats()
+        {
+            StartLevel();
+            PressKey(KeyCode.KeypadEnter);
+            Host.Run(4f, 0.1f);
+            Assert.False(IsActive("Level/result_panel"));
+            Host.Reset();
+
+            SavedProfiles("Anna");
+            StartScenes.Register();
+            LevelScene.Register(1);
+            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
+            Host.SetField(gc, "_isGamePlayCheats", true);
+            gc.GetSceneManager().LoadLevel(1);
+            Host.RunUntil(() => CLevelController.Instance != null && SceneManager.GetActiveScene().name == "Level_1", 200);
+            Host.Frame();
+            PressKey(KeyCode.KeypadEnter);
+            Host.Run(4f, 0.1f);
+            Assert.True(IsActive("Level/result_panel"));
+        }
+    }
+
+    public class LevelScoreTests : LevelTest
+    {
+        [Fact]
+        public void TheScoreAddsResourcesBuildingsUpgradesAndTheMedal()
+        {
+            Assert.Equal(13 * 5 + 10000 + 2 * 1000 + 500, new LevelData { ResourcesCollected = 13, Medal = 3, BuildingsBuild = 2, UpgradesCount = 1 }.Score);
+            Assert.Equal(3000, new LevelData { Medal = 2 }.Score);
+            Assert.Equal(0, new LevelData { Medal = 1 }.Score);
+        }
+
+        [Fact]
+        public void TheMedalFallsAsEachTimingRunsOutAndEasyStopsTheClock()
+        {
+            StartLevel();
+            Host.SetMouseButton(0, true);
+            Host.Frame();
+            Host.SetMouseButton(0, false);
+            var timer = LevelTimer.Instance;
+            Host.Run(59f, 0.5f);
+            Assert.Equal(3, timer.CurrentMedal);
+            Host.Run(2f, 0.5f);
+            Assert.Equal(2, timer.CurrentMedal);
+            Host.Run(90f, 0.5f);
+            Assert.Equal(1, timer.CurrentMedal);
+            Host.Reset();
+
+            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
+            gc.GetProfileManager().CreateProfile("Anna");
+            gc.GetProfileManager().SetDifficulty(DIFFICULTY_NAMES.EASY);
+            Host.Quit();
+            Host.Reset();
+            LoadLevel(1);
+            Assert.Equal(new[] { 165f, 99f, 66f }, CLevelController.Instance.GetLevelConfig().GetLevelTimings().Select(t => (float)System.Math.Round(t, 1)));
+            Host.SetMouseButton(0, true);
+            Host.Frame();
+            Host.Run(100f, 0.5f);
+            Assert.Equal(3, LevelTimer.Instance.CurrentMedal);
+            Assert.Equal(0f, LevelTimer.Instance.GameMainTimer);
+        }
+
+        [Fact]
+        public void TheProfileKeepsTheBestOfEachResult()
+        {
+            var gc = StartLevel();
+            var result = CLevelController.Instance.GetComponentInChildren<CLevelResult>(true);
+
+            result.Show(new LevelData { ResourcesCollected = 10, Medal = 3, LevelTime = 100 });
+            result.Show(new LevelData { ResourcesCollected = 100, Medal = 2, LevelTime = 80 });
+
+            var stats = gc.Profile.GetLevelStats(1);
+            Assert.Equal(10050, stats.BestScore);
+            Assert.Equal(3500, stats.LastScore);
+            Assert.Equal(80f, stats.BestCompleteTime);
+            Assert.Equal(80f, stats.LastCompleteTime);
+            Assert.Equal(3, stats.Medal);
+            Assert.Equal(2, stats.CompleteCount);
+        }
+    }
+}
