@@ -22,10 +22,10 @@ namespace Example
             new Vector3(0f, 0f), new Vector3(2f, 0f), new Vector3(4f, 0f), new Vector3(6f, 0f), new Vector3(4f, 2f), new Vector3(4f, 4f)
         };
 
-        // level 2 opens and closes with a dialog and has a hint; level 1 has neither
+        // level 2 opens and closes with a dialog and has a hint; level 3 has enemies and a hero, level 4 defences
         public static void Register(int levelNumber)
         {
-            Host.RegisterScene("Level_" + levelNumber, () => Build(levelNumber == 2));
+            Host.RegisterScene("Level_" + levelNumber, () => Build(levelNumber));
         }
 
         public static ResourceList Resources(params (Sprite sprite, int count)[] items)
@@ -51,7 +51,7 @@ namespace Example
             };
         }
 
-        public static GameObject Build(bool dialogsAndHint = false)
+        public static GameObject Build(int number = 1)
         {
             var level = Ui.Object("Level", null, false);
             level.AddComponent<Canvas>();
@@ -85,14 +85,18 @@ namespace Example
             BuildObjectives(level);
             BuildResultAndMenu(level);
             Workplace(level, "tree", "tree", RoadPoints[3] + new Vector3(0.5f, 0f),
-                State("chop", 2f, E_PEOPLE_TYPE.E_WORKER, "chop", income: Resources((Wood, 5))));
+                State("chop", number == 3 ? 30f : 2f, E_PEOPLE_TYPE.E_WORKER, "chop", income: Resources((Wood, 5))));
             Workplace(level, "house", "house", RoadPoints[5] + new Vector3(0f, 0.5f),
                 State("build", 3f, E_PEOPLE_TYPE.E_WORKER, "build", price: Resources((Wood, 5))),
                 State("ready", 0f, E_PEOPLE_TYPE.E_TIME, income: Resources((Gold, 3)), incomeAtOnce: true));
             var stone = Workplace(level, "stone", "stone", RoadPoints[4],
                 State("clear", 1f, E_PEOPLE_TYPE.E_WORKER, "dig"));
             stone.gameObject.SetActive(false);
-            if (dialogsAndHint)
+            if (number == 3)
+                BuildEnemies(level);
+            if (number == 4)
+                BuildDefences(level);
+            if (number == 2)
             {
                 BuildDialog(level);
                 config.StartDialog = Dialog(("olivia", "Dialog_start_1", false), ("john", "Dialog_start_2", true));
@@ -229,6 +233,112 @@ namespace Example
             chopping.HideTrigger = true;
             chopping.Object = level.transform.Find("tree").GetComponent<InteractableObject>();
             chopping.StateName = "chop";
+        }
+
+        // a character of the level: its model (with its animator) under "image", the sphere it takes up, its road
+        private static GameObject Character(GameObject go)
+        {
+            go.AddComponent<CharacterStateMachine>();
+            go.AddComponent<game.CharacterController>();
+            go.AddComponent<SphereCollider>().radius = 0.3f;
+            var image = new GameObject("image");
+            image.transform.SetParent(go.transform, false);
+            image.AddComponent<Animator>();
+            image.AddComponent<SpriteRenderer>();
+            return go;
+        }
+
+        private static GameObject Child(GameObject parent, string name, Vector3 position)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            go.transform.position = position;
+            return go;
+        }
+
+        private static SphereCollider Zone(GameObject go, string name, float radius)
+        {
+            var zone = new GameObject(name);
+            zone.transform.SetParent(go.transform, false);
+            var sphere = zone.AddComponent<SphereCollider>();
+            sphere.radius = radius;
+            return sphere;
+        }
+
+        // an enemy the player clicks, with the circle that shows whether a click would do
+        private static T Enemy<T>(GameObject go, EnemyType type, float hp, ResourceList price, float threat, float vision) where T : CEnemy
+        {
+            Character(go);
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<InteractionController>();
+            var circle = new GameObject("hit_circle");
+            circle.transform.SetParent(go.transform, false);
+            new GameObject("red").transform.SetParent(circle.transform, false);
+            new GameObject("green").transform.SetParent(circle.transform, false);
+            circle.AddComponent<HitCircle>();
+            var enemy = go.AddComponent<T>();
+            Host.SetField(enemy, "_config", new EnemyConfig
+            {
+                Type = type, CanBeTargetedBy = E_PEOPLE_TYPE.E_HERO, BaseHp = hp, SetTargetPrice = price,
+                ThreatZoneCollider = Zone(go, "threat", threat), VisionZoneCollider = Zone(go, "vision", vision)
+            });
+            return enemy;
+        }
+
+        private static void BuildWolfLair(GameObject level)
+        {
+            var wolf = Enemy<Wolf>(Host.NewPrefab("wolf"), EnemyType.WOLF, 10f, Resources((Food, 5)), 0.2f, 20f);
+            var lair = new GameObject("wolf_lair");
+            lair.transform.SetParent(level.transform, false);
+            lair.transform.position = RoadPoints[5];
+            var patrol = lair.AddComponent<Graph>();
+            patrol.Points.Add(new GraphPoint { Point = RoadPoints[4] - RoadPoints[5] });
+            var spawn = lair.AddComponent<EnemySpawnPoint>();
+            spawn.MovingGraph = patrol;
+            spawn.EnemyPrefab = wolf.gameObject;
+        }
+
+        // a wolf that comes from its lair at the road's end and hunts working workers, a goblin thief living by the
+        // crossing who steals the tree's wood, and the hero who beats them
+        private static void BuildEnemies(GameObject level)
+        {
+            BuildWolfLair(level);
+            var goblin = Enemy<GoblinThief>(Child(level, "goblin_thief", RoadPoints[1] + new Vector3(0f, -1f)), EnemyType.GOBLIN_THIEF, 10f, Resources(), 0f, 0f);
+            goblin.InitialDelay = 20f;
+            goblin.CycleCooldown = 1f;
+            goblin.DetentionTime = 2f;
+            goblin.Targets = new List<InteractableObject> { level.transform.Find("tree").GetComponent<InteractableObject>() };
+
+            var hero = Character(Child(level, "hero", RoadPoints[0]));
+            hero.AddComponent<FightingWeapon>().Damage = 5f;
+            Host.SetField(hero.AddComponent<BaseHero>(), "_workerType", E_PEOPLE_TYPE.E_HERO);
+        }
+
+        // a tower by the wolf's lair that shoots enemies in its range, and a trap on the road to the tree
+        private static void BuildDefences(GameObject level)
+        {
+            BuildWolfLair(level);
+            var tower = Workplace(level, "tower", "tower", RoadPoints[4] + new Vector3(1f, 0f), State("guard", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL));
+            Host.SetField(tower, "_dangerWeight", 0);
+            var weapon = new GameObject("weapon");
+            weapon.transform.SetParent(tower.transform, false);
+            var radar = new GameObject("radar_image");
+            radar.transform.SetParent(weapon.transform, false);
+            radar.AddComponent<SpriteRenderer>().sprite = Food;
+            new GameObject("bullet").transform.SetParent(weapon.transform, false);
+            weapon.AddComponent<ParticleSystem>();
+            var gun = weapon.AddComponent<TowerWeapon>();
+            gun.AttackRadius = 3.5f;
+            gun.ReloadTime = 1f;
+
+            var trap = new GameObject("trap");
+            trap.transform.SetParent(level.transform, false);
+            trap.transform.position = RoadPoints[2];
+            var release = Workplace(level, "trap_release", "trap", RoadPoints[2], State("release", 2f, E_PEOPLE_TYPE.E_WORKER, "dig"));
+            release.transform.SetParent(trap.transform, true);
+            release.gameObject.SetActive(false);
+            Host.SetField(release, "_dangerWeight", 0);
+            Host.SetField(trap.AddComponent<Trap>(), "TrapInteractable", release);
         }
 
         // a label, then cells with an icon and a count

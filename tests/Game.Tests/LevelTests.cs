@@ -53,13 +53,24 @@ namespace Game.Tests
         protected static int Count(Sprite resource) => CLevelController.Instance.GetResourceCount(resource);
 
         // the player presses and lets go of a mouse button over the object
-        protected static void ClickObject(string name, int button = 0)
+        protected static void ClickObject(string name, int button = 0) => ClickObject(LevelObject(name).gameObject, button);
+
+        protected static void ClickObject(GameObject target, int button = 0)
         {
             Host.SetMouseButton(button, true);
             Host.Frame();
             Host.SetMouseButton(button, false);
             Host.Frame();
-            ExecuteEvents.Execute(LevelObject(name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+        }
+
+        // the first click of the level, which starts it
+        protected static void StartPlaying()
+        {
+            Host.SetMouseButton(0, true);
+            Host.Frame();
+            Host.SetMouseButton(0, false);
+            Host.Frame();
         }
 
         protected static void Hover(string name) =>
