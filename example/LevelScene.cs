@@ -96,6 +96,8 @@ namespace Example
                 BuildEnemies(level);
             if (number == 4)
                 BuildDefences(level);
+            if (number == 5)
+                BuildSpecials(level);
             if (number == 2)
             {
                 BuildDialog(level);
@@ -341,6 +343,79 @@ namespace Example
             Host.SetField(trap.AddComponent<Trap>(), "TrapInteractable", release);
         }
 
+        public static readonly Sprite Key = MapScene.MakeSprite("key");
+
+        // two flying workers with their work, two workplaces of their own kind, a pig and a bird, and two quests
+        private static void BuildSpecials(GameObject level)
+        {
+            // the flying carpet lives on its base and brings what it gathers there
+            var carpetBase = Workplace(level, "carpet_base", "carpet_base", RoadPoints[1] + new Vector3(0f, -2f));
+            Object.DestroyImmediate(carpetBase.GetComponent<WorkerController>());
+            carpetBase.gameObject.AddComponent<CarpetWorkplaceController>();
+            var carpet = Character(Child(carpetBase.gameObject, "carpet", carpetBase.transform.position));
+            var carpetWorker = carpet.AddComponent<CarpetWorker>();
+            Host.SetField(carpetWorker, "_workerType", E_PEOPLE_TYPE.E_FLYING_CARPET);
+            carpetWorker.BagObject = Child(carpet, "bag", carpet.transform.position);
+            carpetWorker.BagObject.SetActive(false);
+            Workplace(level, "far_field", "field", RoadPoints[3] + new Vector3(0f, -2f),
+                State("harvest", 2f, E_PEOPLE_TYPE.E_FLYING_CARPET, income: Resources((Food, 4))));
+
+            // the raven flies from its nest, and back to the door with its bag
+            var raven = Character(Child(level, "raven", RoadPoints[4] + new Vector3(1f, 0f)));
+            Host.SetField(raven.AddComponent<RavenWorker>(), "_workerType", E_PEOPLE_TYPE.E_RAVEN);
+            Workplace(level, "crystal", "crystal", RoadPoints[5] + new Vector3(1f, 0f),
+                State("pick", 1f, E_PEOPLE_TYPE.E_RAVEN, income: Resources((Mana, 2))));
+
+            // a well drawn twice, its sprite following its state, and a workshop worked in until called off
+            var well = Workplace(level, "well", "well", RoadPoints[1] + new Vector3(0f, 1f),
+                State("draw", 1f, E_PEOPLE_TYPE.E_WORKER, "pick", income: Resources((Food, 1)), incomeAtOnce: true));
+            Object.DestroyImmediate(well.GetComponent<WorkerController>());
+            well.gameObject.AddComponent<RepeatWorkerController>().RepeatCount = 2;
+            var sprites = well.transform.Find("image").gameObject.AddComponent<StatesSpritesMap>();
+            sprites.Map = new StateNameToSpriteDict { { "draw", Food } };
+            sprites.ExecOnStart = true;
+            var workshop = Workplace(level, "workshop", "factory", RoadPoints[2] + new Vector3(1f, -1f), State("work", 0f, E_PEOPLE_TYPE.E_WORKER));
+            Object.DestroyImmediate(workshop.GetComponent<WorkerController>());
+            workshop.gameObject.AddComponent<BuildingWorkerController>();
+            Child(workshop.gameObject, "icon", workshop.transform.position).AddComponent<SpriteRenderer>().gameObject.AddComponent<BuildingIcon>();
+
+            // a pig that wanders by the crossing until a worker carries it home
+            var pigObject = Child(level, "pig", RoadPoints[2]);
+            var pigGraph = pigObject.AddComponent<Graph>();
+            pigGraph.Points.Add(new GraphPoint { Point = Vector3.zero });
+            pigGraph.Points.Add(new GraphPoint { Point = RoadPoints[4] - RoadPoints[2] });
+            InteractableParts(pigObject, "pig", State("catch", 1f, E_PEOPLE_TYPE.E_WORKER, "pick"),
+                State("home", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL, income: Resources((Food, 6)), incomeAtOnce: true));
+            pigObject.AddComponent<WorkerController>();
+            pigObject.AddComponent<SphereCollider>().radius = 0.3f;
+            pigObject.transform.Find("image").gameObject.AddComponent<Animator>();
+            pigObject.AddComponent<Pig>().MoveSettings = new NpcMoveSettings { MoveType = NpcMoveType.LOOP, PauseTimer = 0.5f };
+
+            Child(level, "bird", Vector3.zero).AddComponent<CBird3D>();
+
+            // the ducks turn as the lamp of their colour says; the sawmill gives a plank a second, three in all
+            var ducks = Child(level, "ducks_quest", Vector3.zero).AddComponent<DucksQuest>();
+            ducks.Ducks = new List<InteractableObject>
+            {
+                Workplace(level, "duck_red", "duck", RoadPoints[0] + new Vector3(-1f, 1f), State("red", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL), State("done", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL)),
+                Workplace(level, "duck_green", "duck", RoadPoints[0] + new Vector3(-1f, -1f), State("green", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL), State("done", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL))
+            };
+            var lamp = Workplace(level, "lamp_red", "lamp", RoadPoints[1] + new Vector3(-0.5f, 2f), State("light", 1f, E_PEOPLE_TYPE.E_WORKER, "magic"));
+            lamp.StatesApi.GetStates[0].Interaction.EndInteraction.AddListener(() => ducks.Activate("red"));
+            var mine = Child(level, "sawmill", RoadPoints[3] + new Vector3(0f, 1f)).AddComponent<ResourcesPerSecond>();
+            mine.Period = 1f;
+            mine.ResSprite = Wood;
+            mine.ResCount = 1;
+            mine.ResLimit = 3;
+            mine.IsLimited = true;
+            mine.ActiveOnStart = true;
+            mine.OnResExhausted = new UnityEvent();
+            var bar = Ui.Add<CProgressBar>("progress", mine.gameObject);
+            bar.ManualMode = true;
+            Ui.Add<Image>("back", bar.gameObject);
+            Ui.Add<Image>("fill", bar.gameObject);
+        }
+
         // a label, then cells with an icon and a count
         private static GameObject ResourceRow(string name, GameObject parent)
         {
@@ -386,13 +461,23 @@ namespace Example
             var go = new GameObject(name);
             go.transform.SetParent(level.transform, false);
             go.transform.position = position;
+            var io = InteractableParts(go, tag, states);
+            go.AddComponent<WorkerController>();
+            return io;
+        }
+
+        // what makes an object one the player clicks: its states, its click area, its image that lights up
+        private static InteractableObject InteractableParts(GameObject go, string tag, params StateData[] states)
+        {
+            string name = go.name;
             var io = go.AddComponent<InteractableObject>();
+            // it does not block the road it stands by
+            Host.SetField(io, "_dangerWeight", 0);
             Host.SetField(io, "_tag", tag);
             Host.SetField(io, "_nameTitle", name);
             go.AddComponent<StateController>().GetStates.AddRange(states);
             go.AddComponent<BoxCollider2D>();
             go.AddComponent<InteractionController>();
-            go.AddComponent<WorkerController>();
             var image = new GameObject("image");
             image.transform.SetParent(go.transform, false);
             image.AddComponent<SpriteRenderer>().material = new Material((Shader)null) { name = "hit_material" };

@@ -37,7 +37,7 @@ namespace game
         {
             _objectiveToUiObjectDict[objective] = Instantiate(TaskPrefab, TasksLayout);
             objective.OnObjectiveCounterChange.AddListener((counter) =>
-                _objectiveToUiObjectDict[objective].GetComponentInChildren<Text>().text = _textReplaceController.GetTextWithParameter(objective.TranslationKey, counter));
+                _objectiveToUiObjectDict[objective].GetComponentInChildren<Text>(true).text = _textReplaceController.GetTextWithParameter(objective.TranslationKey, counter));
             objective.OnObjectiveReady.AddListener(() =>
             {
                 CompleteObjective(objective);

@@ -1,0 +1,90 @@
+using System.Linq;
+using Example;
+using game;
+using Interactable;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SpecialsTests : LevelTest
+    {
+        [Fact]
+        public void TheCarpetAndTheRavenFlyToTheirWorkAndBringTheirBagsBack()
+        {
+            StartLevel(5);
+            StartPlaying();
+            ClickObject("far_field");
+            Host.Frame();
+            var carpet = Object.FindObjectOfType<CarpetWorker>();
+            Assert.IsType<FlyingToWork>(carpet.StateMachine.CurrentState);
+            Assert.True(Host.RunUntil(() => Count(LevelScene.Food) == 14, 600, 0.1f));
+            Assert.True(carpet.IsFree());
+            Assert.Null(carpet.Bag);
+
+            ClickObject("crystal");
+            Assert.True(Host.RunUntil(() => Count(LevelScene.Mana) == 2, 600, 0.1f));
+            var raven = Object.FindObjectOfType<RavenWorker>();
+            Assert.True(Host.RunUntil(() => raven.StateMachine.CurrentState is HomeIdleState, 600, 0.1f));
+        }
+
+        [Fact]
+        public void TheWellIsDrawnTwiceAndTheWorkshopIsWorkedInUntilCalledOff()
+        {
+            StartLevel(5);
+            StartPlaying();
+            Assert.Same(LevelScene.Food, Find<SpriteRenderer>("Level/well/image").sprite);
+            Hover("well");
+            Assert.Equal("2/2", Find<Text>("Level/bubble/additional").text);
+            ClickObject("well");
+            Assert.True(Host.RunUntil(() => Count(LevelScene.Food) == 11, 600, 0.1f));
+            Assert.True(Host.RunUntil(() => LevelObject("well").GetComponent<WorkerController>() != null && !LevelObject("well").MouseEvents.IsInteractionDisabled && Object.FindObjectsOfType<Worker>().Any(w => w.IsFree()), 600, 0.1f));
+            ClickObject("well");
+            Assert.True(Host.RunUntil(() => Count(LevelScene.Food) == 12, 600, 0.1f));
+            Assert.Null(LevelObject("well").CurrentStateData);
+            Assert.True(LevelObject("well").MouseEvents.IsInteractionDisabled);
+
+            var icon = Find<BuildingIcon>("Level/workshop/icon");
+            ClickObject("workshop");
+            Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Worker>().Any(w => w.StateMachine.CurrentState is BuildingWorkingState), 600, 0.1f));
+            Assert.Equal(icon.LightenColor, icon.GetComponent<SpriteRenderer>().color);
+            ClickObject("workshop");
+            Assert.Equal(icon.DarkenColor, icon.GetComponent<SpriteRenderer>().color);
+            Assert.DoesNotContain(Object.FindObjectsOfType<Worker>(), w => w.StateMachine.CurrentState is BuildingWorkingState);
+        }
+
+        [Fact]
+        public void APigIsCaughtAndCarriedHomeAndABirdFliesItsWay()
+        {
+            StartLevel(5);
+            StartPlaying();
+            var bird = Find<Transform>("Level/bird");
+            var start = bird.position;
+            ClickObject("pig");
+            Assert.IsType<StandIdleState>(Find<Pig>("Level/pig").StateMachine.CurrentState);
+            Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Worker>().Any(w => w.StateMachine.CurrentState is WorkerCarryPigState), 600, 0.1f));
+            Assert.True(Host.RunUntil(() => Count(LevelScene.Food) == 16, 600, 0.1f));
+            Assert.Null(LevelObject("pig").CurrentStateData);
+            Assert.NotEqual(start, bird.position);
+        }
+
+        [Fact]
+        public void TheLampTurnsItsDucksTheSawmillRunsDryAndItemsShowTheirCount()
+        {
+            StartLevel(5);
+            StartPlaying();
+            Host.Run(4f, 0.1f);
+            Assert.Equal(3, Count(LevelScene.Wood));
+            Host.Run(2f, 0.1f);
+            Assert.Equal(3, Count(LevelScene.Wood));
+
+            ClickObject("lamp_red");
+            Assert.True(Host.RunUntil(() => LevelObject("duck_red").CurrentStateData.StateName == "done", 600, 0.1f));
+            Assert.Equal("green", LevelObject("duck_green").CurrentStateData.StateName);
+
+            CLevelController.Instance.AddResources(LevelScene.Resources((LevelScene.Key, 2)));
+            Assert.Equal("2", Find<Text>("Level/resources_panel/inventory/inventory_object(Clone)/count").text);
+        }
+    }
+}
