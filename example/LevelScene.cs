@@ -98,6 +98,8 @@ namespace Example
                 BuildDefences(level);
             if (number == 5)
                 BuildSpecials(level);
+            if (number == 6)
+                BuildSpellsAndWeather(level, config);
             if (number == 2)
             {
                 BuildDialog(level);
@@ -414,6 +416,58 @@ namespace Example
             bar.ManualMode = true;
             Ui.Add<Image>("back", bar.gameObject);
             Ui.Add<Image>("fill", bar.gameObject);
+        }
+
+        // an altar: the worker casts, then the spell lasts its time (the "cast_duration" state's)
+        private static InteractableObject Altar(GameObject level, string name, Vector3 position, float duration)
+        {
+            var altar = Workplace(level, name, "altar", position, State("cast", 1f, E_PEOPLE_TYPE.E_WORKER, "magic"),
+                State("cast_duration", duration, E_PEOPLE_TYPE.E_TIME));
+            var indicator = Child(altar.gameObject, "indicator", position).AddComponent<AltarIndicator>();
+            indicator.BlockedIndicator = Child(indicator.gameObject, "blocked", position);
+            indicator.BrokenIndicator = Child(indicator.gameObject, "broken", position);
+            indicator.BlockedIndicator.SetActive(false);
+            indicator.BrokenIndicator.SetActive(false);
+            return altar;
+        }
+
+        // two altars (a spell that speeds workers up, one that breaks the stones), stones, a field the drought
+        // dries, and the weather: day, night (the altars fall silent) and drought
+        private static void BuildSpellsAndWeather(GameObject level, CLevelConfig config)
+        {
+            var speed = Altar(level, "speed_altar", RoadPoints[1] + new Vector3(0f, 1f), 3f);
+            var speedUp = speed.gameObject.AddComponent<SpeedUpSpell>();
+            speedUp.SpeedUpPercent = 50f;
+            speed.StatesApi.GetStates[0].Interaction.EndInteraction.AddListener(speedUp.Activate);
+            var breaking = Altar(level, "break_altar", RoadPoints[2] + new Vector3(1f, -1f), 1f);
+            var breakStones = breaking.gameObject.AddComponent<BreakStonesSpell>();
+            breakStones.DustPrefab = Host.NewPrefab("dust");
+            breaking.StatesApi.GetStates[0].Interaction.EndInteraction.AddListener(breakStones.Activate);
+            for (int i = 1; i <= 2; i++)
+                Workplace(level, "stone_" + i, "stone", RoadPoints[3] + new Vector3(i, 1f), State("rock", 5f, E_PEOPLE_TYPE.E_WORKER, "dig"))
+                    .gameObject.tag = "Stone";
+
+            var field = Workplace(level, "field", "field", RoadPoints[0] + new Vector3(0f, -2f), State("cooldown", 10f, E_PEOPLE_TYPE.E_TIME_MANUAL));
+            field.gameObject.tag = "Field";
+            var drought = Workplace(Child(field.gameObject, "drought_holder", field.transform.position), "drought", "drought",
+                field.transform.position, State("init", 0f, E_PEOPLE_TYPE.E_TIME), State("dry", 2f, E_PEOPLE_TYPE.E_WORKER, "dig"));
+            var dry = drought.gameObject.AddComponent<Drought>();
+            drought.StatesApi.GetStates[0].Interaction.EndInteraction.AddListener(dry.Activate);
+
+            level.AddComponent<WeatherController>();
+            config.WeatherCycles = new List<WeatherData>
+            {
+                new WeatherData { Type = WeatherTypes.DAY, WeatherCycleLength = 5, ActivationEvents = new WeatherActivationEvents() },
+                new WeatherData { Type = WeatherTypes.NIGHT, WeatherCycleLength = 5, ActivationEvents = new WeatherActivationEvents() },
+                new WeatherData { Type = WeatherTypes.DROUGHT, WeatherCycleLength = 5, ActivationEvents = new WeatherActivationEvents() }
+            };
+            var silence = level.AddComponent<SilenceSpell>();
+            var night = Child(level, "night", Vector3.zero).AddComponent<WeatherActivationProcessor>();
+            var events = new WeatherActivationEvents();
+            events.OnEnable.AddListener(silence.Enable);
+            events.OnDisable.AddListener(silence.Disable);
+            Host.SetField(night, "TargetWeather", WeatherTypes.NIGHT);
+            Host.SetField(night, "_activationEvents", events);
         }
 
         // a label, then cells with an icon and a count

@@ -16,7 +16,7 @@ namespace Interactable
 
     private GameObject _checkMarker;
     private bool _isWorkTarget;
-    private StateData _workingState;
+    private StateTransition _workingTransition;
 
     protected InteractableObject Self { get; private set; }
 
@@ -44,7 +44,7 @@ namespace Interactable
 
     public void StartWorking()
     {
-      if (WorkCoroutine == null || _workingState != Self.CurrentStateData)
+      if (WorkCoroutine == null || _workingTransition != Self.CurrentStateData.Transition)
         WorkCoroutine = StartCoroutine(WorkInProgress());
     }
 
@@ -115,7 +115,7 @@ namespace Interactable
       if (WorkCoroutine != null)
         StopCoroutine(WorkCoroutine);
       WorkCoroutine = null;
-      _workingState = null;
+      _workingTransition = null;
       Workers.Clear();
     }
 
@@ -126,8 +126,8 @@ namespace Interactable
     // the state's transition runs while its workers (or, for a time state, the time) work on it
     protected IEnumerator WorkInProgress()
     {
-      var state = _workingState = Self.CurrentStateData;
-      var transition = state.Transition;
+      var state = Self.CurrentStateData;
+      var transition = _workingTransition = state.Transition;
       while (!transition.Finished)
       {
         yield return null;
@@ -149,10 +149,10 @@ namespace Interactable
 
       var workers = Workers.ToList();
       Workers.Clear();
-      if (_workingState == state)
+      if (_workingTransition == transition)
       {
         WorkCoroutine = null;
-        _workingState = null;
+        _workingTransition = null;
       }
       workers.ForEach(w => w.StopWorking());
     }
