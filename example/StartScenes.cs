@@ -23,6 +23,7 @@ namespace Example
             Host.RegisterScene(MainMenu, MainMenuScene.Build);
             MainMenuScene.RegisterWalkthroughs();
             Host.RegisterScene(MapScene.Name, MapScene.Build);
+            MinigameScenes.Register();
         }
 
         public static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(44100 * seconds), 2, 44100, false);

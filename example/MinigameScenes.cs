@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using CardGame;
+using game;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    // The minigames' scenes as they hold them: the game's controller, its prefabs, its interface and the result panel.
+    public static class MinigameScenes
+    {
+        public const int Cards = 101;
+        public const int Shooting = 201;
+
+        public static void Register()
+        {
+            Host.RegisterScene("Level_" + Cards, BuildCards);
+            Host.RegisterScene("Level_" + Shooting, BuildShooting);
+        }
+
+        private static GameObject At(string name, GameObject parent, Vector3 position)
+        {
+            var go = Ui.Object(name, parent);
+            go.transform.position = position;
+            return go;
+        }
+
+        private static BoxCollider2D Box(GameObject go, float size)
+        {
+            var box = go.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(size, size);
+            return box;
+        }
+
+        // two bats come down for the bags on the ground; the staff shoots where the mouse points
+        private static void BuildShooting()
+        {
+            var canvas = Ui.Object("Canvas", null, false);
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<AudioSource>().clip = StartScenes.Clip("shot", 0.3f);
+            var game = canvas.AddComponent<ShootingGameController>();
+            game.Settings = new ShootingSettings { LevelTimer = 15 };
+            game.BulletSpeed = 30f;
+            game.TimerImage = Ui.Add<Image>("timer", canvas);
+            game.ScoreText = Ui.Text("score", canvas);
+            game.AttackCursor = new Texture2D(32, 32) { name = "attack_cursor" };
+            var zone = Ui.Object("zone", canvas);
+            game.ShootingZone = (RectTransform)zone.transform;
+            game.ShootingZone.sizeDelta = new Vector2(20f, 20f);
+            game.Staff = At("staff", canvas, new Vector3(0f, -4f));
+            Ui.Object("aura", game.Staff, false);
+            Ui.Object("stars", game.Staff, false);
+            game.StartBulletPos = At("bullet_start", canvas, new Vector3(0f, -4f));
+            game.Bullet = At("bullet", zone, Vector3.zero);
+            Box(game.Bullet, 0.2f);
+            game.Bullet.SetActive(false);
+            var income = Host.NewPrefab("income_text", typeof(RectTransform));
+            income.AddComponent<Text>();
+            Ui.Add<Image>("icon", income);
+            game.IncomeTextPrefrab = income.AddComponent<CIncomeText>();
+            game.IncomeParent = Ui.Object("income", canvas).transform;
+            game.Enemies = new List<Bat> { Bat(canvas, "bat_left", -3f), Bat(canvas, "bat_right", 3f) };
+            game.MinigameResultPanel = ResultPanel(canvas);
+            Ui.Object("fireworks", canvas, false);
+            canvas.SetActive(true);
+        }
+
+        // a bat flies from above the screen down to its bag and back up
+        private static Bat Bat(GameObject canvas, string name, float x)
+        {
+            var root = At(name, canvas, Vector3.zero);
+            root.AddComponent<AudioSource>().clip = StartScenes.Clip("bat_down", 0.5f);
+            var bat = root.AddComponent<Bat>();
+            bat.start_bat_position = (RectTransform)At("start", root, new Vector3(x, 6f)).transform;
+            bat.end_bat_position = (RectTransform)At("end", root, new Vector3(x, 0f)).transform;
+            bat.body = At("body", root, new Vector3(x, 6f));
+            bat.body.AddComponent<Animator>();
+            bat.silver_collider = new List<Collider2D> { Box(At("head", bat.body, new Vector3(x, 6.3f)), 0.4f) };
+            bat.bronze_collider = new List<Collider2D> { Box(At("wings", bat.body, new Vector3(x, 5.8f)), 0.4f) };
+            bat.fly_bag = At("fly_bag", bat.body, new Vector3(x, 5.5f));
+            bat.bag_collider = Box(bat.fly_bag, 0.4f);
+            bat.fly_bag.SetActive(false);
+            bat.ground_bag = At("ground_bag", root, new Vector3(x, -0.5f));
+            bat.shadow = At("shadow", root, new Vector3(x, -0.6f));
+            bat.max_fly_timer = 4f;
+            return bat;
+        }
+
+        public static MinigameResult ResultPanel(GameObject canvas)
+        {
+            var result = Ui.Add<MinigameResult>("result_panel", canvas, false);
+            result.gameObject.AddComponent<Panel>();
+            result.TitleText = Ui.Text("title", result.gameObject);
+            result.ScoreText = Ui.Text("score", result.gameObject);
+            result.InfoText1 = Ui.Text("info_1", result.gameObject);
+            result.InfoText2 = Ui.Text("info_2", result.gameObject);
+            result.MedalHolder = Ui.Object("medals", result.gameObject);
+            for (int medal = 1; medal <= 3; medal++)
+                Ui.Object("medal_" + medal, result.MedalHolder, false);
+            return result;
+        }
+
+        // six cards, three pictures: each picture on a pair
+        private static void BuildCards()
+        {
+            var canvas = Ui.Object("Canvas", null, false);
+            canvas.AddComponent<Canvas>();
+            var game = canvas.AddComponent<CardGameController>();
+            game.Settings = new CardSettings
+            {
+                PossibleImages = new List<Sprite> { MapScene.MakeSprite("sun"), MapScene.MakeSprite("moon"), MapScene.MakeSprite("star"), MapScene.MakeSprite("cloud") },
+                DeskSize = new Vector2(3f, 2f), LevelTimer = 60, ImagesInGameCount = 3, InitialShowTime = 2f
+            };
+            game.CardsLayout = Ui.Add<GridLayoutGroup>("cards", canvas).transform;
+            game.FinPosition = Ui.Object("fin", canvas).transform;
+            game.FinPosition.position = new Vector3(5f, 5f);
+            var card = Host.NewPrefab("card", typeof(RectTransform));
+            card.AddComponent<Image>();
+            Ui.Add<Image>("Photo", card);
+            game.CardPrefab = card.AddComponent<Card>();
+            game.CardPrefab.RotationSpeed = 4f;
+            game.CardFlySpeed = 10f;
+            game.TimerImage = Ui.Add<Image>("timer", canvas);
+            game.Fireworks = Ui.Object("fireworks", canvas, false);
+            game.MinigameResultsPanel = ResultPanel(canvas);
+            canvas.SetActive(true);
+        }
+    }
+}
