@@ -11,11 +11,13 @@ namespace Example
     {
         public const int Cards = 101;
         public const int Shooting = 201;
+        public const int Battleships = 301;
 
         public static void Register()
         {
             Host.RegisterScene("Level_" + Cards, BuildCards);
             Host.RegisterScene("Level_" + Shooting, BuildShooting);
+            Host.RegisterScene("Level_" + Battleships, BuildBattleships);
         }
 
         private static GameObject At(string name, GameObject parent, Vector3 position)
@@ -30,6 +32,64 @@ namespace Example
             var box = go.AddComponent<BoxCollider2D>();
             box.size = new Vector2(size, size);
             return box;
+        }
+
+        // the two grids, the docks the player drags the ships from (4 of one cell, 3 of two, 2 of three, 1 of four)
+        private static void BuildBattleships()
+        {
+            var canvas = Ui.Object("Canvas", null, false);
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<AudioSource>();
+            var game = canvas.AddComponent<Assets.Scripts.Minigames.BattleShips.BattleShipsController>();
+            game.PlayerGrid = Grid(canvas, "player_grid", -6f);
+            game.EnemyGrid = Grid(canvas, "enemy_grid", 6f);
+            game.StartButton = Ui.Button("start_button", canvas, game.FinishDeploy);
+            game.BallistaArrow = Ui.Object("ballista_arrow", canvas);
+            game.EnemyArrow = Ui.Object("enemy_arrow", canvas);
+            game.AttackCursor = new Texture2D(32, 32) { name = "attack_cursor" };
+            game.Ship1Prefab = ShipPrefab(1);
+            game.Ship2Prefab = ShipPrefab(2);
+            game.Ship3Prefab = ShipPrefab(3);
+            game.Ship4Prefab = ShipPrefab(4);
+            game.ResultPanel = ResultPanel(canvas);
+            Ui.Object("fireworks", canvas, false);
+            var ships = new[] { game.Ship1Prefab, game.Ship2Prefab, game.Ship3Prefab, game.Ship4Prefab };
+            for (int length = 1; length <= 4; length++)
+            {
+                var dock = Ui.Object("dock_" + length, canvas).AddComponent<Assets.Scripts.Minigames.BattleShips.ShipDeployUi>();
+                dock.ShipsCount = 5 - length;
+                dock.ShipPrefab = ships[length - 1];
+                dock.ShipsCounterText = Ui.Text("count", dock.gameObject);
+                Ui.Add<Image>("DragAndDropZone", dock.gameObject);
+                Ui.Add<Image>("ShipImage", dock.gameObject);
+            }
+            canvas.SetActive(true);
+        }
+
+        // ten columns of ten cells, each with its highlight
+        private static Assets.Scripts.Minigames.BattleShips.Grid Grid(GameObject canvas, string name, float x)
+        {
+            var grid = Ui.Object(name, canvas);
+            for (int column = 0; column < 10; column++)
+                for (int row = 0; row < 10; row++)
+                {
+                    var cell = At($"cell_{column}_{row}", grid, new Vector3(x + column * 0.5f, row * 0.5f));
+                    Ui.Add<Image>("highlight", cell, false);
+                    cell.AddComponent<Assets.Scripts.Minigames.BattleShips.GridCell>();
+                }
+            return grid.AddComponent<Assets.Scripts.Minigames.BattleShips.Grid>();
+        }
+
+        private static Assets.Scripts.Minigames.BattleShips.Ship ShipPrefab(int length)
+        {
+            var go = Host.NewPrefab("ship_" + length, typeof(RectTransform));
+            var ship = go.AddComponent<Assets.Scripts.Minigames.BattleShips.Ship>();
+            ship.Length = length;
+            Host.SetField(ship, "_imageHorizontal", Ui.Add<Image>("horizontal", go));
+            Host.SetField(ship, "_imageVertical", Ui.Add<Image>("vertical", go, false));
+            Host.SetField(ship, "_firePrefab", Host.NewPrefab("fire"));
+            Host.SetField(ship, "_sprites", new List<Sprite> { MapScene.MakeSprite("h"), MapScene.MakeSprite("h_sunk"), MapScene.MakeSprite("v"), MapScene.MakeSprite("v_sunk") });
+            return ship;
         }
 
         // two bats come down for the bags on the ground; the staff shoots where the mouse points

@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MinigameTests : GameTest
+    // a minigame's scene started as the map starts it
+    public abstract class MinigameTest : GameTest
     {
         protected static GameController StartMinigame(int level)
         {
@@ -19,7 +20,10 @@ namespace Game.Tests
             Host.Frame();
             return gc;
         }
+    }
 
+    public class CardsTests : MinigameTest
+    {
         private static Sprite Picture(Card card) => card.transform.Find("Photo").GetComponent<Image>().sprite;
 
         [Fact]
@@ -59,7 +63,7 @@ namespace Game.Tests
 
 namespace Game.Tests
 {
-    public class ShootingTests : MinigameTests
+    public class ShootingTests : MinigameTest
     {
         // the player points at a spot of the world and clicks: the staff shoots there
         private static void ShootAt(Vector3 world)
@@ -90,6 +94,79 @@ namespace Game.Tests
             Assert.Equal("Level complete", Find<Text>("Canvas/result_panel/title").text);
             Assert.Equal(150, gc.Profile.GetLevelStats(MinigameScenes.Shooting).BestScore);
             Assert.Equal(1, gc.Profile.GetLevelStats(MinigameScenes.Shooting).Counter1);
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    using Assets.Scripts.Minigames.BattleShips;
+    using UnityEngine.EventSystems;
+
+    public class BattleshipsTests : MinigameTest
+    {
+        // where the ten ships go: length, column, row (each lies along its row)
+        private static readonly (int length, int x, int y)[] Fleet =
+        {
+            (4, 0, 0), (3, 5, 0), (3, 0, 2), (2, 4, 2), (2, 7, 2), (2, 0, 4), (1, 3, 4), (1, 5, 4), (1, 7, 4), (1, 0, 6)
+        };
+
+        private static BattleShipsController Game => BattleShipsController.Instance;
+
+        private static GridCell Cell(string grid, int x, int y) => Find<GridCell>($"Canvas/{grid}/cell_{x}_{y}");
+
+        // the player drags a ship from its dock and lets it go over a cell
+        private static void DragShip(int length, GridCell onto)
+        {
+            var dock = Find<ShipDeployUi>("Canvas/dock_" + length);
+            var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = dock.gameObject } };
+            ExecuteEvents.Execute(dock.gameObject, data, ExecuteEvents.beginDragHandler);
+            data.pointerCurrentRaycast = new RaycastResult { gameObject = onto.gameObject, worldPosition = onto.transform.position };
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            Host.Frame();
+        }
+
+        private static void Shoot(GridCell cell)
+        {
+            Assert.True(Host.RunUntil(() => Game.GameState == BattleShipsController.GameStates.GAME_SELECT_TARGET, 1000, 0.1f));
+            ExecuteEvents.Execute(cell.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Host.Frame();
+        }
+
+        private static void DeployTheFleet()
+        {
+            foreach (var (length, x, y) in Fleet)
+            {
+                DragShip(length, Cell("player_grid", x, y));
+                if (length != 4)
+                    continue;
+                DragShip(1, Cell("player_grid", 2, 1));
+                Assert.Equal("4", Find<Text>("Canvas/dock_1/count").text);
+            }
+            Assert.Equal(10, Game.PlayerShips.Count);
+            Assert.True(Find<Button>("Canvas/start_button").interactable);
+            Click("Canvas/start_button");
+        }
+
+        [Fact]
+        public void TheFleetIsDeployedTheShotsAlternateAndSinkingEveryShipWins()
+        {
+            var gc = StartMinigame(MinigameScenes.Battleships);
+            DeployTheFleet();
+            var enemyCells = Object.FindObjectsOfType<GridCell>().Where(c => c.Grid == Game.EnemyGrid).ToList();
+            Assert.Equal(20, enemyCells.Count(c => c.IsOccupied));
+
+            Shoot(enemyCells.First(c => !c.IsOccupied && Game.EnemyGrid.IsValidToAttack(c)));
+            Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<GridCell>().Any(c => c.Grid == Game.PlayerGrid && c.IsHitted), 1000, 0.1f));
+
+            foreach (var cell in enemyCells.Where(c => c.IsOccupied).ToList())
+                Shoot(cell);
+            Assert.True(Host.RunUntil(() => Game.EnemyShips.All(s => s.IsDestroyed), 600, 0.1f));
+            Host.Run(2f, 0.1f);
+
+            Assert.True(IsActive("Canvas/result_panel"));
+            Assert.Equal("10", Find<Text>("Canvas/result_panel/info_1").text);
+            Assert.True(gc.Profile.GetLevelStats(MinigameScenes.Battleships).BestScore >= 10000);
         }
     }
 }
