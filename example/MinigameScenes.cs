@@ -12,12 +12,14 @@ namespace Example
         public const int Cards = 101;
         public const int Shooting = 201;
         public const int Battleships = 301;
+        public const int Race = 501;
 
         public static void Register()
         {
             Host.RegisterScene("Level_" + Cards, BuildCards);
             Host.RegisterScene("Level_" + Shooting, BuildShooting);
             Host.RegisterScene("Level_" + Battleships, BuildBattleships);
+            Host.RegisterScene("Level_" + Race, BuildRace);
         }
 
         private static GameObject At(string name, GameObject parent, Vector3 position)
@@ -32,6 +34,64 @@ namespace Example
             var box = go.AddComponent<BoxCollider2D>();
             box.size = new Vector2(size, size);
             return box;
+        }
+
+        // the way the things on the race's road come at the car, and the line across it the car moves along
+        public static readonly Vector3 RoadDirection = new Vector3(-0.8788f, -0.477f);
+        public static readonly Vector3 CarLine = new Vector3(0.477f, -0.8788f);
+
+        // the car moves across the road between its ends; one lane brings a star, a star, a rock, a clock, a shield
+        // and a rock again, two seconds apart, straight at the car's start
+        private static void BuildRace()
+        {
+            var root = Ui.Object("race", null, false);
+            root.AddComponent<RaceTutorial>().tutorials = new List<RaceTutorialEntry>();
+            root.AddComponent<InGameDialog>();
+            var game = root.AddComponent<CarGame.CarGameController>();
+            Ui.Text("score", root);
+            Ui.Object("Borders", root);
+            Ui.Object("fireworks", root, false);
+            var timer = Ui.Add<CountDownTimer>("timer", root);
+            timer.TimerText = Ui.Text("time", timer.gameObject);
+            game.LevelTime = 20f;
+            game.Pattern = new List<int> { 1, 1, 2, 3, 4, 2 };
+            game.PatternRoadLength = 2f;
+            var left = -CarLine * 2f;
+            game.StartBordersPositions = new List<Transform> { At("lane", root, left - RoadDirection * 10f).transform };
+            game.BordersPrefab = new List<CarGame.Border>
+            {
+                Thing("star", false, b => b.AddScore), Thing("rock", true, b => b.SubScore), Thing("clock", false, b => b.FreezeTimer),
+                Thing("shield", false, b => b.ActivateShield), Thing("hammer", false, b => b.DestroyBorders)
+            };
+            var car = At("car", root, Vector3.zero);
+            game.Character = car.AddComponent<CarController>();
+            game.Character.Speed = 4f;
+            At("Left", car, left);
+            At("Right", car, -left);
+            At("target", car, left);
+            game.Character.CarTransform = At("body", car, left).transform;
+            Box(game.Character.CarTransform.gameObject, 1f);
+            game.Character.Character = At("dragon", game.Character.CarTransform.gameObject, left);
+            game.Character.Character.AddComponent<Animator>();
+            game.Character.ShieldObj = At("shield", game.Character.CarTransform.gameObject, left);
+            game.Character.ShieldObj.SetActive(false);
+            game.Character.DamageDust = At("dust", game.Character.CarTransform.gameObject, left).AddComponent<ParticleSystem>();
+            game.RemoveCollider = Box(At("road_end", root, left + RoadDirection * 5f), 2f);
+            game.LevelResultPanel = ResultPanel(root);
+            game.InGameMenuPanel = Ui.Panel<Panel>("menu", root, null);
+            root.SetActive(true);
+        }
+
+        // a thing on the road that acts on the car it meets
+        private static CarGame.Border Thing(string name, bool negative, System.Func<CarGame.Border, UnityEngine.Events.UnityAction> effect)
+        {
+            var go = Host.NewPrefab(name, typeof(RectTransform));
+            var border = go.AddComponent<CarGame.Border>();
+            border.isNegative = negative;
+            border.speed = 5f;
+            border.Effect = new UnityEngine.Events.UnityEvent();
+            border.Effect.AddListener(effect(border));
+            return border;
         }
 
         // the two grids, the docks the player drags the ships from (4 of one cell, 3 of two, 2 of three, 1 of four)

@@ -170,3 +170,40 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    public class RaceTests : MinigameTest
+    {
+        [Fact]
+        public void StarsRocksAClockAndAShieldMeetTheCarTheTimerEndsTheRaceAndTheCarFollowsTheMouse()
+        {
+            var gc = StartMinigame(MinigameScenes.Race);
+            var score = Find<Text>("race/score");
+            var timer = Find<CountDownTimer>("race/timer");
+
+            // a thing sets off every two seconds and takes two (and a little) to reach the car
+            Host.Run(6.8f, 0.05f);
+            Assert.Equal("2", score.text);
+            Host.Run(2f, 0.05f);
+            Assert.Equal("1", score.text);
+            Host.Run(2f, 0.05f);
+            float paused = timer.TimeLeft;
+            Host.Run(1f, 0.05f);
+            Assert.Equal(paused, timer.TimeLeft, 2);
+            Host.Run(1.2f, 0.05f);
+            Assert.True(Find<CarController>("race/car").Shield);
+            Host.Run(1.6f, 0.05f);
+            Assert.Equal("1", score.text);
+
+            Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0f, -4f));
+            Host.SetMouseButton(0, true);
+            Host.Run(1.2f, 0.05f);
+            Host.SetMouseButton(0, false);
+            Assert.True(Vector3.Distance(MinigameScenes.CarLine * 2f, Find<Transform>("race/car/body").position) < 0.2f);
+
+            Assert.True(Host.RunUntil(() => IsActive("race/result_panel"), 1000, 0.1f));
+            Assert.Equal(500, gc.Profile.GetLevelStats(MinigameScenes.Race).BestScore);
+        }
+    }
+}
