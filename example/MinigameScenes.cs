@@ -13,6 +13,7 @@ namespace Example
         public const int Shooting = 201;
         public const int Battleships = 301;
         public const int Race = 501;
+        public const int Potions = 601;
 
         public static void Register()
         {
@@ -20,6 +21,52 @@ namespace Example
             Host.RegisterScene("Level_" + Shooting, BuildShooting);
             Host.RegisterScene("Level_" + Battleships, BuildBattleships);
             Host.RegisterScene("Level_" + Race, BuildRace);
+            Host.RegisterScene("Level_" + Potions, BuildPotions);
+        }
+
+        // an object of a serializable type the scene file holds though the type is private to its user
+        private static object Serialized(System.Type owner, string type, params (string field, object value)[] values)
+        {
+            var made = System.Activator.CreateInstance(owner.GetNestedType(type, System.Reflection.BindingFlags.NonPublic), true);
+            foreach (var (field, value) in values)
+                Host.SetField(made, field, value);
+            return made;
+        }
+
+        public static readonly Sprite[] Ingredients = { MapScene.MakeSprite("herb"), MapScene.MakeSprite("mushroom") };
+
+        // two potions of two ingredients each, from a pool of two; the ingredients fall from the top of the screen
+        private static void BuildPotions()
+        {
+            var canvas = Ui.Object("Canvas", null, false);
+            canvas.AddComponent<Canvas>();
+            var game = canvas.AddComponent<Minigames.PotionCraft.Scripts.PotionCraftController>();
+            var owner = typeof(Minigames.PotionCraft.Scripts.PotionCraftController);
+            var stageType = owner.GetNestedType("PotionCraftStage", System.Reflection.BindingFlags.NonPublic);
+            var stages = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(stageType));
+            for (int i = 0; i < 2; i++)
+                stages.Add(Serialized(owner, "PotionCraftStage", ("IngredientsPool", new List<Sprite>(Ingredients)), ("RecipeLength", 2),
+                    ("IngredientsFallSpeed", 1f), ("IngredientsPerSec", 2f)));
+            Host.SetField(game, "_settings", Serialized(owner, "PotionCraftGameSettings", ("GameDuration", 60),
+                ("PotionsPool", new List<Sprite> { MapScene.MakeSprite("red_potion"), MapScene.MakeSprite("blue_potion") }), ("Stages", stages)));
+            var recipe = Ui.Object("recipe", canvas);
+            Host.SetField(game, "_recipeUImages", new List<Image> { Ui.Add<Image>("image", Ui.Object("slot_1", recipe)), Ui.Add<Image>("image", Ui.Object("slot_2", recipe)) });
+            var potions = Ui.Object("potions", canvas);
+            Host.SetField(game, "_potionsUImages", new List<Image> { Ui.Add<Image>("image", Ui.Object("potion_1", potions)), Ui.Add<Image>("image", Ui.Object("potion_2", potions)) });
+            Host.SetField(game, "_potTransform", At("pot", canvas, new Vector3(0f, -4f)).transform);
+            Host.SetField(game, "_ingredientsTransform", Ui.Object("ingredients", canvas).transform);
+            Host.SetField(game, "_completedPotionImage", Ui.Add<Image>("image", Ui.Object("completed_potion", canvas), false));
+            Host.SetField(game, "_resultPanel", ResultPanel(canvas));
+            Host.SetField(game, "_timerImage", Ui.Add<Image>("timer", canvas));
+            foreach (var particles in new[] { "_potSuccessParticles", "_potFailParticles", "_potionSuccessParticles" })
+                Host.SetField(game, particles, Ui.Add<ParticleSystem>(particles.Trim('_'), canvas));
+            Host.SetField(game, "_inGameDialog", canvas.AddComponent<InGameDialog>());
+            var menu = canvas.AddComponent<Panel>();
+            var help = Ui.Panel<Panel>("help_panel", canvas, menu);
+            Ui.Button("close_button", help.gameObject, help.Close);
+            Host.SetField(game, "_helpPanel", help);
+            Ui.Object("fireworks", canvas, false);
+            canvas.SetActive(true);
         }
 
         private static GameObject At(string name, GameObject parent, Vector3 position)

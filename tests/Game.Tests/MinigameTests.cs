@@ -207,3 +207,51 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    public class PotionTests : MinigameTest
+    {
+        // the player clicks a falling ingredient of the given kind, if one is on the screen
+        private static bool ClickIngredient(System.Func<Sprite, bool> wanted)
+        {
+            var ingredient = Find<Transform>("Canvas/ingredients").GetComponentsInChildren<SpriteRenderer>()
+                .FirstOrDefault(i => wanted(i.sprite) && i.transform.position.y < 4.5f);
+            if (ingredient == null)
+                return false;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(ingredient.transform.position);
+            Host.SetMouseButton(0, true);
+            Host.Frame();
+            Host.SetMouseButton(0, false);
+            Host.Run(0.6f, 0.05f);
+            return true;
+        }
+
+        [Fact]
+        public void IngredientsDroppedInTheRecipesOrderBrewEachPotionAndAWrongOneStartsItOver()
+        {
+            var gc = StartMinigame(MinigameScenes.Potions);
+            Click("Canvas/help_panel/close_button");
+            var recipe = new[] { Find<Image>("Canvas/recipe/slot_1/image"), Find<Image>("Canvas/recipe/slot_2/image") };
+
+            Assert.True(Host.RunUntil(() => ClickIngredient(s => s != recipe[0].sprite), 400, 0.05f));
+            Assert.True(recipe.All(r => r.color == Color.white));
+
+            for (int potion = 0; potion < 2; potion++)
+            {
+                foreach (var slot in recipe)
+                {
+                    var needed = slot.sprite;
+                    Assert.True(Host.RunUntil(() => ClickIngredient(s => s == needed), 400, 0.05f));
+                }
+                Assert.True(Host.RunUntil(() => Find<Image>($"Canvas/potions/potion_{potion + 1}/image").color == Color.white, 400, 0.05f));
+            }
+
+            Assert.True(Host.RunUntil(() => IsActive("Canvas/result_panel"), 400, 0.05f));
+            var stats = gc.Profile.GetLevelStats(MinigameScenes.Potions);
+            Assert.Equal(2000, stats.BestScore);
+            Assert.Equal(2, stats.Counter1);
+            Assert.Equal(3, stats.Medal);
+        }
+    }
+}
