@@ -14,6 +14,7 @@ namespace Example
         public const int Battleships = 301;
         public const int Race = 501;
         public const int Potions = 601;
+        public const int Tournament = 401;
 
         public static void Register()
         {
@@ -22,6 +23,101 @@ namespace Example
             Host.RegisterScene("Level_" + Battleships, BuildBattleships);
             Host.RegisterScene("Level_" + Race, BuildRace);
             Host.RegisterScene("Level_" + Potions, BuildPotions);
+            Host.RegisterScene("Level_" + Tournament, BuildTournament);
+        }
+
+        private static Sprite[] Sprites(string name, int count)
+        {
+            var sprites = new Sprite[count];
+            for (int i = 0; i < count; i++)
+                sprites[i] = MapScene.MakeSprite(name + "_" + i);
+            return sprites;
+        }
+
+        // a panel found by its path, with the texts the tournament writes in it
+        private static GameObject Message(GameObject canvas, string name, params string[] texts)
+        {
+            var panel = Ui.Object(name, canvas, false);
+            var body = Ui.Object("panel_body", Ui.Object("panel_background", panel));
+            var holder = Ui.Object(name == "Final" ? "Final" : "message", body);
+            foreach (var text in texts)
+                Ui.Text(text, text == "Body" && name == "Start" ? holder.transform.Find("Head").gameObject : holder);
+            return panel;
+        }
+
+        // the lists, the knights on their horses, the panels of each round and the target the player aims at
+        private static void BuildTournament()
+        {
+            var root = Ui.Object("tournament", null, false);
+            root.AddComponent<InGameDialog>();
+            var game = root.AddComponent<tournament.TournamentControoller>();
+            root.AddComponent<CLevelCheats>().cheatsResources = new Sprite[0];
+            game.StartDistance = 10f;
+            game.GGName = "John";
+            game.multiplierLayerSpeed = new[] { 1f, 0.5f };
+            foreach (var side in new[] { "left", "right" })
+            {
+                var layers = Ui.Object(side, root);
+                for (int i = 0; i < 2; i++)
+                    Ui.Add<SpriteRenderer>("layer_" + i, layers);
+            }
+            game.HorseHeads = Sprites("horse_head", 3);
+            game.HorseLeg = Sprites("horse_leg", 3);
+            game.HorseReins = Sprites("horse_reins", 3);
+            game.HorseTail = Sprites("horse_tail", 3);
+            game.Blanket = Sprites("blanket", 3);
+            game.KnightHeads = Sprites("knight_head", 3);
+            game.KnightShild = Sprites("knight_shield", 3);
+            game.KnightSpears = Sprites("knight_spear", 3);
+            game.AudioClips = new AudioClip[9];
+            for (int i = 0; i < 9; i++)
+                game.AudioClips[i] = StartScenes.Clip("tournament_" + i, 0.5f);
+            foreach (var side in new[] { "Left", "Right" })
+            {
+                var rider = Ui.Object("rider_" + side, root);
+                var knight = Ui.Add<Animator>("knight", rider);
+                var horse = Ui.Add<Animator>("horse", rider);
+                Ui.Add<SpriteRenderer>("head", knight.gameObject);
+                Ui.Add<SpriteRenderer>("horse", horse.gameObject);
+                Host.SetField(game, "knight" + side, knight);
+                Host.SetField(game, "horse" + side, horse);
+            }
+
+            var canvas = Ui.Object("Canvas", root);
+            Ui.Object("Center", canvas);
+            Ui.Text("text", Ui.Object("Counter", canvas, false));
+            Message(canvas, "Start", "Head", "Body");
+            Message(canvas, "End", "Head", "Body");
+            var hint = Ui.Object("Hint", canvas, false);
+            Ui.Text("text", hint);
+            var mouse = Ui.Object("Mouse", hint);
+            Ui.Object("Left", mouse);
+            Ui.Object("Right", mouse);
+            var final = Message(canvas, "Final", "Winer", "WinCount", "LosersHead", "Losers", "TotalPoints");
+            var result = final.AddComponent<MinigameResult>();
+            final.AddComponent<Panel>();
+            result.TitleText = Ui.Text("title", final);
+            result.ScoreText = Ui.Text("score", final);
+            result.InfoText1 = Ui.Text("info_1", final);
+            result.InfoText2 = Ui.Text("info_2", final);
+            game.powermeter = (RectTransform)Ui.Object("powermeter", canvas).transform;
+            game.Bubble = Ui.Add<Animation>("bubble", canvas);
+            Ui.Text("text", game.Bubble.gameObject);
+            game.MenuPanel = Ui.Panel<Panel>("menu", canvas, canvas.AddComponent<Panel>());
+
+            // the target: shield, body and head with gaps between, the sight running over them
+            var panel = Ui.Add<HitPanelControl>("hit_panel", canvas, false);
+            panel.Tournament = game;
+            panel.Sight = (RectTransform)Ui.Object("sight", panel.gameObject).transform;
+            foreach (var (zone, x, hit) in new[] { ("shield", -105f, tournament.HitMenuState.HIT_SHILD), ("body", 0f, tournament.HitMenuState.HIT_BODY), ("head", 105f, tournament.HitMenuState.HIT_HEAD) })
+            {
+                var area = (RectTransform)Ui.Object(zone, panel.gameObject).transform;
+                area.anchoredPosition = new Vector2(x, 0f);
+                area.sizeDelta = new Vector2(90f, 100f);
+                panel.Zones.Add(new HitPanelControl.HitZone { Zone = area, Hit = hit });
+            }
+            game.HitPanel = panel;
+            root.SetActive(true);
         }
 
         // an object of a serializable type the scene file holds though the type is private to its user
@@ -95,6 +191,7 @@ namespace Example
             root.AddComponent<RaceTutorial>().tutorials = new List<RaceTutorialEntry>();
             root.AddComponent<InGameDialog>();
             var game = root.AddComponent<CarGame.CarGameController>();
+            root.AddComponent<CLevelCheats>().cheatsResources = new Sprite[0];
             Ui.Text("score", root);
             Ui.Object("Borders", root);
             Ui.Object("fireworks", root, false);
@@ -148,6 +245,7 @@ namespace Example
             canvas.AddComponent<Canvas>();
             canvas.AddComponent<AudioSource>();
             var game = canvas.AddComponent<Assets.Scripts.Minigames.BattleShips.BattleShipsController>();
+            canvas.AddComponent<CLevelCheats>().cheatsResources = new Sprite[0];
             game.PlayerGrid = Grid(canvas, "player_grid", -6f);
             game.EnemyGrid = Grid(canvas, "enemy_grid", 6f);
             game.StartButton = Ui.Button("start_button", canvas, game.FinishDeploy);

@@ -255,3 +255,148 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    using tournament;
+    using UnityEngine.EventSystems;
+
+    public class TournamentTests : MinigameTest
+    {
+        private static TournamentControoller Game => Object.FindObjectOfType<TournamentControoller>();
+
+        // a round: the countdown, the spurs all through the gallop, then a click on the target when the sight is
+        // at the given place (a zone's middle, or a gap between zones)
+        private static void Ride(float aimAt)
+        {
+            Assert.True(Host.RunUntil(() => IsActive("tournament/Canvas/Counter"), 2000, 0.05f));
+            Assert.True(Host.RunUntil(() => !IsActive("tournament/Canvas/Counter"), 2000, 0.05f));
+            for (int i = 0; i < 70; i++)
+            {
+                Host.SetMouseButton(0, i % 2 == 0);
+                Host.Frame(0.05f);
+            }
+            Assert.True(Host.RunUntil(() => Game.LastHit == HitMenuState.TARGETING, 4000, 0.05f));
+            var sight = Find<RectTransform>("tournament/Canvas/hit_panel/sight");
+            Assert.True(Host.RunUntil(() => Mathf.Abs(sight.anchoredPosition.x - aimAt) < 5f, 2000, 0.005f));
+            ExecuteEvents.Execute(sight.parent.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Host.Frame();
+        }
+
+        [Fact]
+        public void ThreeRoundsAreRiddenAHitToTheHeadUnhorsesAMissLosesAndTwoWinsTakeTheTournament()
+        {
+            var gc = StartMinigame(MinigameScenes.Tournament);
+            Ride(105f);
+            Assert.Equal(HitMenuState.HIT_HEAD, Game.LastHit);
+            Assert.True(Host.RunUntil(() => IsActive("tournament/Canvas/End"), 2000, 0.05f));
+            Assert.Equal("Points: 7500", Find<Text>("tournament/Canvas/End/panel_background/panel_body/message/Body").text);
+            Assert.Equal("A strong blow to the head!", Find<Text>("tournament/Canvas/bubble/text").text);
+
+            Ride(52f);
+            Assert.Equal(HitMenuState.MISS, Game.LastHit);
+            Assert.True(Host.RunUntil(() => IsActive("tournament/Canvas/End"), 2000, 0.05f));
+            Assert.Equal("", Find<Text>("tournament/Canvas/End/panel_background/panel_body/message/Body").text);
+
+            Ride(105f);
+            Assert.True(Host.RunUntil(() => IsActive("tournament/Canvas/Final"), 4000, 0.05f));
+            Assert.Equal("Total points: 15000", Find<Text>("tournament/Canvas/Final/panel_background/panel_body/Final/TotalPoints").text);
+            Assert.Equal(15000, gc.Profile.GetLevelStats(MinigameScenes.Tournament).BestScore);
+            Assert.Equal(2, gc.Profile.GetLevelStats(MinigameScenes.Tournament).Counter1);
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    using Assets.Scripts.Minigames.BattleShips;
+
+    public class MinigameRuleTests : MinigameTest
+    {
+        [Fact]
+        public void TheResultKeepsTheBestScoreMedalAndCountAndTheShortestTime()
+        {
+            var gc = StartMinigame(MinigameScenes.Cards);
+            var result = Find<CardGame.MinigameResult>("Canvas/result_panel");
+
+            result.Show(new CardGame.MinigameGameData { Score = 3000, Medal = 3, Counter1 = 2, LevelTime = 50f, Type = MINIGAME_TYPE.MG_CARDS });
+            result.Show(new CardGame.MinigameGameData { Score = 1500, Medal = 1, Counter1 = 4, LevelTime = 40f, Type = MINIGAME_TYPE.MG_CARDS });
+
+            var stats = gc.Profile.GetLevelStats(MinigameScenes.Cards);
+            Assert.Equal(3000, stats.BestScore);
+            Assert.Equal(1500, stats.LastScore);
+            Assert.Equal(3, stats.Medal);
+            Assert.Equal(4, stats.Counter1);
+            Assert.Equal(40f, stats.BestCompleteTime);
+            Assert.Equal(2, stats.CompleteCount);
+            Assert.Equal("0:40", Find<Text>("Canvas/result_panel/info_1").text);
+        }
+
+        [Fact]
+        public void AShipNeedsRoomAndFreeNeighboursAndASunkShipClosesTheCellsAroundIt()
+        {
+            StartMinigame(MinigameScenes.Battleships);
+            var grid = BattleShipsController.Instance.PlayerGrid;
+            GridCell Cell(int x, int y) => Find<GridCell>($"Canvas/player_grid/cell_{x}_{y}");
+            var ship = Object.Instantiate(BattleShipsController.Instance.Ship2Prefab, BattleShipsController.Instance.transform);
+            ship.Init();
+
+            Assert.False(grid.CanPlaceShip(Cell(9, 0), 2, true));
+            Assert.True(grid.CanPlaceShip(Cell(8, 0), 2, true));
+            ship.SetCells(grid.GetShipCells(Cell(4, 4), 2, true));
+            Assert.False(grid.CanPlaceShip(Cell(3, 3), 1, true));
+            Assert.False(grid.CanPlaceShip(Cell(5, 4), 1, true));
+            Assert.True(grid.CanPlaceShip(Cell(7, 4), 1, true));
+
+            Assert.Equal(GridCell.HitResult.MISS, Cell(0, 0).HitCell());
+            Assert.Equal(GridCell.HitResult.DAMAGED, Cell(4, 4).HitCell());
+            Assert.True(grid.IsValidToAttack(Cell(3, 4)));
+            Assert.Equal(GridCell.HitResult.DESTROYED, Cell(5, 4).HitCell());
+            Assert.True(ship.IsDestroyed);
+            Assert.True(Cell(3, 3).IsHitted);
+            Assert.False(grid.IsValidToAttack(Cell(6, 5)));
+        }
+
+        [Fact]
+        public void TheEnemyHuntsAlongsideAHitAndThenAlongTheShip()
+        {
+            StartMinigame(MinigameScenes.Battleships);
+            var grid = BattleShipsController.Instance.PlayerGrid;
+            GridCell Cell(int x, int y) => Find<GridCell>($"Canvas/player_grid/cell_{x}_{y}");
+            var ship = Object.Instantiate(BattleShipsController.Instance.Ship3Prefab, BattleShipsController.Instance.transform);
+            ship.Init();
+            ship.SetCells(grid.GetShipCells(Cell(4, 4), 3, true));
+            var ai = new EnemyAi(grid);
+
+            ai.ApplyLastShotResult(Cell(5, 4), Cell(5, 4).HitCell());
+            for (int i = 0; i < 10; i++)
+            {
+                var target = ai.GetShotTarget();
+                Assert.True((target.X == 5 && System.Math.Abs(target.Y - 4) == 1) || (target.Y == 4 && System.Math.Abs(target.X - 5) == 1));
+            }
+            ai.ApplyLastShotResult(Cell(4, 4), Cell(4, 4).HitCell());
+            Assert.All(Enumerable.Range(0, 10).Select(_ => ai.GetShotTarget()), t => Assert.Equal(4, t.Y));
+        }
+
+        [Fact]
+        public void TheFinishCheatEndsTheRaceTheSeaBattleAndTheTournament()
+        {
+            foreach (var level in new[] { MinigameScenes.Race, MinigameScenes.Battleships, MinigameScenes.Tournament })
+            {
+                Host.Reset();
+                SavedProfiles("Anna");
+                StartScenes.Register();
+                Host.SetField(StartScenes.BuildGameController().GetComponent<GameController>(), "_isGamePlayCheats", true);
+                Host.LoadScene("Level_" + level);
+                Host.Frame();
+                if (level == MinigameScenes.Battleships)
+                    BattleShipsController.Instance.SetState(BattleShipsController.GameStates.GAME_SELECT_TARGET);
+                Host.PressKey(KeyCode.KeypadEnter);
+                Host.Frame();
+                Host.ReleaseKey(KeyCode.KeypadEnter);
+                Host.Frame();
+                Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<CardGame.MinigameResult>(true).Any(r => r.gameObject.activeInHierarchy), 400, 0.05f), "level " + level);
+            }
+        }
+    }
+}
