@@ -212,11 +212,12 @@ namespace Game.Tests
 {
     public class PotionTests : MinigameTest
     {
-        // the player clicks a falling ingredient of the given kind, if one is on the screen
+        // the player clicks a falling ingredient of the given kind, if one is on the screen and no other covers it
         private static bool ClickIngredient(System.Func<Sprite, bool> wanted)
         {
             var ingredient = Find<Transform>("Canvas/ingredients").GetComponentsInChildren<SpriteRenderer>()
-                .FirstOrDefault(i => wanted(i.sprite) && i.transform.position.y < 4.5f);
+                .FirstOrDefault(i => wanted(i.sprite) && i.transform.position.y < 4.5f
+                    && Physics2D.Raycast(i.transform.position, Vector2.zero).collider?.gameObject == i.gameObject);
             if (ingredient == null)
                 return false;
             Input.mousePosition = Camera.main.WorldToScreenPoint(ingredient.transform.position);
@@ -241,8 +242,7 @@ namespace Game.Tests
             {
                 foreach (var slot in recipe)
                 {
-                    var needed = slot.sprite;
-                    Assert.True(Host.RunUntil(() => ClickIngredient(s => s == needed), 400, 0.05f));
+                    Assert.True(Host.RunUntil(() => ClickIngredient(s => s == slot.sprite), 400, 0.05f));
                 }
                 Assert.True(Host.RunUntil(() => Find<Image>($"Canvas/potions/potion_{potion + 1}/image").color == Color.white, 400, 0.05f));
             }
