@@ -8,7 +8,8 @@ using UnityEngine.UI;
 namespace Example
 {
     // A level as Level_N holds it: the level's root with its controllers and road, the interface (resources, bubble,
-    // timer, result), the door the workers come out of, a tree to chop, a house to build and a stone on the road.
+    // timer, result), the door the workers come out of, a tree to chop, a house to build, a stone on the road and a
+    // hidden puzzle piece.
     public static class LevelScene
     {
         public static readonly Sprite Food = MapScene.MakeSprite("food");
@@ -72,7 +73,9 @@ namespace Example
             var units = level.AddComponent<CUnitController>();
             Host.SetField(units, "_workerPrefab", WorkerPrefab());
             new GameObject("waypoint").transform.SetParent(level.transform, false);
-            level.AddComponent<BonusesController>();
+            // the lumber camp bonus halves the chopping
+            level.AddComponent<BonusesController>().ObjectBonuses.Add(new BonusesController.ObjectBonus
+                { Type = BonusTypes.LUMBERCAMP_SPEED_UP, ObjectTag = "tree", StateName = "chop", WorkTimePercent = -50f });
             var controller = level.AddComponent<CLevelController>();
             controller.BaseResources = new[] { Food, Wood, Gold, Mana };
             controller.IncomeTextPrefab = IncomeTextPrefab();
@@ -92,6 +95,11 @@ namespace Example
             var stone = Workplace(level, "stone", "stone", RoadPoints[4],
                 State("clear", 1f, E_PEOPLE_TYPE.E_WORKER, "dig"));
             stone.gameObject.SetActive(false);
+            var piece = Child(level, "puzzle_piece", new Vector3(-3f, 3f));
+            piece.AddComponent<BoxCollider2D>();
+            piece.AddComponent<InteractionController>();
+            piece.AddComponent<Animator>();
+            piece.AddComponent<PuzzlePiece>();
             if (number == 3)
                 BuildEnemies(level);
             if (number == 4)

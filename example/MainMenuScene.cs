@@ -22,6 +22,11 @@ namespace Example
             var guides = BuildGuidesPanel(canvas, menu);
             profiles.GetComponent<ProfilesPanel>().GameModePanel = gameMode;
             var extras = Ui.Panel<Panel>("extras_panel", canvas, menu);
+            var nav = canvas.AddComponent<SceneNavAdapter>();
+            Ui.Button("characters_button", extras.gameObject, nav.MoveToCharactersScene);
+            Ui.Button("bonuses_button", extras.gameObject, nav.MoveToBonusesScene);
+            Ui.Button("awards_button", extras.gameObject, nav.MoveToAwardsScene);
+            Ui.Button("close_button", extras.gameObject, extras.Close);
 
             var exit = Ui.Panel<ConfirmationPanel>("exit_panel", canvas, menu);
             exit.ConfirmationTextKey = ExitConfirmationKey;

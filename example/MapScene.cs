@@ -6,7 +6,7 @@ using UnityEngine.UI;
 namespace Example
 {
     // The map as MapScene holds it: the standard levels 1-3 with a bonus level (61) that shows once level 1 is won
-    // and opens once level 2 is, a minigame, a cartoon, and the collector's-edition view with level 46.
+    // and opens once level 2 is, a minigame, a cartoon (shown before level 1), and the collector's-edition view with level 46.
     public static class MapScene
     {
         public const string Name = "MapScene";
@@ -35,6 +35,7 @@ namespace Example
 
             Road(map.ContentSE, 8);
             var level1 = Level(map.ContentSE, 1, new Vector2(-600f, 0f));
+            level1.CartoonName = Cartoon;
             var level2 = Level(map.ContentSE, 2, new Vector2(-200f, 0f));
             var level3 = Level(map.ContentSE, 3, new Vector2(200f, 0f));
             var bonus = Level(map.ContentSE, 61, new Vector2(-400f, 300f));

@@ -24,6 +24,7 @@ namespace Example
             MainMenuScene.RegisterWalkthroughs();
             Host.RegisterScene(MapScene.Name, MapScene.Build);
             MinigameScenes.Register();
+            ExtrasScenes.Register();
         }
 
         public static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(44100 * seconds), 2, 44100, false);
@@ -40,7 +41,10 @@ namespace Example
             sounds.SoundEffects = new SfxDictionary { { "click", Clip("click", 0.2f) }, { "coins", Clip("coins", 0.5f) } };
             go.AddComponent<CSoundManager>().Config = sounds;
             go.AddComponent<TextReplaceController>();
-            go.AddComponent<CAwardsController>();
+            var awards = ScriptableObject.CreateInstance<AwardsConfig>();
+            awards.Awards = ExtrasScenes.AwardList;
+            Host.SetField(go.GetComponent<GameController>(), "_awardsConfig", awards);
+            Host.SetField(go.AddComponent<CAwardsController>(), "_awardPanel", ExtrasScenes.AwardPanel(go));
             go.AddComponent<CScreenResolutionController>();
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();

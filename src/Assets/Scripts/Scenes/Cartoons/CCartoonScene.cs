@@ -80,6 +80,7 @@ namespace game
 
         private void Start()
         {
+            _gameController.Profile.SetFlag(_sceneManager.GetActiveSceneName());
             ShowNextCartoon();
         }
 

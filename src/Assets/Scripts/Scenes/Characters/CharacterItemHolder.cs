@@ -14,6 +14,11 @@ namespace game
         [SerializeField]
         private CharacterItem _characterItem;
 
+        private void Awake()
+        {
+            _buttonText.text = GameController.Instance.GetTextReplaceController().GetTextByKey(_characterItem.NameKey);
+        }
+
         public string GetDescription()
         {
             return GameController.Instance.GetTextReplaceController().GetTextByKey(_characterItem.DescKey);

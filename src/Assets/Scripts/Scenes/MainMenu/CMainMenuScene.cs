@@ -41,7 +41,7 @@ namespace game
 
         public void MoveToAllCartoonScene()
         {
-            GameController.Instance.GetSceneManager().MoveToScene("AllCartoon");
+            GameController.Instance.GetSceneManager().MoveToScene("AllCartoons");
         }
 
         public void MoveToCollectorContentScene()
