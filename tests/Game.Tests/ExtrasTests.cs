@@ -227,9 +227,7 @@ namespace Game.Tests
         {
             SavedProfiles("Anna");
             StartScene(MapScene.Cartoon);
-            Host.PressKey(KeyCode.Escape);
-            Host.Frame();
-            Host.ReleaseKey(KeyCode.Escape);
+            PressKey(KeyCode.Escape);
             Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == MapScene.Name, 200));
             Host.Frame();
             Assert.True(IsActive("Canvas/map/content_se/" + MapScene.Cartoon));
@@ -347,15 +345,10 @@ namespace Game.Tests
             Click("Canvas/olivia/button");
             Assert.Equal("John's wife, who keeps the house.", Find<Text>("Canvas/overview_panel/text").text);
 
-            Host.PressKey(KeyCode.Escape);
-            Host.Frame();
-            Host.ReleaseKey(KeyCode.Escape);
+            PressKey(KeyCode.Escape);
             Assert.Equal(ExtrasScenes.Characters, SceneManager.GetActiveScene().name);
             Click("Canvas/overview_panel/close_button");
-            Host.PressKey(KeyCode.Escape);
-            Host.Frame();
-            Host.ReleaseKey(KeyCode.Escape);
-            Host.Frame();
+            PressKey(KeyCode.Escape);
             Assert.Equal(StartScenes.MainMenu, SceneManager.GetActiveScene().name);
             Assert.True(IsActive("Canvas/extras_panel"));
         }

@@ -91,6 +91,15 @@ namespace Game.Tests
             Host.Frame();
         }
 
+        // the player presses and lets go of a key, a frame each
+        protected static void PressKey(KeyCode key)
+        {
+            Host.PressKey(key);
+            Host.Frame();
+            Host.ReleaseKey(key);
+            Host.Frame();
+        }
+
         protected static void TypeName(string name)
         {
             var input = Find<InputField>("Canvas/profiles_panel/create_panel/name_input");

@@ -40,14 +40,6 @@ namespace Game.Tests
             Host.RunUntil(() => LevelObject("house").CurrentStateData == null, 600, 0.05f);
         }
 
-        protected static void PressKey(KeyCode key)
-        {
-            Host.PressKey(key);
-            Host.Frame();
-            Host.ReleaseKey(key);
-            Host.Frame();
-        }
-
         protected static InteractableObject LevelObject(string name) => Find<InteractableObject>("Level/" + name);
 
         protected static int Count(Sprite resource) => CLevelController.Instance.GetResourceCount(resource);

@@ -391,10 +391,7 @@ namespace Game.Tests
                 Host.Frame();
                 if (level == MinigameScenes.Battleships)
                     BattleShipsController.Instance.SetState(BattleShipsController.GameStates.GAME_SELECT_TARGET);
-                Host.PressKey(KeyCode.KeypadEnter);
-                Host.Frame();
-                Host.ReleaseKey(KeyCode.KeypadEnter);
-                Host.Frame();
+                PressKey(KeyCode.KeypadEnter);
                 Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<CardGame.MinigameResult>(true).Any(r => r.gameObject.activeInHierarchy), 400, 0.05f), "level " + level);
             }
         }
