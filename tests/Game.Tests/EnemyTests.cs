@@ -71,7 +71,7 @@ namespace Game.Tests
             ClickObject("tree");
             var units = CLevelController.Instance.GetUnitController();
             Assert.True(Host.RunUntil(() => IsActive("Level/trap/trap_release"), 600, 0.1f));
-            Assert.Equal(1, units.GetWorkers().Count);
+            Assert.Single(units.GetWorkers());
             var trapped = Object.FindObjectsOfType<Worker>().Single(w => w.StateMachine.CurrentState is WorkerTrappedState);
 
             ClickObject(Find<Transform>("Level/trap/trap_release").gameObject);
