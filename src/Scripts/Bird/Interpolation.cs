@@ -35,19 +35,21 @@ namespace game {
 		}
 
 		private Vector3 Point(float t) {
-			var p = (Vector3[])_points.Clone();
-			for (int n = p.Length - 1; n > 0; n--)
-				for (int i = 0; i < n; i++)
-					p[i] = Vector3.LerpUnclamped(p[i], p[i + 1], t);
-			return p[0];
+			return Reduce(t, 1)[0];
 		}
 
 		private Vector3 Tangent(float t) {
+			var p = Reduce(t, 2);
+			return (p[1] - p[0]) * (_points.Length - 1);
+		}
+
+		// de Casteljau's steps on the points at t, until the given number of points is left at the front
+		private Vector3[] Reduce(float t, int left) {
 			var p = (Vector3[])_points.Clone();
-			for (int n = p.Length - 1; n > 1; n--)
+			for (int n = p.Length - 1; n >= left; n--)
 				for (int i = 0; i < n; i++)
 					p[i] = Vector3.LerpUnclamped(p[i], p[i + 1], t);
-			return (p[1] - p[0]) * (_points.Length - 1);
+			return p;
 		}
 	}
 }

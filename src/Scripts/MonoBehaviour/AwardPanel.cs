@@ -23,23 +23,13 @@ namespace game
         public IEnumerator Show()
         {
             gameObject.SetActive(true);
-            yield return Fade(0f, 1f);
+            yield return CommonIncludes.UniversalTimeLerp(0f, 1f, _fadeTime, SetAlpha);
         }
 
         public IEnumerator Hide()
         {
-            yield return Fade(1f, 0f);
+            yield return CommonIncludes.UniversalTimeLerp(1f, 0f, _fadeTime, SetAlpha);
             gameObject.SetActive(false);
-        }
-
-        private IEnumerator Fade(float from, float to)
-        {
-            for (float passed = 0f; passed < _fadeTime; passed += Time.unscaledDeltaTime)
-            {
-                SetAlpha(Mathf.Lerp(from, to, passed / _fadeTime));
-                yield return null;
-            }
-            SetAlpha(to);
         }
 
         private void SetAlpha(float alpha)
