@@ -68,17 +68,10 @@ namespace Example
             return panel;
         }
 
-        private static GameObject Canvas()
-        {
-            var canvas = Ui.Object("Canvas", null, false);
-            canvas.AddComponent<Canvas>();
-            return canvas;
-        }
-
         // the chests with their bonuses (shown once picked), the panel to pick one, the progress to the next chest
         private static void BuildBonusScene()
         {
-            var canvas = Canvas();
+            var canvas = Ui.Canvas();
             canvas.AddComponent<AudioSource>().clip = StartScenes.Clip("bonus_activated", 1f);
             var scene = canvas.AddComponent<BonusScene>();
             var nav = canvas.AddComponent<SceneNavAdapter>();
@@ -133,7 +126,7 @@ namespace Example
         // an award's place: its icon, dark until it is won, and its hint under the pointer
         private static void BuildAwardScene()
         {
-            var canvas = Canvas();
+            var canvas = Ui.Canvas();
             var scene = canvas.AddComponent<AwardScene>();
             var hint = Ui.Object("hint", canvas, false);
             Ui.Text("title", hint);
@@ -154,7 +147,7 @@ namespace Example
         // a page for each character: its button with the name, which opens the character's text
         private static void BuildCharactersScene()
         {
-            var canvas = Canvas();
+            var canvas = Ui.Canvas();
             var scene = canvas.AddComponent<CharactersScene>();
             scene.CharacterOverviewPanel = Ui.Panel<Panel>("overview_panel", canvas, canvas.AddComponent<Panel>());
             scene.CharacterOverviewText = Ui.Text("text", scene.CharacterOverviewPanel.gameObject);
@@ -189,7 +182,7 @@ namespace Example
 
         private static void BuildCartoonScene(params CartoonSO[] cartoons)
         {
-            var canvas = Canvas();
+            var canvas = Ui.Canvas();
             var scene = canvas.AddComponent<CCartoonScene>();
             scene.Cartoons = new List<CartoonSO>(cartoons);
             scene.MusicClip = "level_theme_1";
@@ -207,7 +200,7 @@ namespace Example
         // in the levels; the canvas is laid over the camera's view
         private static void BuildCollectorsContent()
         {
-            var canvas = Canvas();
+            var canvas = Ui.Canvas();
             canvas.transform.localScale = Vector3.one * (10f / 1080f);
             var hud = canvas.AddComponent<Panel>();
             var nav = canvas.AddComponent<SceneNavAdapter>();

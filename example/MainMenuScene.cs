@@ -11,8 +11,7 @@ namespace Example
 
         public static void Build()
         {
-            var canvas = Ui.Object("Canvas", null, false);
-            canvas.AddComponent<Canvas>();
+            var canvas = Ui.Canvas();
             CMainMenuScene scene = null;
             var menu = Ui.Add<Panel>("main_menu", canvas);
 

@@ -22,8 +22,7 @@ namespace Example
 
         public static void Build()
         {
-            var canvas = Ui.Object("Canvas", null, false);
-            canvas.AddComponent<Canvas>();
+            var canvas = Ui.Canvas();
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(1920f, 1080f);
             canvas.AddComponent<AudioSource>().clip = StartScenes.Clip("level_opened", 1f);
             var map = canvas.AddComponent<MapSceneController>();

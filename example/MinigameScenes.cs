@@ -134,8 +134,7 @@ namespace Example
         // two potions of two ingredients each, from a pool of two; the ingredients fall from the top of the screen
         private static void BuildPotions()
         {
-            var canvas = Ui.Object("Canvas", null, false);
-            canvas.AddComponent<Canvas>();
+            var canvas = Ui.Canvas();
             var game = canvas.AddComponent<Minigames.PotionCraft.Scripts.PotionCraftController>();
             var owner = typeof(Minigames.PotionCraft.Scripts.PotionCraftController);
             var stageType = owner.GetNestedType("PotionCraftStage", System.Reflection.BindingFlags.NonPublic);
@@ -241,8 +240,7 @@ namespace Example
         // the two grids, the docks the player drags the ships from (4 of one cell, 3 of two, 2 of three, 1 of four)
         private static void BuildBattleships()
         {
-            var canvas = Ui.Object("Canvas", null, false);
-            canvas.AddComponent<Canvas>();
+            var canvas = Ui.Canvas();
             canvas.AddComponent<AudioSource>();
             var game = canvas.AddComponent<Assets.Scripts.Minigames.BattleShips.BattleShipsController>();
             canvas.AddComponent<CLevelCheats>().cheatsResources = new Sprite[0];
@@ -300,8 +298,7 @@ namespace Example
         // two bats come down for the bags on the ground; the staff shoots where the mouse points
         private static void BuildShooting()
         {
-            var canvas = Ui.Object("Canvas", null, false);
-            canvas.AddComponent<Canvas>();
+            var canvas = Ui.Canvas();
             canvas.AddComponent<AudioSource>().clip = StartScenes.Clip("shot", 0.3f);
             var game = canvas.AddComponent<ShootingGameController>();
             game.Settings = new ShootingSettings { LevelTimer = 15 };
@@ -368,8 +365,7 @@ namespace Example
         // six cards, three pictures: each picture on a pair
         private static void BuildCards()
         {
-            var canvas = Ui.Object("Canvas", null, false);
-            canvas.AddComponent<Canvas>();
+            var canvas = Ui.Canvas();
             var game = canvas.AddComponent<CardGameController>();
             game.Settings = new CardSettings
             {

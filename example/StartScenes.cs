@@ -54,15 +54,13 @@ namespace Example
 
         public static void BuildLogoScene()
         {
-            var canvas = Ui.Object("Canvas", null);
-            canvas.AddComponent<Canvas>();
+            var canvas = Ui.Canvas(true);
             canvas.AddComponent<CLogoScene>().mainImage = Ui.Add<Image>("logo", canvas);
         }
 
         public static void BuildLoadingScene()
         {
-            var canvas = Ui.Object("Canvas", null, false);
-            canvas.AddComponent<Canvas>();
+            var canvas = Ui.Canvas();
             var holder = Ui.Object("images", canvas);
             for (int i = 1; i <= 3; i++)
                 Ui.Add<Image>("loading_image_" + i, holder, false);

@@ -17,6 +17,14 @@ namespace Example
             return go;
         }
 
+        // a scene's root canvas; inactive until the scene is built, so that its objects start together
+        public static GameObject Canvas(bool active = false)
+        {
+            var canvas = Object("Canvas", null, active);
+            canvas.AddComponent<Canvas>();
+            return canvas;
+        }
+
         public static T Add<T>(string name, GameObject parent, bool active = true) where T : Component =>
             Object(name, parent, active).AddComponent<T>();
 

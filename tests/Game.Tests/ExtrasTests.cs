@@ -12,8 +12,6 @@ namespace Game.Tests
 {
     public class BonusTests : LevelTest
     {
-        private static void WaitFor(string scene) => Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == scene, 200));
-
         [Fact]
         public void ALevelThatLiftsTheTotalScoreOverTheThresholdOpensAChestAndThePickedBonusActsInTheNextLevel()
         {
@@ -204,7 +202,7 @@ namespace Game.Tests
             var gc = StartScene(MapScene.Name);
             LevelScene.Register(1);
             Click("Canvas/map/content_se/level_1");
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == MapScene.Cartoon, 200));
+            WaitFor(MapScene.Cartoon);
             Host.Frame();
 
             Assert.True(gc.Profile.IsCartoonShown(MapScene.Cartoon));
@@ -219,7 +217,7 @@ namespace Game.Tests
             Assert.NotNull(Find<Transform>("Canvas/cartoon/bubble_exclamation_right(Clone)"));
 
             Click("Canvas/next_button");
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_1", 200));
+            WaitFor("Level_1");
         }
 
         [Fact]
@@ -228,14 +226,14 @@ namespace Game.Tests
             SavedProfiles("Anna");
             StartScene(MapScene.Cartoon);
             PressKey(KeyCode.Escape);
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == MapScene.Name, 200));
+            WaitFor(MapScene.Name);
             Host.Frame();
             Assert.True(IsActive("Canvas/map/content_se/" + MapScene.Cartoon));
 
             Host.LoadScene(StartScenes.MainMenu);
             Host.Frame();
             Click("Canvas/main_menu/cartoons_button");
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == ExtrasScenes.AllCartoons, 200));
+            WaitFor(ExtrasScenes.AllCartoons);
             Host.Frame();
             Click("Canvas/next_button");
             Click("Canvas/next_button");
@@ -287,7 +285,7 @@ namespace Game.Tests
             SavedProfiles("Anna");
             var gc = StartScene(StartScenes.MainMenu);
             Click("Canvas/main_menu/collectors_button");
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == ExtrasScenes.Collectors, 200));
+            WaitFor(ExtrasScenes.Collectors);
             Host.Frame();
             var music = Find<AudioSource>("Canvas/music");
             var menuMusic = gc.GetSoundManager().GetComponent<AudioSource>();
@@ -368,7 +366,7 @@ namespace Game.Tests
             Assert.False(piece.activeSelf);
 
             gc.GetSceneManager().LoadLevel(1);
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_1", 200));
+            WaitFor("Level_1");
             Assert.False(IsActive("Level/puzzle_piece"));
 
             gc.GetSceneManager().MoveToScene(ExtrasScenes.Collectors, true);

@@ -91,6 +91,9 @@ namespace Game.Tests
             Host.Frame();
         }
 
+        // frames go by until the scene is the active one
+        protected static void WaitFor(string scene) => Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == scene, 200));
+
         // the player presses and lets go of a key, a frame each
         protected static void PressKey(KeyCode key)
         {

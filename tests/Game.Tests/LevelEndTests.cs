@@ -32,7 +32,7 @@ namespace Game.Tests
             Assert.Equal($"0:{(int)stats.LastCompleteTime:00}", Find<Text>("Level/result_panel/time").text);
 
             Click("Level/result_panel/continue_button");
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == MapScene.Name, 200));
+            WaitFor(MapScene.Name);
         }
 
         [Fact]

@@ -105,7 +105,7 @@ namespace Game.Tests
 
             Click("Canvas/main_menu/map_button");
             Assert.Equal(StartScenes.Loading, SceneManager.GetActiveScene().name);
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "MapScene", 200));
+            WaitFor("MapScene");
         }
     }
 

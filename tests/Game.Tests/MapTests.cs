@@ -51,7 +51,7 @@ namespace Game.Tests
             Assert.Equal(MapScene.Name, SceneManager.GetActiveScene().name);
             Click(Se + "/level_2");
             Assert.Equal(StartScenes.Loading, SceneManager.GetActiveScene().name);
-            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_2", 200));
+            WaitFor("Level_2");
         }
 
         [Fact]
