@@ -36,6 +36,7 @@ namespace Example
             Host.RegisterScene(Awards, BuildAwardScene);
             Host.RegisterScene(Characters, BuildCharactersScene);
             Host.RegisterScene(MapScene.Cartoon, () => BuildCartoonScene(Cartoon("cartoon_1", "Cartoon_1_1", "Cartoon_1_2")));
+            Host.RegisterScene(MapScene.AfterLevelCartoon, () => BuildCartoonScene(Cartoon("cartoon_2", "Cartoon_2_1")));
             Host.RegisterScene(AllCartoons, () => BuildCartoonScene(Cartoon("cartoon_1", "Cartoon_1_1", "Cartoon_1_2"), Cartoon("cartoon_2", "Cartoon_2_1")));
             Host.RegisterScene(Collectors, BuildCollectorsContent);
         }

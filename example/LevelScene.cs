@@ -23,6 +23,9 @@ namespace Example
             new Vector3(0f, 0f), new Vector3(2f, 0f), new Vector3(4f, 0f), new Vector3(6f, 0f), new Vector3(4f, 2f), new Vector3(4f, 4f)
         };
 
+        // the level scenes the example holds: the standard levels, the collector's level 46 and the bonus level 61
+        public static readonly int[] Numbers = { 1, 2, 3, 4, 5, 6, 46, 61 };
+
         // level 2 opens and closes with a dialog and has a hint; level 3 has enemies and a hero, level 4 defences
         public static void Register(int levelNumber)
         {
@@ -184,8 +187,7 @@ namespace Example
             result.gameObject.AddComponent<Panel>();
             for (int medal = 1; medal <= 3; medal++)
                 Ui.Add<Image>("medal_" + medal, result.MedalTransform.gameObject).enabled = false;
-            Ui.Button("continue_button", result.gameObject, nav.LevelResultContinue);
-            Ui.Button("restart_button", result.gameObject, nav.RestartCurrentScene);
+            Ui.ResultButtons(result.gameObject, nav);
 
             var hud = level.AddComponent<Panel>();
             var menu = Ui.Panel<Panel>("menu_panel", level, hud);

@@ -5,12 +5,14 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    // The map as MapScene holds it: the standard levels 1-3 with a bonus level (61) that shows once level 1 is won
-    // and opens once level 2 is, a minigame, a cartoon (shown before level 1), and the collector's-edition view with level 46.
+    // The map as MapScene holds it: the standard levels 1-6 with a bonus level (61) that shows once level 1 is won
+    // and opens once level 2 is, a minigame after each of levels 1-5, a cartoon before level 1 and one after it, and
+    // the collector's-edition view with level 46 and the tournament after it.
     public static class MapScene
     {
         public const string Name = "MapScene";
         public const string Cartoon = "Cartoon_1";
+        public const string AfterLevelCartoon = "Cartoon_2";
 
         public static readonly Sprite[] MedalSprites =
         {
@@ -32,23 +34,28 @@ namespace Example
             map.ContentSE = Ui.Object("content_se", map.MapRect.gameObject);
             map.ContentCE = Ui.Object("content_ce", map.MapRect.gameObject, false);
 
-            Road(map.ContentSE, 8);
-            var level1 = Level(map.ContentSE, 1, new Vector2(-600f, 0f));
-            level1.CartoonName = Cartoon;
-            var level2 = Level(map.ContentSE, 2, new Vector2(-200f, 0f));
-            var level3 = Level(map.ContentSE, 3, new Vector2(200f, 0f));
-            var bonus = Level(map.ContentSE, 61, new Vector2(-400f, 300f));
+            Road(map.ContentSE, 11);
+            var levels = new List<MapButton>();
+            for (int number = 1; number <= 6; number++)
+                levels.Add(Level(map.ContentSE, number, new Vector2(-700f + (number - 1) * 280f, 0f)));
+            levels[0].CartoonName = Cartoon;
+            levels[0].AfterLevelCartoonName = AfterLevelCartoon;
+            var bonus = Level(map.ContentSE, 61, new Vector2(-560f, 300f));
             bonus.IsBonus = true;
-            bonus.gameObject.AddComponent<LevelVisibilityCondition_TargetLevelUnlocked>().TargetLevel = level1;
-            bonus.gameObject.AddComponent<LevelUnlockCondition_TargetLevelUnlocked>().TargetLevel = level2;
-            var minigame = Level(map.ContentSE, 62, new Vector2(600f, 300f));
-            minigame.MiniGameType = MINIGAME_TYPE.MG_CARDS;
-            minigame.gameObject.AddComponent<LevelUnlockCondition_TargetLevelUnlocked>().TargetLevel = level3;
+            bonus.gameObject.AddComponent<LevelVisibilityCondition_TargetLevelUnlocked>().TargetLevel = levels[0];
+            bonus.gameObject.AddComponent<LevelUnlockCondition_TargetLevelUnlocked>().TargetLevel = levels[1];
+            Minigame(map.ContentSE, MinigameScenes.Cards, MINIGAME_TYPE.MG_CARDS, levels[0]);
+            Minigame(map.ContentSE, MinigameScenes.Shooting, MINIGAME_TYPE.MG_SHOOTING, levels[1]);
+            Minigame(map.ContentSE, MinigameScenes.Battleships, MINIGAME_TYPE.MG_BATTLESHIPS, levels[2]);
+            Minigame(map.ContentSE, MinigameScenes.Race, MINIGAME_TYPE.MG_RACE, levels[3]);
+            Minigame(map.ContentSE, MinigameScenes.Potions, MINIGAME_TYPE.MG_POTIONCRAFT, levels[4]);
             Ui.Button(Cartoon, map.ContentSE, null).gameObject.AddComponent<MapCartoonButton>();
-            map.LastSeLevelButton = level3;
+            map.LastSeLevelButton = levels[5];
 
             Road(map.ContentCE, 4);
-            Level(map.ContentCE, 46, new Vector2(0f, 0f)).IsStandardEdition = false;
+            var collectors = Level(map.ContentCE, 46, new Vector2(0f, 0f));
+            collectors.IsStandardEdition = false;
+            Minigame(map.ContentCE, MinigameScenes.Tournament, MINIGAME_TYPE.MG_TOURNAMENT, collectors).IsStandardEdition = false;
 
             map.Finger = Ui.Object("finger", map.MapRect.gameObject);
             Ui.Add<Image>("image", map.Finger);
@@ -81,6 +88,15 @@ namespace Example
             var road = Ui.Add<MapRoad>("road", content);
             for (int i = 0; i < marks; i++)
                 Ui.Add<Image>("mark_" + i, road.gameObject).rectTransform.anchoredPosition = new Vector2(-700f + i * 1400f / (marks - 1), 0f);
+        }
+
+        // a minigame below the level that opens it
+        private static MapButton Minigame(GameObject content, int number, MINIGAME_TYPE type, MapButton after)
+        {
+            var minigame = Level(content, number, ((RectTransform)after.transform).anchoredPosition + new Vector2(0f, -300f));
+            minigame.MiniGameType = type;
+            minigame.gameObject.AddComponent<LevelUnlockCondition_TargetLevelUnlocked>().TargetLevel = after;
+            return minigame;
         }
 
         private static MapButton Level(GameObject content, int number, Vector2 position)

@@ -96,6 +96,7 @@ namespace Example
             var final = Message(canvas, "Final", "Winer", "WinCount", "LosersHead", "Losers", "TotalPoints");
             var result = final.AddComponent<MinigameResult>();
             final.AddComponent<Panel>();
+            Ui.ResultButtons(final, final.AddComponent<SceneNavAdapter>());
             result.TitleText = Ui.Text("title", final);
             result.ScoreText = Ui.Text("score", final);
             result.InfoText1 = Ui.Text("info_1", final);
@@ -359,6 +360,7 @@ namespace Example
             result.MedalHolder = Ui.Object("medals", result.gameObject);
             for (int medal = 1; medal <= 3; medal++)
                 Ui.Object("medal_" + medal, result.MedalHolder, false);
+            Ui.ResultButtons(result.gameObject, result.gameObject.AddComponent<SceneNavAdapter>());
             return result;
         }
 

@@ -23,6 +23,8 @@ namespace Example
             Host.RegisterScene(MainMenu, MainMenuScene.Build);
             MainMenuScene.RegisterWalkthroughs();
             Host.RegisterScene(MapScene.Name, MapScene.Build);
+            foreach (var level in LevelScene.Numbers)
+                LevelScene.Register(level);
             MinigameScenes.Register();
             ExtrasScenes.Register();
         }

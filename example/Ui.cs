@@ -44,6 +44,13 @@ namespace Example
             return button;
         }
 
+        // a result panel's way on: continue (to the bonuses, a cartoon or the map) and restart
+        public static void ResultButtons(GameObject panel, SceneNavAdapter nav)
+        {
+            Button("continue_button", panel, nav.LevelResultContinue);
+            Button("restart_button", panel, nav.RestartCurrentScene);
+        }
+
         public static Toggle Toggle(string name, GameObject parent, UnityAction<bool> onChanged)
         {
             var toggle = Add<Toggle>(name, parent);

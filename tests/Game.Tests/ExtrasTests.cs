@@ -200,7 +200,6 @@ namespace Game.Tests
         {
             SavedProfiles("Anna");
             var gc = StartScene(MapScene.Name);
-            LevelScene.Register(1);
             Click("Canvas/map/content_se/level_1");
             WaitFor(MapScene.Cartoon);
             Host.Frame();

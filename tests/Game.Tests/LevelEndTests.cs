@@ -36,6 +36,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMapsFirstLevelComesBetweenItsCartoonAndTheCartoonAfterIt()
+        {
+            SavedProfiles("Anna");
+            StartScene(MapScene.Name);
+            Click("Canvas/map/content_se/level_1");
+            WaitFor(MapScene.Cartoon);
+            PressKey(KeyCode.Escape);
+            WaitFor("Level_1");
+            Host.Run(3f, 0.05f);
+
+            BuildTheHouse();
+            Assert.True(Host.RunUntil(() => IsActive("Level/result_panel"), 200, 0.1f));
+            Click("Level/result_panel/continue_button");
+            WaitFor(MapScene.AfterLevelCartoon);
+            Host.Frame();
+            Assert.Equal("And the winter came.", Find<Text>("Canvas/text").text);
+            PressKey(KeyCode.Escape);
+            WaitFor(MapScene.Name);
+        }
+
+        [Fact]
         public void TheSandwatchFreezesTheTimerForItsPrice()
         {
             StartLevel();
@@ -135,7 +156,6 @@ namespace Game.Tests
 
             SavedProfiles("Anna");
             StartScenes.Register();
-            LevelScene.Register(1);
             var gc = StartScenes.BuildGameController().GetComponent<GameController>();
             Host.SetField(gc, "_isGamePlayCheats", true);
             gc.GetSceneManager().LoadLevel(1);

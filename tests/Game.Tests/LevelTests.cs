@@ -23,7 +23,6 @@ namespace Game.Tests
         protected static GameController LoadLevel(int number)
         {
             StartScenes.Register();
-            LevelScene.Register(number);
             var gc = StartScenes.BuildGameController().GetComponent<GameController>();
             gc.GetSceneManager().LoadLevel(number);
             Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + number, 200);

@@ -98,6 +98,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachLevelOfTheGameTheGuidesOpenHasItsWalkthrough()
+        {
+            SavedProfile(new[] { "Anna" }, new[] { 1, 2, 3, 4, 5, 45 }.Select(level => new LevelStatistics(level) { Medal = 1 }).ToArray());
+            StartMainMenu();
+            Click("Canvas/main_menu/guides_button");
+
+            var open = Find<Transform>(Guides + "/buttons_scroll/buttons").GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => b.name).ToList();
+            Assert.Equal(LevelScene.Numbers.Select(level => "level_" + level), open);
+            foreach (var level in LevelScene.Numbers)
+            {
+                Click(Guides + "/buttons_scroll/buttons/level_" + level);
+                Assert.Equal("Level " + level, Find<Text>(Guides + "/level_name").text);
+                Assert.Contains("Strategy:", Find<Text>(Guides + "/walkthrough").text);
+            }
+        }
+
+        [Fact]
         public void TheMapButtonGoesThroughTheLoadingSceneToTheMap()
         {
             SavedProfiles("Anna");
@@ -180,6 +197,15 @@ namespace Game.Tests
             gc.GetProfileManager().SetDifficulty(DIFFICULTY_NAMES.NORMAL);
 
             Assert.True(IsActive("Canvas/main_menu/map_ce_button"));
+
+            // in the collector's edition, it opens the map in the collector's view
+            gc.Config.IsCollection = true;
+            gc.Profile.SetLevelStats(6, new LevelStatistics(6) { Medal = 1 });
+            gc.Profile.SetFlag("collector_tutor_shown");
+            Click("Canvas/main_menu/map_ce_button");
+            WaitFor(MapScene.Name);
+            Host.Frame();
+            Assert.True(IsActive("Canvas/map/content_ce"));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Example;
 using game;
 using UnityEngine;
@@ -31,7 +32,7 @@ namespace Game.Tests
             Assert.False(Open(Se + "/level_61"));
             Assert.Equal(Find<Transform>(Se + "/level_2").position, Find<Transform>("Canvas/map/finger").position);
             Assert.Equal(Vector3.zero, Find<Transform>(Se + "/level_2").localScale);
-            Assert.Equal("1/3", Find<Text>("Canvas/complete_se").text);
+            Assert.Equal("1/6", Find<Text>("Canvas/complete_se").text);
 
             Host.Run(3f, 0.1f);
             Assert.Equal(Vector3.one, Find<Transform>(Se + "/level_2").localScale);
@@ -52,6 +53,31 @@ namespace Game.Tests
             Click(Se + "/level_2");
             Assert.Equal(StartScenes.Loading, SceneManager.GetActiveScene().name);
             WaitFor("Level_2");
+        }
+
+        [Fact]
+        public void EachLevelSceneOfTheGameIsOpenedByItsMapButtonOnceTheLevelBeforeIsWon()
+        {
+            var collectors = new[] { 46, MinigameScenes.Tournament };
+            var numbers = LevelScene.Numbers.Concat(new[] { MinigameScenes.Cards, MinigameScenes.Shooting, MinigameScenes.Battleships,
+                MinigameScenes.Race, MinigameScenes.Potions }).Concat(collectors).Distinct().ToList();
+            SavedProfile(new[] { "Anna" }, Won(1, 1), Won(2, 1), Won(3, 1));
+            StartScene(MapScene.Name);
+            Assert.True(Open(Se + "/level_" + MinigameScenes.Battleships));
+            Assert.False(Shown(Se + "/level_" + MinigameScenes.Race));
+            Host.Reset();
+
+            SavedProfile(new[] { "Anna" }, numbers.Select(number => Won(number, 1)).ToArray());
+            foreach (var number in numbers)
+            {
+                StartScene(MapScene.Name);
+                if (collectors.Contains(number))
+                    Click("Canvas/switch_view_button");
+                Click("Canvas/map/content_" + (collectors.Contains(number) ? "ce" : "se") + "/level_" + number);
+                Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + number, 1000, 0.05f), "level " + number);
+                Assert.NotEmpty(SceneManager.GetActiveScene().GetRootGameObjects());
+                Host.Reset();
+            }
         }
 
         [Fact]
@@ -108,7 +134,7 @@ namespace Game.Tests
             Assert.False(Find<Button>("Canvas/switch_view_button").interactable);
             Host.Reset();
 
-            SavedProfile(new[] { "Anna" }, Won(1, 1), Won(2, 1), Won(3, 1));
+            SavedProfile(new[] { "Anna" }, Enumerable.Range(1, 6).Select(level => Won(level, 1)).ToArray());
             StartScene(MapScene.Name);
             Assert.Equal("Collector's levels", Find<Text>("Canvas/switch_view_button/text").text);
             Click("Canvas/switch_view_button");
@@ -130,7 +156,7 @@ namespace Game.Tests
 
             Assert.True(Open(Se + "/level_3"));
             Assert.True(Open(Se + "/level_61"));
-            Assert.True(Open(Se + "/level_62"));
+            Assert.True(Open(Se + "/level_" + MinigameScenes.Cards));
         }
     }
 

@@ -57,6 +57,9 @@ namespace Game.Tests
             var stats = gc.Profile.GetLevelStats(MinigameScenes.Cards);
             Assert.Equal(3000, stats.BestScore);
             Assert.Equal(3, stats.Medal);
+
+            Click("Canvas/result_panel/continue_button");
+            WaitFor(MapScene.Name);
         }
     }
 }
@@ -303,6 +306,10 @@ namespace Game.Tests
             Assert.Equal("Total points: 15000", Find<Text>("tournament/Canvas/Final/panel_background/panel_body/Final/TotalPoints").text);
             Assert.Equal(15000, gc.Profile.GetLevelStats(MinigameScenes.Tournament).BestScore);
             Assert.Equal(2, gc.Profile.GetLevelStats(MinigameScenes.Tournament).Counter1);
+
+            Click("tournament/Canvas/Final/restart_button");
+            WaitFor("Level_" + MinigameScenes.Tournament);
+            Assert.False(IsActive("tournament/Canvas/Final"));
         }
     }
 }

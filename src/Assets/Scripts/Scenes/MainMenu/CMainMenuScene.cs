@@ -36,7 +36,7 @@ namespace game
         
         public void MoveToMapSceneCE()
         {
-            GameController.Instance.GetSceneManager().MoveToScene("MapSceneCE");
+            GameController.Instance.GetSceneManager().MoveToCeMapScene();
         }
 
         public void MoveToAllCartoonScene()
