@@ -16,6 +16,7 @@ namespace Example
         public static readonly Sprite Wood = MapScene.MakeSprite("wood");
         public static readonly Sprite Gold = MapScene.MakeSprite("gold");
         public static readonly Sprite Mana = MapScene.MakeSprite("mana");
+        public static readonly Sprite Sandwatch = MapScene.MakeSprite("sandwatch");
 
         // the road: the door (0), a crossing (2), the tree's end (3), the stone's point (4) and the house (5)
         public static readonly Vector3[] RoadPoints =
@@ -69,7 +70,7 @@ namespace Example
             var config = level.AddComponent<CLevelConfig>();
             config.Timing = new LevelTimingData { goldTime = 60f, silverTime = 90f, bronzeTime = 150f };
             config.InitialWorkersCount = 2;
-            config.StartResources = Resources((Food, 10));
+            config.StartResources = Resources((Food, 10), (Sandwatch, 1));
             config.WeatherCycles = new List<WeatherData>();
             config.StartLevelEvent = new UnityEvent();
             config.EndLevelEvent = new UnityEvent();
@@ -79,6 +80,9 @@ namespace Example
             // the lumber camp bonus halves the chopping
             level.AddComponent<BonusesController>().ObjectBonuses.Add(new BonusesController.ObjectBonus
                 { Type = BonusTypes.LUMBERCAMP_SPEED_UP, ObjectTag = "tree", StateName = "chop", WorkTimePercent = -50f });
+            // the fields bonus halves a field's cooldown
+            level.GetComponent<BonusesController>().ObjectBonuses.Add(new BonusesController.ObjectBonus
+                { Type = BonusTypes.FIELDS_COOLDOWN_DOWN, ObjectTag = "Field", StateName = "cooldown", WorkTimePercent = -50f });
             var controller = level.AddComponent<CLevelController>();
             controller.BaseResources = new[] { Food, Wood, Gold, Mana };
             controller.IncomeTextPrefab = IncomeTextPrefab();
@@ -86,6 +90,7 @@ namespace Example
             controller.DefaultCheckMark = Host.NewPrefab("check_mark");
             controller.SkipCutsceneButton = Ui.Object("skip_cutscene", level, false);
             level.AddComponent<CLevelCheats>().cheatsResources = new[] { Food, Wood, Gold, Mana };
+            Child(level, "BG Camera", Vector3.zero).AddComponent<Camera>();
 
             BuildInterface(level);
             BuildObjectives(level);
@@ -151,6 +156,8 @@ namespace Example
             timer.MedalAnimator = new Animator[0];
             timer.FreezeAnimation = Ui.Object("freeze", timer.gameObject, false);
             Ui.Add<CurrentLevelText>("level_name", level).gameObject.AddComponent<Text>();
+            // the sandwatch stops the clock for a sandwatch of the player's
+            Ui.Button("sandwatch_button", level, () => level.GetComponent<CLevelController>().ApplyTimeFreeze(Sandwatch));
 
             var result = Ui.Add<CLevelResult>("result_panel", level, false);
             result.TitleText = Ui.Text("title", result.gameObject);
@@ -194,8 +201,8 @@ namespace Example
             menu.PauseTimeWhileOpened = true;
             menu.gameObject.AddComponent<InGameMenu>();
             Ui.Button("resume_button", menu.gameObject, menu.Close);
-            Ui.Button("restart_button", menu.gameObject, nav.RestartCurrentScene);
-            Ui.Button("exit_button", menu.gameObject, nav.MoveToLatestMapScene);
+            Ui.Button("restart_button", menu.gameObject, nav.RestartCurrentScene).onClick.AddListener(menu.Close);
+            Ui.Button("exit_button", menu.gameObject, nav.MoveToLatestMapScene).onClick.AddListener(menu.Close);
             var menuButton = Ui.Button("menu_button", level, menu.Open);
             menuButton.gameObject.AddComponent<InGameMenuButton>().InGameMenuPanel = menu;
         }
@@ -299,17 +306,22 @@ namespace Example
             return enemy;
         }
 
+        // where an enemy comes from and goes back to, with the road points it patrols
+        private static void SpawnPoint(GameObject level, string name, Vector3 position, GameObject enemy, params Vector3[] patrol)
+        {
+            var lair = Child(level, name, position);
+            var graph = lair.AddComponent<Graph>();
+            foreach (var point in patrol)
+                graph.Points.Add(new GraphPoint { Point = point - position });
+            var spawn = lair.AddComponent<EnemySpawnPoint>();
+            spawn.MovingGraph = graph;
+            spawn.EnemyPrefab = enemy;
+        }
+
         private static void BuildWolfLair(GameObject level)
         {
             var wolf = Enemy<Wolf>(Host.NewPrefab("wolf"), EnemyType.WOLF, 10f, Resources((Food, 5)), 0.2f, 20f);
-            var lair = new GameObject("wolf_lair");
-            lair.transform.SetParent(level.transform, false);
-            lair.transform.position = RoadPoints[5];
-            var patrol = lair.AddComponent<Graph>();
-            patrol.Points.Add(new GraphPoint { Point = RoadPoints[4] - RoadPoints[5] });
-            var spawn = lair.AddComponent<EnemySpawnPoint>();
-            spawn.MovingGraph = patrol;
-            spawn.EnemyPrefab = wolf.gameObject;
+            SpawnPoint(level, "wolf_lair", RoadPoints[5], wolf.gameObject, RoadPoints[4]);
         }
 
         // a wolf that comes from its lair at the road's end and hunts working workers, a goblin thief living by the
@@ -317,7 +329,8 @@ namespace Example
         private static void BuildEnemies(GameObject level)
         {
             BuildWolfLair(level);
-            var goblin = Enemy<GoblinThief>(Child(level, "goblin_thief", RoadPoints[1] + new Vector3(0f, -1f)), EnemyType.GOBLIN_THIEF, 10f, Resources(), 0f, 0f);
+            var goblin = Enemy<GoblinThief>(Host.NewPrefab("goblin_thief"), EnemyType.GOBLIN_THIEF, 10f, Resources(), 0f, 0f);
+            SpawnPoint(level, "goblin_home", RoadPoints[1] + new Vector3(0f, -1f), goblin.gameObject);
             goblin.InitialDelay = 20f;
             goblin.CycleCooldown = 1f;
             goblin.DetentionTime = 2f;
@@ -328,7 +341,7 @@ namespace Example
             Host.SetField(hero.AddComponent<BaseHero>(), "_workerType", E_PEOPLE_TYPE.E_HERO);
         }
 
-        // a tower by the wolf's lair that shoots enemies in its range, and a trap on the road to the tree
+        // a tower by the wolf's lair that shoots enemies in its range, and a trap on the road to the house
         private static void BuildDefences(GameObject level)
         {
             BuildWolfLair(level);
@@ -345,10 +358,8 @@ namespace Example
             gun.AttackRadius = 3.5f;
             gun.ReloadTime = 1f;
 
-            var trap = new GameObject("trap");
-            trap.transform.SetParent(level.transform, false);
-            trap.transform.position = RoadPoints[2];
-            var release = Workplace(level, "trap_release", "trap", RoadPoints[2], State("release", 2f, E_PEOPLE_TYPE.E_WORKER, "dig"));
+            var trap = Child(level, "trap", (RoadPoints[2] + RoadPoints[4]) / 2f);
+            var release = Workplace(level, "trap_release", "trap", trap.transform.position, State("release", 2f, E_PEOPLE_TYPE.E_WORKER, "dig"));
             release.transform.SetParent(trap.transform, true);
             release.gameObject.SetActive(false);
             Host.SetField(release, "_dangerWeight", 0);
@@ -391,11 +402,19 @@ namespace Example
             workshop.gameObject.AddComponent<BuildingWorkerController>();
             Child(workshop.gameObject, "icon", workshop.transform.position).AddComponent<SpriteRenderer>().gameObject.AddComponent<BuildingIcon>();
 
-            // a pig that wanders by the crossing until a worker carries it home
-            var pigObject = Child(level, "pig", RoadPoints[2]);
+            // a pig that wanders in its pen, a path with points half a step apart off the house's end of the road,
+            // until a worker carries it home
+            var road = level.GetComponent<Graph>();
+            for (int i = 1; i <= 4; i++)
+            {
+                road.Points.Add(new GraphPoint { Point = RoadPoints[5] - new Vector3(0.5f * i, 0f), Property = "" });
+                road.Edges.Add(new Edge { Start = i == 1 ? 5 : road.Points.Count - 2, End = road.Points.Count - 1 });
+            }
+            var pen = RoadPoints[5] - new Vector3(2f, 0f);
+            var pigObject = Child(level, "pig", pen);
             var pigGraph = pigObject.AddComponent<Graph>();
             pigGraph.Points.Add(new GraphPoint { Point = Vector3.zero });
-            pigGraph.Points.Add(new GraphPoint { Point = RoadPoints[4] - RoadPoints[2] });
+            pigGraph.Points.Add(new GraphPoint { Point = RoadPoints[5] - pen });
             InteractableParts(pigObject, "pig", State("catch", 1f, E_PEOPLE_TYPE.E_WORKER, "pick"),
                 State("home", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL, income: Resources((Food, 6)), incomeAtOnce: true));
             pigObject.AddComponent<WorkerController>();
@@ -405,15 +424,24 @@ namespace Example
 
             Child(level, "bird", Vector3.zero).AddComponent<CBird3D>();
 
-            // the ducks turn as the lamp of their colour says; the sawmill gives a plank a second, three in all
+            // the ducks turn as the lamp of their colour says, and an objective waits for both; the sawmill gives a
+            // plank a second, three in all
             var ducks = Child(level, "ducks_quest", Vector3.zero).AddComponent<DucksQuest>();
             ducks.Ducks = new List<InteractableObject>
             {
                 Workplace(level, "duck_red", "duck", RoadPoints[0] + new Vector3(-1f, 1f), State("red", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL), State("done", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL)),
                 Workplace(level, "duck_green", "duck", RoadPoints[0] + new Vector3(-1f, -1f), State("green", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL), State("done", 0f, E_PEOPLE_TYPE.E_TIME_MANUAL))
             };
-            var lamp = Workplace(level, "lamp_red", "lamp", RoadPoints[1] + new Vector3(-0.5f, 2f), State("light", 1f, E_PEOPLE_TYPE.E_WORKER, "magic"));
-            lamp.StatesApi.GetStates[0].Interaction.EndInteraction.AddListener(() => ducks.Activate("red"));
+            foreach (var (colour, x) in new[] { ("red", -0.5f), ("green", 0.5f) })
+            {
+                var lamp = Workplace(level, "lamp_" + colour, "lamp", RoadPoints[1] + new Vector3(x, 2f), State("light", 1f, E_PEOPLE_TYPE.E_WORKER, "magic"));
+                lamp.StatesApi.GetStates[0].Interaction.EndInteraction.AddListener(() => ducks.Activate(colour));
+            }
+            var objective = Child(level, "objective_ducks", Vector3.zero).AddComponent<CObjective>();
+            objective.TranslationKey = "Goal_ducks";
+            var turned = Child(objective.gameObject, "ducks", Vector3.zero).AddComponent<CSubObjectiveCurrentState>();
+            turned.TargetStateName = "done";
+            turned.TargetObjects = ducks.Ducks;
             var mine = Child(level, "sawmill", RoadPoints[3] + new Vector3(0f, 1f)).AddComponent<ResourcesPerSecond>();
             mine.Period = 1f;
             mine.ResSprite = Wood;
@@ -457,12 +485,15 @@ namespace Example
                 Workplace(level, "stone_" + i, "stone", RoadPoints[3] + new Vector3(i, 1f), State("rock", 5f, E_PEOPLE_TYPE.E_WORKER, "dig"))
                     .gameObject.tag = "Stone";
 
-            var field = Workplace(level, "field", "field", RoadPoints[0] + new Vector3(0f, -2f), State("cooldown", 10f, E_PEOPLE_TYPE.E_TIME_MANUAL));
+            var field = Workplace(level, "field", "Field", RoadPoints[0] + new Vector3(0f, -2f), State("cooldown", 10f, E_PEOPLE_TYPE.E_TIME_MANUAL));
             field.gameObject.tag = "Field";
             var drought = Workplace(Child(field.gameObject, "drought_holder", field.transform.position), "drought", "drought",
                 field.transform.position, State("init", 0f, E_PEOPLE_TYPE.E_TIME), State("dry", 2f, E_PEOPLE_TYPE.E_WORKER, "dig"));
             var dry = drought.gameObject.AddComponent<Drought>();
+            // the drought dries the field as it comes, and can be clicked; dug out, it gives the cooldown back
             drought.StatesApi.GetStates[0].Interaction.EndInteraction.AddListener(dry.Activate);
+            drought.StatesApi.GetStates[0].Interaction.EndInteraction.AddListener(drought.EnableInteracation);
+            drought.StatesApi.GetStates[1].Interaction.EndInteraction.AddListener(dry.Deactivate);
 
             level.AddComponent<WeatherController>();
             config.WeatherCycles = new List<WeatherData>

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using CardGame;
 using game;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example
@@ -183,8 +185,9 @@ namespace Example
         public static readonly Vector3 RoadDirection = new Vector3(-0.8788f, -0.477f);
         public static readonly Vector3 CarLine = new Vector3(0.477f, -0.8788f);
 
-        // the car moves across the road between its ends; one lane brings a star, a star, a rock, a clock, a shield
-        // and a rock again, two seconds apart, straight at the car's start
+        // the car moves across the road between its ends; one lane brings a star, a star, a rock, a clock, a shield,
+        // a rock again, a hammer and a rock it breaks, two seconds apart, straight at the car's start; the star meter
+        // fills with the stars the car takes
         private static void BuildRace()
         {
             var root = Ui.Object("race", null, false);
@@ -198,7 +201,7 @@ namespace Example
             var timer = Ui.Add<CountDownTimer>("timer", root);
             timer.TimerText = Ui.Text("time", timer.gameObject);
             game.LevelTime = 20f;
-            game.Pattern = new List<int> { 1, 1, 2, 3, 4, 2 };
+            game.Pattern = new List<int> { 1, 1, 2, 3, 4, 2, 5, 2 };
             game.PatternRoadLength = 2f;
             var left = -CarLine * 2f;
             game.StartBordersPositions = new List<Transform> { At("lane", root, left - RoadDirection * 10f).transform };
@@ -207,6 +210,15 @@ namespace Example
                 Thing("star", false, b => b.AddScore), Thing("rock", true, b => b.SubScore), Thing("clock", false, b => b.FreezeTimer),
                 Thing("shield", false, b => b.ActivateShield), Thing("hammer", false, b => b.DestroyBorders)
             };
+            // the hammer comes slower, and meets the car once the rock behind it is on the road
+            game.BordersPrefab[4].speed = 4f;
+            var stars = Ui.Object("stars", root);
+            Ui.Add<Image>("silver_star", stars);
+            Ui.Add<Image>("gold_star", stars);
+            Ui.Text("count", stars);
+            var meter = stars.AddComponent<CarGame.StarScore>();
+            meter.NeedToGold = 12;
+            game.BordersPrefab[0].Effect.AddListener(() => meter.ChangeScore(1));
             var car = At("car", root, Vector3.zero);
             game.Character = car.AddComponent<CarController>();
             game.Character.Speed = 4f;
@@ -227,13 +239,13 @@ namespace Example
         }
 
         // a thing on the road that acts on the car it meets
-        private static CarGame.Border Thing(string name, bool negative, System.Func<CarGame.Border, UnityEngine.Events.UnityAction> effect)
+        private static CarGame.Border Thing(string name, bool negative, System.Func<CarGame.Border, UnityAction> effect)
         {
             var go = Host.NewPrefab(name, typeof(RectTransform));
             var border = go.AddComponent<CarGame.Border>();
             border.isNegative = negative;
             border.speed = 5f;
-            border.Effect = new UnityEngine.Events.UnityEvent();
+            border.Effect = new UnityEvent();
             border.Effect.AddListener(effect(border));
             return border;
         }
@@ -308,6 +320,15 @@ namespace Example
             game.ScoreText = Ui.Text("score", canvas);
             game.AttackCursor = new Texture2D(32, 32) { name = "attack_cursor" };
             var zone = Ui.Object("zone", canvas);
+            // the zone's pointer events aim the staff while the mouse is over it, and a click shoots
+            var pointer = zone.AddComponent<EventTrigger>();
+            foreach (var (type, action) in new (EventTriggerType, UnityAction)[]
+                { (EventTriggerType.PointerEnter, game.MouseEnterZone), (EventTriggerType.PointerExit, game.MouseExitZone), (EventTriggerType.PointerClick, game.Shot) })
+            {
+                var entry = new EventTrigger.Entry { eventID = type };
+                entry.callback.AddListener(_ => action());
+                pointer.triggers.Add(entry);
+            }
             game.ShootingZone = (RectTransform)zone.transform;
             game.ShootingZone.sizeDelta = new Vector2(20f, 20f);
             game.Staff = At("staff", canvas, new Vector3(0f, -4f));

@@ -40,7 +40,10 @@ namespace Example
             sounds.MainMenuTheme = Clip("main_menu_theme", 120f);
             sounds.MapTheme = Clip("map_theme", 120f);
             sounds.LevelsSounds = new SfxDictionary { { "level_theme_1", Clip("level_theme_1", 90f) }, { "level_theme_2", Clip("level_theme_2", 90f) } };
-            sounds.SoundEffects = new SfxDictionary { { "click", Clip("click", 0.2f) }, { "coins", Clip("coins", 0.5f) } };
+            sounds.SoundEffects = new SfxDictionary { { "click", Clip("click", 0.2f) } };
+            foreach (var name in new[] { "coins", "add_resource", "button", "goblin_dwindle", "goblin_enlarge", "place_ship", "poison_cloud",
+                         "stamp", "teleport", "worker_in", "worker_scared" })
+                sounds.SoundEffects.Add(name, Clip(name, 0.5f));
             go.AddComponent<CSoundManager>().Config = sounds;
             go.AddComponent<TextReplaceController>();
             var awards = ScriptableObject.CreateInstance<AwardsConfig>();

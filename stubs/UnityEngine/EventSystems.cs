@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (not Unity's code): pointer events. The host's part (a test, the example) sends
 // them to a GameObject with ExecuteEvents, as the event system would after its raycast.
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
@@ -49,6 +51,34 @@ namespace UnityEngine.EventSystems
         public GameObject pointerPress { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
+    }
+
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerClick }
+
+    // the pointer events listed on an object, each with its listeners
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler
+    {
+        [System.Serializable]
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [System.Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        private void Execute(EventTriggerType type, BaseEventData eventData)
+        {
+            foreach (var entry in triggers.Where(e => e.eventID == type))
+                entry.callback.Invoke(eventData);
+        }
+
+        public void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+        public void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+        public void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
     }
 
     public static class ExecuteEvents

@@ -54,6 +54,20 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => LevelObject("tree").CurrentStateData == null, 1200, 0.1f));
             Assert.Equal(0, Count(LevelScene.Wood));
         }
+
+        [Fact]
+        public void TheGoblinThiefComesFromItsHomeAndABeatenOneGoesBackThere()
+        {
+            StartLevel(3);
+            StartPlaying();
+            var goblin = Object.FindObjectOfType<GoblinThief>();
+            var hero = Find<BaseHero>("Level/hero");
+
+            // what the hero's idle state does with an enemy in reach
+            hero.StateMachine.SetState(new FightingState(hero, goblin));
+            Assert.True(Host.RunUntil(() => !goblin.gameObject.activeSelf, 600, 0.1f));
+            Assert.Equal(0f, Vector2.Distance(goblin.transform.position, Find<Transform>("Level/goblin_home").position), 1);
+        }
     }
 
     public class DefenceTests : LevelTest
@@ -68,8 +82,11 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => defeated != null, 600, 0.1f));
             Assert.IsType<Wolf>(defeated);
 
-            ClickObject("tree");
             var units = CLevelController.Instance.GetUnitController();
+            Assert.False(IsActive("Level/trap/trap_release"));
+            ClickObject("tree");
+            Host.RunUntil(() => Count(LevelScene.Wood) == 5, 600, 0.1f);
+            ClickObject("house");
             Assert.True(Host.RunUntil(() => IsActive("Level/trap/trap_release"), 600, 0.1f));
             Assert.Single(units.GetWorkers());
             var trapped = Object.FindObjectsOfType<Worker>().Single(w => w.StateMachine.CurrentState is WorkerTrappedState);

@@ -18,7 +18,8 @@ namespace Game.Tests
     {
         protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-        // what the game's code threw inside the engine's calls, which the engine only logs
+        // what the game's code threw inside the engine's calls, which the engine only logs, and the sounds it played
+        // that the sound config lacks
         private readonly System.Collections.Generic.List<string> _exceptions = new System.Collections.Generic.List<string>();
 
         protected GameTest()
@@ -121,7 +122,7 @@ namespace Game.Tests
 
         private void OnLog(string message, string stackTrace, LogType type)
         {
-            if (type == LogType.Exception)
+            if (type == LogType.Exception || message.StartsWith("No sound named"))
                 _exceptions.Add(message);
         }
 

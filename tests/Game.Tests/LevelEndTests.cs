@@ -22,13 +22,13 @@ namespace Game.Tests
 
             Assert.True(IsActive("Level/result_panel"));
             Assert.Equal("Level 1", Find<Text>("Level/result_panel/title").text);
-            Assert.Equal("Total: 11065", Find<Text>("Level/result_panel/score").text);
+            Assert.Equal("Total: 11070", Find<Text>("Level/result_panel/score").text);
             Assert.True(Find<Image>("Level/result_panel/medals/medal_3").enabled);
             var stats = gc.Profile.GetLevelStats(1);
             Assert.Equal(3, stats.Medal);
-            Assert.Equal(11065, stats.BestScore);
+            Assert.Equal(11070, stats.BestScore);
             Assert.Equal(1, stats.CompleteCount);
-            Assert.Equal(11065, gc.Profile.TotalScore);
+            Assert.Equal(11070, gc.Profile.TotalScore);
             Assert.Equal($"0:{(int)stats.LastCompleteTime:00}", Find<Text>("Level/result_panel/time").text);
 
             Click("Level/result_panel/continue_button");
@@ -65,10 +65,10 @@ namespace Game.Tests
             var timer = LevelTimer.Instance;
             float before = timer.GameMainTimer;
 
-            CLevelController.Instance.ApplyTimeFreeze(LevelScene.Food);
+            Click("Level/sandwatch_button");
             Host.Run(5f, 0.1f);
             Assert.Equal(before, timer.GameMainTimer, 1);
-            Assert.Equal(9, Count(LevelScene.Food));
+            Assert.Equal(0, Count(LevelScene.Sandwatch));
             Host.Run(6f, 0.1f);
             Assert.True(timer.GameMainTimer > before + 0.5f);
         }
@@ -112,6 +112,15 @@ namespace Game.Tests
 
             Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_1" && CLevelController.Instance != null, 200));
             Assert.Equal(0, Count(LevelScene.Gold));
+
+            // the menu closed as the level went: Esc opens it in the next, and exiting leaves the time running
+            Host.Run(1f, 0.1f);
+            PressKey(KeyCode.Escape);
+            Assert.True(IsActive("Level/menu_panel"));
+            Click("Level/menu_panel/exit_button");
+            WaitFor(MapScene.Name);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Panel.SomePanelOpened);
         }
 
         [Fact]
@@ -161,6 +170,8 @@ namespace Game.Tests
             gc.GetSceneManager().LoadLevel(1);
             Host.RunUntil(() => CLevelController.Instance != null && SceneManager.GetActiveScene().name == "Level_1", 200);
             Host.Frame();
+            PressKey(KeyCode.Alpha0);
+            Assert.Same(Camera.main, Camera.current);
             PressKey(KeyCode.KeypadEnter);
             Host.Run(4f, 0.1f);
             Assert.True(IsActive("Level/result_panel"));

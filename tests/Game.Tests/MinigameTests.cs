@@ -68,12 +68,14 @@ namespace Game.Tests
 {
     public class ShootingTests : MinigameTest
     {
-        // the player points at a spot of the world and clicks: the staff shoots there
-        private static void ShootAt(Vector3 world)
+        // the player points at a spot of the world in the zone, the staff turns there, and a click shoots
+        private static float ShootAt(Vector3 world)
         {
             Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-            Object.FindObjectOfType<ShootingGameController>().Shot();
+            Click("Canvas/zone");
+            float aim = Find<Transform>("Canvas/staff").eulerAngles.z;
             Host.Run(1f, 0.01f);
+            return aim;
         }
 
         [Fact]
@@ -83,12 +85,13 @@ namespace Game.Tests
             var bat = Find<Bat>("Canvas/bat_left");
             var head = bat.body.transform.Find("head");
             Assert.True(Host.RunUntil(() => head.position.y < 4f, 600, 0.05f));
+            PointerEnter("Canvas/zone");
 
-            ShootAt(new Vector3(0f, 2f));
+            float up = ShootAt(new Vector3(0f, 2f));
             Assert.Equal(0, bat.down_bat_count);
             // the bat comes down at 1.5 a second: the shot aims where its head will be; its wings, below, take it
             float flight = Vector3.Distance(new Vector3(0f, -4f), head.position) / 30f;
-            ShootAt(head.position - new Vector3(0f, 1.5f * flight));
+            Assert.NotEqual(up, ShootAt(head.position - new Vector3(0f, 1.5f * flight)));
             Assert.Equal(1, bat.down_bat_count);
             Assert.Equal("150", Find<Text>("Canvas/score").text);
 
@@ -188,6 +191,8 @@ namespace Game.Tests
             // a thing sets off every two seconds and takes two (and a little) to reach the car
             Host.Run(6.8f, 0.05f);
             Assert.Equal("2", score.text);
+            Assert.Equal("2", Find<Text>("race/stars/count").text);
+            Assert.Equal(1f, Find<Image>("race/stars/silver_star").fillAmount);
             Host.Run(2f, 0.05f);
             Assert.Equal("1", score.text);
             Host.Run(2f, 0.05f);
@@ -198,6 +203,9 @@ namespace Game.Tests
             Assert.True(Find<CarController>("race/car").Shield);
             Host.Run(1.6f, 0.05f);
             Assert.Equal("1", score.text);
+            // the hammer breaks the rock behind it
+            var borders = Find<Transform>("race/Borders");
+            Assert.True(Host.RunUntil(() => borders.GetComponentsInChildren<CarGame.Border>(true).Any(b => b.isNegative && !b.gameObject.activeSelf), 60, 0.05f));
 
             Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0f, -4f));
             Host.SetMouseButton(0, true);
@@ -290,6 +298,8 @@ namespace Game.Tests
         public void ThreeRoundsAreRiddenAHitToTheHeadUnhorsesAMissLosesAndTwoWinsTakeTheTournament()
         {
             var gc = StartMinigame(MinigameScenes.Tournament);
+            Assert.True(Host.RunUntil(() => IsActive("tournament/Canvas/Start"), 200, 0.05f));
+            Assert.StartsWith("John against Sir ", Find<Text>("tournament/Canvas/Start/panel_background/panel_body/message/Head/Body").text);
             Ride(105f);
             Assert.Equal(HitMenuState.HIT_HEAD, Game.LastHit);
             Assert.True(Host.RunUntil(() => IsActive("tournament/Canvas/End"), 2000, 0.05f));

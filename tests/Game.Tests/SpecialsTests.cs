@@ -36,6 +36,7 @@ namespace Game.Tests
             StartPlaying();
             Assert.Same(LevelScene.Food, Find<SpriteRenderer>("Level/well/image").sprite);
             Hover("well");
+            Assert.Equal("Well", Find<Text>("Level/bubble/title").text);
             Assert.Equal("2/2", Find<Text>("Level/bubble/additional").text);
             ClickObject("well");
             Assert.True(Host.RunUntil(() => Count(LevelScene.Food) == 11, 600, 0.1f));
@@ -46,6 +47,8 @@ namespace Game.Tests
             Assert.True(LevelObject("well").MouseEvents.IsInteractionDisabled);
 
             var icon = Find<BuildingIcon>("Level/workshop/icon");
+            Hover("workshop");
+            Assert.Equal("Add a worker", Find<Text>("Level/bubble/title").text);
             ClickObject("workshop");
             Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Worker>().Any(w => w.StateMachine.CurrentState is BuildingWorkingState), 600, 0.1f));
             Assert.Equal(icon.LightenColor, icon.GetComponent<SpriteRenderer>().color);
@@ -61,6 +64,9 @@ namespace Game.Tests
             StartPlaying();
             var bird = Find<Transform>("Level/bird");
             var start = bird.position;
+            var pig = Find<Transform>("Level/pig");
+            var seen = pig.position;
+            Assert.True(Host.RunUntil(() => pig.position != seen, 100, 0.1f));
             ClickObject("pig");
             Assert.IsType<StandIdleState>(Find<Pig>("Level/pig").StateMachine.CurrentState);
             Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Worker>().Any(w => w.StateMachine.CurrentState is WorkerCarryPigState), 600, 0.1f));
@@ -82,9 +88,14 @@ namespace Game.Tests
             ClickObject("lamp_red");
             Assert.True(Host.RunUntil(() => LevelObject("duck_red").CurrentStateData.StateName == "done", 600, 0.1f));
             Assert.Equal("green", LevelObject("duck_green").CurrentStateData.StateName);
+            var ducks = Find<CObjective>("Level/objective_ducks");
+            Assert.False(ducks.IsReady);
+            ClickObject("lamp_green");
+            Assert.True(Host.RunUntil(() => ducks.IsReady, 600, 0.1f));
 
             CLevelController.Instance.AddResources(LevelScene.Resources((LevelScene.Key, 2)));
-            Assert.Equal("2", Find<Text>("Level/resources_panel/inventory/inventory_object(Clone)/count").text);
+            var keys = Find<Transform>("Level/resources_panel/inventory").GetComponentsInChildren<InventoryObject>().Single(i => i.GetComponentInChildren<Image>().sprite == LevelScene.Key);
+            Assert.Equal("2", keys.transform.Find("count").GetComponent<Text>().text);
         }
     }
 }

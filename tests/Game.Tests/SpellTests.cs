@@ -57,6 +57,31 @@ namespace Game.Tests
             Assert.Equal(WeatherTypes.DAY, weather.ActiveWeather);
             Assert.False(IsActive("Level/field/drought_holder/drought"));
             Assert.Equal(10f, field.StatesApi.GetStateByName("cooldown").WorkTime);
+
+            // each drought after it is dug out, and the field gets its cooldown back at once
+            for (int drought = 0; drought < 2; drought++)
+            {
+                Assert.True(Host.RunUntil(() => weather.ActiveWeather == WeatherTypes.DAY, 200, 0.1f));
+                Assert.True(Host.RunUntil(() => weather.ActiveWeather == WeatherTypes.DROUGHT, 200, 0.1f));
+                Host.Run(0.5f, 0.1f);
+                Assert.Equal(20f, field.StatesApi.GetStateByName("cooldown").WorkTime);
+                ClickObject("field/drought_holder/drought");
+                Assert.True(Host.RunUntil(() => field.StatesApi.GetStateByName("cooldown").WorkTime == 10f, 40, 0.1f));
+                Assert.Equal(WeatherTypes.DROUGHT, weather.ActiveWeather);
+            }
+        }
+
+        [Fact]
+        public void TheFieldsBonusShortensTheFieldsCooldown()
+        {
+            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
+            gc.GetProfileManager().CreateProfile("Anna");
+            gc.Profile.ActivateBonus(BonusTypes.FIELDS_COOLDOWN_DOWN);
+            Host.Quit();
+            Host.Reset();
+            LoadLevel(6);
+
+            Assert.Equal(5f, LevelObject("field").StatesApi.GetStateByName("cooldown").WorkTime);
         }
     }
 }
