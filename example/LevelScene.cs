@@ -368,7 +368,8 @@ namespace Example
 
         public static readonly Sprite Key = MapScene.MakeSprite("key");
 
-        // two flying workers with their work, two workplaces of their own kind, a pig and a bird, and two quests
+        // two flying workers with their work, two workplaces of their own kind, a pig and a bird, two quests, a
+        // bridge built in stages and a military tent
         private static void BuildSpecials(GameObject level)
         {
             // the flying carpet lives on its base and brings what it gathers there
@@ -454,6 +455,34 @@ namespace Example
             bar.ManualMode = true;
             Ui.Add<Image>("back", bar.gameObject);
             Ui.Add<Image>("fill", bar.gameObject);
+
+            // the bridge: a worker lays it for a food a second, then it settles for two seconds by itself
+            var bridge = Workplace(level, "bridge", "bridge", new Vector3(0.5f, -1.5f),
+                State("lay", 0f, E_PEOPLE_TYPE.E_WORKER, "build", price: Resources((Food, 4))),
+                State("settle", 2f, E_PEOPLE_TYPE.E_TIME, price: Resources((Food, 4))));
+            Object.DestroyImmediate(bridge.GetComponent<WorkerController>());
+            Child(bridge.gameObject, "offset1", bridge.transform.position + new Vector3(0f, 0.5f));
+            var icon = Host.NewPrefab("workplace_icon");
+            Child(icon, "image", Vector3.zero).AddComponent<SpriteRenderer>();
+            bridge.gameObject.AddComponent<QuestWorkerController>().WorkplaceIconPrefab = icon.AddComponent<WorkplaceIcon>();
+
+            // the military tent: a worker mans it, and its militia fights the enemies in its reach until called back
+            var tent = Workplace(level, "tent", "tent", new Vector3(3f, -1.5f), State("guard", 0f, E_PEOPLE_TYPE.E_WORKER));
+            Object.DestroyImmediate(tent.GetComponent<WorkerController>());
+            Child(tent.gameObject, "icon", tent.transform.position).AddComponent<SpriteRenderer>().gameObject.AddComponent<BuildingIcon>();
+            var border = Child(tent.gameObject, "border", tent.transform.position).AddComponent<SpriteRenderer>();
+            border.sprite = Food;
+            var militia = Character(Child(tent.gameObject, "militia", tent.transform.position));
+            militia.AddComponent<FightingWeapon>().Damage = 5f;
+            var militiaWorker = militia.AddComponent<Worker>();
+            Host.SetField(militiaWorker, "_workerType", E_PEOPLE_TYPE.E_MILITIA);
+            Host.SetField(militiaWorker, "_config", new WorkerConfig { IdleWaitTime = 1f });
+            // the militia wakes with the level, and goes into the tent as the level starts
+            level.GetComponent<CLevelConfig>().StartLevelEvent.AddListener(() => militia.SetActive(false));
+            var military = tent.gameObject.AddComponent<MilitaryTent>();
+            military.AttackRadius = 3f;
+            military.BorderRenderer = border;
+            military.TentHotspotGameObject = tent.gameObject;
         }
 
         // an altar: the worker casts, then the spell lasts its time (the "cast_duration" state's)

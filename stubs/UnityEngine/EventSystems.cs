@@ -94,14 +94,24 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
         public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
 
-        // handlers on disabled behaviours or inactive objects get nothing
+        // handlers on disabled behaviours or inactive objects get nothing; what a handler throws is logged, and the
+        // others still get the event
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             if (target == null || !target.activeInHierarchy)
                 return false;
             var handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
             foreach (var h in handlers)
-                functor(h, eventData);
+            {
+                try
+                {
+                    functor(h, eventData);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             return handlers.Count > 0;
         }
 

@@ -267,7 +267,7 @@ namespace Game.Tests
 
             Toggle("Canvas/wallpaper_view/toggle_16x9", true);
             Assert.True(File.Exists(Path.Combine(gc.ImagesSavePath, "wallpaper_2_16x9.jpg")));
-            Assert.Equal("The wallpaper is saved in " + Path.GetDirectoryName(gc.ImagesSavePath), Find<Text>("Canvas/wallpaper_view/text").text);
+            Assert.Equal("The wallpaper is saved in " + Path.Combine(DataPath, "persistent", "Images"), Find<Text>("Canvas/wallpaper_view/text").text);
             Assert.True(Find<Button>("Canvas/wallpaper_view/set_button").enabled);
             Toggle("Canvas/wallpaper_view/toggle_5x4", true);
             Assert.Equal(new[] { "wallpaper_2_16x9.jpg", "wallpaper_2_5x4.jpg" }, Directory.GetFiles(gc.ImagesSavePath).Select(Path.GetFileName).OrderBy(n => n));

@@ -57,8 +57,11 @@ namespace Game.Tests
             TypeName("Anna");
             Click(Create + "/ok_button");
             Click("Canvas/game_mode_panel/ok_button");
+            gc.Profile.MusicVolume = 0.25f;
+            gc.Profile.SoundVolume = 0.5f;
             CreateProfile("Ben");
             Assert.Equal("Welcome, Ben!", Welcome);
+            Assert.Equal(1f, gc.GetSoundManager().MusicVolume);
 
             Click("Canvas/main_menu/welcome_button");
             Click(Profiles + "/profile_1");
@@ -66,6 +69,8 @@ namespace Game.Tests
 
             Assert.Equal("Anna", gc.Profile.Name);
             Assert.Equal("Welcome, Anna!", Welcome);
+            Assert.Equal(0.25f, gc.GetSoundManager().MusicVolume);
+            Assert.Equal(0.5f, gc.GetSoundManager().SoundVolume);
             Assert.False(IsActive(Profiles));
 
             Click("Canvas/main_menu/welcome_button");

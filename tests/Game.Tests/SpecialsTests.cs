@@ -76,6 +76,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBridgeIsLaidForFoodStageByStageAndThenSettlesInItsOwnTime()
+        {
+            StartLevel(5);
+            StartPlaying();
+            Hover("bridge");
+            Assert.Equal("Stage 1", Find<Text>("Level/bubble/additional").text);
+            ClickObject("bridge");
+            Assert.True(Host.RunUntil(() => LevelObject("bridge").CurrentStateData.StateName == "settle", 600, 0.1f));
+            Assert.Equal(6, Count(LevelScene.Food));
+
+            Host.Run(1f, 0.1f);
+            Assert.Equal(0.5f, LevelObject("bridge").CurrentStateData.Transition.Progress, 1);
+            Assert.True(Host.RunUntil(() => LevelObject("bridge").CurrentStateData == null, 20, 0.1f));
+        }
+
+        [Fact]
+        public void AWorkerMansTheMilitaryTentAndItsMilitiaRelievesHim()
+        {
+            StartLevel(5);
+            StartPlaying();
+            ClickObject("tent");
+            Assert.True(Host.RunUntil(() => IsActive("Level/tent/militia"), 600, 0.1f));
+            Assert.Contains(Object.FindObjectsOfType<Worker>(), w => w.StateMachine.CurrentState is BuildingWorkingState);
+
+            Host.Run(2f, 0.1f);
+            ClickObject("tent");
+            Assert.True(Host.RunUntil(() => !IsActive("Level/tent/militia"), 600, 0.1f));
+            Assert.DoesNotContain(Object.FindObjectsOfType<Worker>(), w => w.StateMachine.CurrentState is BuildingWorkingState);
+        }
+
+        [Fact]
         public void TheLampTurnsItsDucksTheSawmillRunsDryAndItemsShowTheirCount()
         {
             StartLevel(5);

@@ -37,7 +37,7 @@ namespace game
         protected override void OnWorkerArrived(IWorker worker)
         {
             IsWorkTarget = false;
-            if (worker.WorkerType == E_PEOPLE_TYPE.PLAYER)
+            if (worker.WorkerType == E_PEOPLE_TYPE.E_WORKER)
             {
                 //switch workers and states
                 _worker = worker;

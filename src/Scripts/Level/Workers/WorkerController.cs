@@ -42,7 +42,7 @@ namespace Interactable
       InitListeners();
     }
 
-    public void StartWorking()
+    public virtual void StartWorking()
     {
       if (WorkCoroutine == null || _workingTransition != Self.CurrentStateData.Transition)
         WorkCoroutine = StartCoroutine(WorkInProgress());

@@ -38,6 +38,11 @@ namespace Interactable
       ResourcesPerSecond = value;
     }
 
+    // the quest's own Update runs its time states
+    public override void StartWorking()
+    {
+    }
+
     protected override bool IsWorkTarget
     {
       get => false;

@@ -18,8 +18,7 @@ namespace game
         E_FLYING_CARPET,
         E_RAVEN,
         E_MAGIC_BOOK,
-        E_MAIN,
-        PLAYER
+        E_MAIN
     }
 
     public enum E_UPGRADE_TYPE

@@ -34,6 +34,13 @@ namespace game
 
         private void Start()
         {
+            GameController.Instance.GetProfileManager().OnUserProfileChanged.AddListener(ApplyProfileVolumes);
+            ApplyProfileVolumes();
+        }
+
+        // the volumes of the profile that is current
+        private void ApplyProfileVolumes()
+        {
             var profile = GameController.Instance.Profile;
             SetMusicVolume(profile.MusicVolume);
             SetSoundVolume(profile.SoundVolume);

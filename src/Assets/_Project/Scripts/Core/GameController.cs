@@ -56,11 +56,12 @@ namespace game
                 _profileManager.SaveCurrentProfile();
         }
 
+        // a folder of the player's data, with its separator at the end, as its callers read it
         private static string GetFolder(string name)
         {
             string path = Path.Combine(Application.persistentDataPath, name);
             Directory.CreateDirectory(path);
-            return path;
+            return path + Path.DirectorySeparatorChar;
         }
 
         public CSceneManager GetSceneManager() => _sceneManager ? _sceneManager : _sceneManager = GetComponent<CSceneManager>();
