@@ -373,9 +373,7 @@ namespace Example
         private static void BuildSpecials(GameObject level)
         {
             // the flying carpet lives on its base and brings what it gathers there
-            var carpetBase = Workplace(level, "carpet_base", "carpet_base", RoadPoints[1] + new Vector3(0f, -2f));
-            Object.DestroyImmediate(carpetBase.GetComponent<WorkerController>());
-            carpetBase.gameObject.AddComponent<CarpetWorkplaceController>();
+            var carpetBase = Workplace<CarpetWorkplaceController>(level, "carpet_base", "carpet_base", RoadPoints[1] + new Vector3(0f, -2f));
             var carpet = Character(Child(carpetBase.gameObject, "carpet", carpetBase.transform.position));
             var carpetWorker = carpet.AddComponent<CarpetWorker>();
             Host.SetField(carpetWorker, "_workerType", E_PEOPLE_TYPE.E_FLYING_CARPET);
@@ -391,16 +389,13 @@ namespace Example
                 State("pick", 1f, E_PEOPLE_TYPE.E_RAVEN, income: Resources((Mana, 2))));
 
             // a well drawn twice, its sprite following its state, and a workshop worked in until called off
-            var well = Workplace(level, "well", "well", RoadPoints[1] + new Vector3(0f, 1f),
+            var well = Workplace<RepeatWorkerController>(level, "well", "well", RoadPoints[1] + new Vector3(0f, 1f),
                 State("draw", 1f, E_PEOPLE_TYPE.E_WORKER, "pick", income: Resources((Food, 1)), incomeAtOnce: true));
-            Object.DestroyImmediate(well.GetComponent<WorkerController>());
-            well.gameObject.AddComponent<RepeatWorkerController>().RepeatCount = 2;
+            well.GetComponent<RepeatWorkerController>().RepeatCount = 2;
             var sprites = well.transform.Find("image").gameObject.AddComponent<StatesSpritesMap>();
             sprites.Map = new StateNameToSpriteDict { { "draw", Food } };
             sprites.ExecOnStart = true;
-            var workshop = Workplace(level, "workshop", "factory", RoadPoints[2] + new Vector3(1f, -1f), State("work", 0f, E_PEOPLE_TYPE.E_WORKER));
-            Object.DestroyImmediate(workshop.GetComponent<WorkerController>());
-            workshop.gameObject.AddComponent<BuildingWorkerController>();
+            var workshop = Workplace<BuildingWorkerController>(level, "workshop", "factory", RoadPoints[2] + new Vector3(1f, -1f), State("work", 0f, E_PEOPLE_TYPE.E_WORKER));
             Child(workshop.gameObject, "icon", workshop.transform.position).AddComponent<SpriteRenderer>().gameObject.AddComponent<BuildingIcon>();
 
             // a pig that wanders in its pen, a path with points half a step apart off the house's end of the road,
@@ -457,18 +452,16 @@ namespace Example
             Ui.Add<Image>("fill", bar.gameObject);
 
             // the bridge: a worker lays it for a food a second, then it settles for two seconds by itself
-            var bridge = Workplace(level, "bridge", "bridge", new Vector3(0.5f, -1.5f),
+            var bridge = Workplace<QuestWorkerController>(level, "bridge", "bridge", new Vector3(0.5f, -1.5f),
                 State("lay", 0f, E_PEOPLE_TYPE.E_WORKER, "build", price: Resources((Food, 4))),
                 State("settle", 2f, E_PEOPLE_TYPE.E_TIME, price: Resources((Food, 4))));
-            Object.DestroyImmediate(bridge.GetComponent<WorkerController>());
             Child(bridge.gameObject, "offset1", bridge.transform.position + new Vector3(0f, 0.5f));
             var icon = Host.NewPrefab("workplace_icon");
             Child(icon, "image", Vector3.zero).AddComponent<SpriteRenderer>();
-            bridge.gameObject.AddComponent<QuestWorkerController>().WorkplaceIconPrefab = icon.AddComponent<WorkplaceIcon>();
+            bridge.GetComponent<QuestWorkerController>().WorkplaceIconPrefab = icon.AddComponent<WorkplaceIcon>();
 
             // the military tent: a worker mans it, and its militia fights the enemies in its reach until called back
-            var tent = Workplace(level, "tent", "tent", new Vector3(3f, -1.5f), State("guard", 0f, E_PEOPLE_TYPE.E_WORKER));
-            Object.DestroyImmediate(tent.GetComponent<WorkerController>());
+            var tent = Workplace<MilitaryTent>(level, "tent", "tent", new Vector3(3f, -1.5f), State("guard", 0f, E_PEOPLE_TYPE.E_WORKER));
             Child(tent.gameObject, "icon", tent.transform.position).AddComponent<SpriteRenderer>().gameObject.AddComponent<BuildingIcon>();
             var border = Child(tent.gameObject, "border", tent.transform.position).AddComponent<SpriteRenderer>();
             border.sprite = Food;
@@ -479,7 +472,7 @@ namespace Example
             Host.SetField(militiaWorker, "_config", new WorkerConfig { IdleWaitTime = 1f });
             // the militia wakes with the level, and goes into the tent as the level starts
             level.GetComponent<CLevelConfig>().StartLevelEvent.AddListener(() => militia.SetActive(false));
-            var military = tent.gameObject.AddComponent<MilitaryTent>();
+            var military = tent.GetComponent<MilitaryTent>();
             military.AttackRadius = 3f;
             military.BorderRenderer = border;
             military.TentHotspotGameObject = tent.gameObject;
@@ -564,15 +557,8 @@ namespace Example
 
         public static GameObject WorkerPrefab()
         {
-            var worker = Host.NewPrefab("worker");
-            worker.AddComponent<CharacterStateMachine>();
-            worker.AddComponent<game.CharacterController>();
-            worker.AddComponent<SphereCollider>().radius = 0.3f;
-            var image = new GameObject("image");
-            image.transform.SetParent(worker.transform, false);
-            image.AddComponent<Animator>();
-            image.AddComponent<AnimationHelper>();
-            image.AddComponent<SpriteRenderer>();
+            var worker = Character(Host.NewPrefab("worker"));
+            worker.transform.Find("image").gameObject.AddComponent<AnimationHelper>();
             var w = worker.AddComponent<Worker>();
             Host.SetField(w, "_workerType", E_PEOPLE_TYPE.E_WORKER);
             Host.SetField(w, "_config", new WorkerConfig { IdleWaitTime = 1f });
@@ -580,13 +566,14 @@ namespace Example
         }
 
         // an object the player clicks: its states, its click area, its image that lights up, its workplace
-        public static InteractableObject Workplace(GameObject level, string name, string tag, Vector3 position, params StateData[] states)
+        public static InteractableObject Workplace(GameObject level, string name, string tag, Vector3 position, params StateData[] states) =>
+            Workplace<WorkerController>(level, name, tag, position, states);
+
+        // the same with a workplace of its own kind
+        private static InteractableObject Workplace<T>(GameObject level, string name, string tag, Vector3 position, params StateData[] states) where T : WorkerController
         {
-            var go = new GameObject(name);
-            go.transform.SetParent(level.transform, false);
-            go.transform.position = position;
-            var io = InteractableParts(go, tag, states);
-            go.AddComponent<WorkerController>();
+            var io = InteractableParts(Child(level, name, position), tag, states);
+            io.gameObject.AddComponent<T>();
             return io;
         }
 

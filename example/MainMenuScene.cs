@@ -1,3 +1,4 @@
+using System.Linq;
 using game;
 using UnityEngine;
 using UnityEngine.UI;
@@ -155,7 +156,7 @@ namespace Example
             Host.RegisterResource("Walkthroughs/Level_1", () => Walkthrough(1, "Goal_food", 30));
             Host.RegisterResource("Walkthroughs/Level_2", () => Walkthrough(2, "Goal_gold", 50));
             // the example's other levels, each with the goal of 3 gold
-            foreach (int level in new[] { 3, 4, 5, 6, 46, 61 })
+            foreach (int level in LevelScene.Numbers.Where(level => level > 2))
                 Host.RegisterResource("Walkthroughs/Level_" + level, () => Walkthrough(level, "Goal_gold", 3));
         }
 
