@@ -64,13 +64,20 @@ namespace Game.Tests
         // profiles saved by an earlier run of the game; the last is the one used last, and gets the stats given
         protected static void SavedProfiles(params string[] names) => SavedProfile(names, new LevelStatistics[0]);
 
-        protected static void SavedProfile(string[] names, params LevelStatistics[] stats)
+        protected static void SavedProfile(string[] names, params LevelStatistics[] stats) =>
+            SavedProfile(gc =>
+            {
+                foreach (var level in stats)
+                    gc.Profile.SetLevelStats(level.LevelNumber, level);
+            }, names);
+
+        // profiles saved by an earlier run of the game; the last is the one used last, and was left as given
+        protected static void SavedProfile(Action<GameController> leftAs, params string[] names)
         {
             var gc = StartScenes.BuildGameController().GetComponent<GameController>();
             foreach (var name in names)
                 gc.GetProfileManager().CreateProfile(name);
-            foreach (var level in stats)
-                gc.Profile.SetLevelStats(level.LevelNumber, level);
+            leftAs(gc);
             Host.Quit();
             Host.Reset();
         }

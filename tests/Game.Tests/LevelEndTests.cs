@@ -144,11 +144,7 @@ namespace Game.Tests
         [Fact]
         public void HintsOffInTheProfileKeepTheTutorialAway()
         {
-            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
-            gc.GetProfileManager().CreateProfile("Anna");
-            gc.Profile.IsHintsEnabled = false;
-            Host.Quit();
-            Host.Reset();
+            SavedProfile(gc => gc.Profile.IsHintsEnabled = false, "Anna");
             LoadLevel(2);
 
             Assert.False(IsActive("Level/tutorial"));
@@ -204,11 +200,7 @@ namespace Game.Tests
             Assert.Equal(1, timer.CurrentMedal);
             Host.Reset();
 
-            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
-            gc.GetProfileManager().CreateProfile("Anna");
-            gc.GetProfileManager().SetDifficulty(DIFFICULTY_NAMES.EASY);
-            Host.Quit();
-            Host.Reset();
+            SavedProfile(gc => gc.GetProfileManager().SetDifficulty(DIFFICULTY_NAMES.EASY), "Anna");
             LoadLevel(1);
             Assert.Equal(new[] { 165f, 99f, 66f }, CLevelController.Instance.GetLevelConfig().GetLevelTimings().Select(t => (float)System.Math.Round(t, 1)));
             Host.SetMouseButton(0, true);

@@ -74,11 +74,7 @@ namespace Game.Tests
         [Fact]
         public void TheFieldsBonusShortensTheFieldsCooldown()
         {
-            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
-            gc.GetProfileManager().CreateProfile("Anna");
-            gc.Profile.ActivateBonus(BonusTypes.FIELDS_COOLDOWN_DOWN);
-            Host.Quit();
-            Host.Reset();
+            SavedProfile(gc => gc.Profile.ActivateBonus(BonusTypes.FIELDS_COOLDOWN_DOWN), "Anna");
             LoadLevel(6);
 
             Assert.Equal(5f, LevelObject("field").StatesApi.GetStateByName("cooldown").WorkTime);
