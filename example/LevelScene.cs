@@ -196,6 +196,8 @@ namespace Example
                 Ui.Add<Image>("medal_" + medal, result.MedalTransform.gameObject).enabled = false;
             Ui.ResultButtons(result.gameObject, nav);
 
+            // the menu button first: its Esc check runs before the open menu's own, which closes it
+            var menuButton = Ui.Button("menu_button", level, null);
             var hud = level.AddComponent<Panel>();
             var menu = Ui.Panel<Panel>("menu_panel", level, hud);
             menu.PauseTimeWhileOpened = true;
@@ -203,7 +205,7 @@ namespace Example
             Ui.Button("resume_button", menu.gameObject, menu.Close);
             Ui.Button("restart_button", menu.gameObject, nav.RestartCurrentScene).onClick.AddListener(menu.Close);
             Ui.Button("exit_button", menu.gameObject, nav.MoveToLatestMapScene).onClick.AddListener(menu.Close);
-            var menuButton = Ui.Button("menu_button", level, menu.Open);
+            menuButton.onClick.AddListener(menu.Open);
             menuButton.gameObject.AddComponent<InGameMenuButton>().InGameMenuPanel = menu;
         }
 
@@ -462,7 +464,7 @@ namespace Example
 
             // the military tent: a worker mans it, and its militia fights the enemies in its reach until called back
             var tent = Workplace<MilitaryTent>(level, "tent", "tent", new Vector3(3f, -1.5f), State("guard", 0f, E_PEOPLE_TYPE.E_WORKER));
-            Child(tent.gameObject, "icon", tent.transform.position).AddComponent<SpriteRenderer>().gameObject.AddComponent<BuildingIcon>();
+            Child(tent.gameObject, "icon", tent.transform.position).AddComponent<SpriteRenderer>().gameObject.AddComponent<BuildingIcon>().Darken();
             var border = Child(tent.gameObject, "border", tent.transform.position).AddComponent<SpriteRenderer>();
             border.sprite = Food;
             var militia = Character(Child(tent.gameObject, "militia", tent.transform.position));

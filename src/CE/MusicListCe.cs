@@ -34,7 +34,7 @@ namespace game
 
         public void GoToFolder()
         {
-            System.Diagnostics.Process.Start(GameController.Instance.AudioSavePath);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(GameController.Instance.AudioSavePath) { UseShellExecute = true });
         }
 
         private void Awake()

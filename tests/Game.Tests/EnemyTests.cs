@@ -4,6 +4,7 @@ using Example;
 using game;
 using Interactable;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -90,6 +91,8 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => IsActive("Level/trap/trap_release"), 600, 0.1f));
             Assert.Single(units.GetWorkers());
             var trapped = Object.FindObjectsOfType<Worker>().Single(w => w.StateMachine.CurrentState is WorkerTrappedState);
+            Hover("trap/trap_release");
+            Assert.Equal("Trap", Find<Text>("Level/bubble/title").text);
 
             ClickObject(Find<Transform>("Level/trap/trap_release").gameObject);
             Assert.True(Host.RunUntil(() => !(trapped.StateMachine.CurrentState is WorkerTrappedState), 600, 0.1f));

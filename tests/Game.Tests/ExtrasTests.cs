@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Example;
 using game;
 using UnityEngine;
@@ -253,6 +255,28 @@ namespace Game.Tests
             Host.Frame();
         }
 
+        // the folder the system's opener is asked to open as the button is clicked: a recording xdg-open first on the PATH
+        private string OpenedFolder(string button)
+        {
+            var bin = Directory.CreateDirectory(Path.Combine(DataPath, "bin")).FullName;
+            var opened = Path.Combine(DataPath, "opened");
+            var opener = Path.Combine(bin, "xdg-open");
+            File.WriteAllText(opener, $"#!/bin/sh\nprintf %s \"$1\" > '{opened}.tmp' && mv '{opened}.tmp' '{opened}'\n");
+            File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+            try
+            {
+                Click(button);
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(opened), 5000));
+                return File.ReadAllText(opened);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
         [Fact]
         public void AWallpapersPreviewLoadsItAndEachSizeIsSavedToTheImagesFolder()
         {
@@ -271,6 +295,7 @@ namespace Game.Tests
             Assert.True(Find<Button>("Canvas/wallpaper_view/set_button").enabled);
             Toggle("Canvas/wallpaper_view/toggle_5x4", true);
             Assert.Equal(new[] { "wallpaper_2_16x9.jpg", "wallpaper_2_5x4.jpg" }, Directory.GetFiles(gc.ImagesSavePath).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.Equal(gc.ImagesSavePath, OpenedFolder("Canvas/wallpaper_view/folder_button"));
 
             Click("Canvas/wallpaper_view/close_button");
             Click("Canvas/wallpaper_1");
@@ -310,6 +335,7 @@ namespace Game.Tests
             Assert.True(File.Exists(Path.Combine(gc.AudioSavePath, "The map.mp3")));
             Assert.True(IsActive("Canvas/music/track_2/saved"));
             Assert.False(IsActive("Canvas/music/track_1/saved"));
+            Assert.Equal(gc.AudioSavePath, OpenedFolder("Canvas/music/folder_button"));
         }
 
         [Fact]

@@ -93,14 +93,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheInGameMenuPausesTimeAndSoundResumesAndRestartsTheLevel()
+        public void TheInGameMenuPausesTimeAndSoundEscClosesItResumesAndRestartsTheLevel()
         {
             StartLevel();
             PressKey(KeyCode.Escape);
             Assert.True(IsActive("Level/menu_panel"));
             Assert.Equal(0f, Time.timeScale);
             Assert.True(AudioListener.pause);
+            // Esc again closes it, and time runs
+            PressKey(KeyCode.Escape);
+            Assert.False(IsActive("Level/menu_panel"));
+            Assert.Equal(1f, Time.timeScale);
 
+            PressKey(KeyCode.Escape);
             Click("Level/menu_panel/resume_button");
             Assert.False(IsActive("Level/menu_panel"));
             Assert.Equal(1f, Time.timeScale);

@@ -98,5 +98,25 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => LevelObject("house").CurrentStateData == null, 600, 0.05f));
             Assert.Equal(3, Count(LevelScene.Gold));
         }
+
+        [Fact]
+        public void EveryObjectAPlayerCanHoverInTheLevelsShowsItsNameInTheBubble()
+        {
+            var gc = StartLevel();
+            foreach (int number in LevelScene.Numbers)
+            {
+                gc.GetSceneManager().LoadLevel(number);
+                Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + number, 200);
+                Host.Run(3f, 0.05f);
+                StartPlaying();
+                foreach (var target in Object.FindObjectsOfType<InteractableObject>())
+                {
+                    // one pointer enter a frame reaches the objects
+                    Host.Frame();
+                    Hover(target.name);
+                    Assert.NotEqual(target.name, Find<Text>("Level/bubble/title").text);
+                }
+            }
+        }
     }
 }

@@ -96,13 +96,18 @@ namespace Game.Tests
         {
             StartLevel(5);
             StartPlaying();
+            // the empty tent's icon is dark, lit while a worker mans it
+            var icon = Find<BuildingIcon>("Level/tent/icon");
+            Assert.Equal(icon.DarkenColor, icon.GetComponent<SpriteRenderer>().color);
             ClickObject("tent");
             Assert.True(Host.RunUntil(() => IsActive("Level/tent/militia"), 600, 0.1f));
             Assert.Contains(Object.FindObjectsOfType<Worker>(), w => w.StateMachine.CurrentState is BuildingWorkingState);
+            Assert.Equal(icon.LightenColor, icon.GetComponent<SpriteRenderer>().color);
 
             Host.Run(2f, 0.1f);
             ClickObject("tent");
             Assert.True(Host.RunUntil(() => !IsActive("Level/tent/militia"), 600, 0.1f));
+            Assert.Equal(icon.DarkenColor, icon.GetComponent<SpriteRenderer>().color);
             Assert.DoesNotContain(Object.FindObjectsOfType<Worker>(), w => w.StateMachine.CurrentState is BuildingWorkingState);
         }
 

@@ -3,6 +3,7 @@ using Example;
 using game;
 using Interactable;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -51,6 +52,8 @@ namespace Game.Tests
             Assert.False(IsActive("Level/speed_altar/indicator/blocked"));
             Assert.True(IsActive("Level/field/drought_holder/drought"));
             Host.Run(0.5f, 0.1f);
+            Hover("field/drought_holder/drought");
+            Assert.Equal("Drought", Find<Text>("Level/bubble/title").text);
             Assert.Equal(20f, field.StatesApi.GetStateByName("cooldown").WorkTime);
 
             Host.Run(5f, 0.1f);

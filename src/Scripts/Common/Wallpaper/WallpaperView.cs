@@ -62,7 +62,7 @@ namespace game
         
         public void GoToFolder()
         {
-            Process.Start(GameController.Instance.ImagesSavePath);
+            Process.Start(new ProcessStartInfo(GameController.Instance.ImagesSavePath) { UseShellExecute = true });
         }
         
         private void Awake()
