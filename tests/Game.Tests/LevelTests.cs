@@ -23,7 +23,12 @@ namespace Game.Tests
         protected static GameController LoadLevel(int number)
         {
             StartScenes.Register();
-            var gc = StartScenes.BuildGameController().GetComponent<GameController>();
+            return LoadLevel(StartScenes.BuildGameController().GetComponent<GameController>(), number);
+        }
+
+        // the level loaded through the game's scene manager, its start waited for
+        protected static GameController LoadLevel(GameController gc, int number)
+        {
             gc.GetSceneManager().LoadLevel(number);
             Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + number, 200);
             Host.Run(3f, 0.05f);
@@ -105,9 +110,7 @@ namespace Game.Tests
             var gc = StartLevel();
             foreach (int number in LevelScene.Numbers)
             {
-                gc.GetSceneManager().LoadLevel(number);
-                Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level_" + number, 200);
-                Host.Run(3f, 0.05f);
+                LoadLevel(gc, number);
                 StartPlaying();
                 foreach (var target in Object.FindObjectsOfType<InteractableObject>())
                 {
