@@ -110,7 +110,7 @@ namespace game
         {
             foreach (var key in resourceList.Keys)
             {
-                this[key] = ContainsKey(key) ? this[key] - resourceList[key] : resourceList[key];
+                this[key] = ContainsKey(key) ? this[key] - resourceList[key] : -resourceList[key];
             }
         }
 

@@ -4,6 +4,7 @@ using Example;
 using game;
 using Interactable;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,11 +22,19 @@ namespace Game.Tests
             bool scared = false;
             Workers.ForEach(w => w.StateMachine.OnStateChanged.AddListener(() => scared |= w.StateMachine.CurrentState is ScaredState));
             ClickObject("tree");
+            Wolf wolf = null;
+            Assert.True(Host.RunUntil(() => (wolf = Object.FindObjectOfType<Wolf>()) != null, 600, 0.1f));
+            // the bubble of the hovered wolf goes where it goes
+            Host.Frame();
+            ExecuteEvents.Execute(wolf.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+            Assert.True(Host.RunUntil(() => wolf.transform.position.y < 0.1f, 600, 0.1f));
+            Host.Frame();
+            Assert.Equal((Vector2)wolf.transform.position, (Vector2)Find<Transform>("Level/bubble").position);
+
             Assert.True(Host.RunUntil(() => scared, 600, 0.1f));
             Assert.False(LevelObject("tree").CurrentStateData.Transition.InProgress);
             Assert.True(LevelObject("tree").CurrentStateData.Transition.Progress > 0f);
 
-            var wolf = Object.FindObjectOfType<Wolf>();
             IEnemy defeated = null;
             CLevelController.Instance.OnEnemyDefeated.AddListener(e => defeated = e);
             ClickObject(wolf.gameObject);
@@ -158,6 +167,11 @@ namespace Game.Tests
             road.Points[2].Property = "portal_point";
             Assert.Null(road.GetRoadDangerousPoint(road.Points[0], road.Points[3]));
             Assert.Same(road.Points[2], road.GetRoadDangerousPoint(road.Points[0], road.Points[3], true));
+
+            // a point the road no longer reaches is no safe way either
+            road.Points[2].Neighbours.Remove(road.Points[4]);
+            road.Points[4].Neighbours.Remove(road.Points[2]);
+            Assert.Same(road.Points[5], road.GetRoadDangerousPoint(road.Points[0], road.Points[5]));
         }
 
         [Fact]

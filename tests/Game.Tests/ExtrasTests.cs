@@ -27,7 +27,7 @@ namespace Game.Tests
 
             Assert.True(IsActive("Canvas/select_panel"));
             Assert.False(IsActive("Canvas/lumbercamp_speed_up"));
-            Assert.Equal("31070/25500", Find<Text>("Canvas/progress/text").text);
+            Assert.Equal("31095/25500", Find<Text>("Canvas/progress/text").text);
             Assert.False(Find<Button>("Canvas/select_panel/ok_button").interactable);
             Click("Canvas/select_panel/choice_0");
             Assert.Equal("Trees are chopped twice as fast.", Find<Text>("Canvas/select_panel/description").text);
@@ -40,7 +40,7 @@ namespace Game.Tests
             Assert.Equal(1, gc.Profile.BonusLevel);
             Assert.False(IsActive("Canvas/select_panel"));
             Assert.True(IsActive("Canvas/lumbercamp_speed_up"));
-            Assert.Equal("31070/102000", Find<Text>("Canvas/progress/text").text);
+            Assert.Equal("31095/102000", Find<Text>("Canvas/progress/text").text);
             Host.Run(2.5f, 0.1f);
             Assert.False(IsActive("Canvas/select_panel"));
 

@@ -22,13 +22,15 @@ namespace Game.Tests
 
             Assert.True(IsActive("Level/result_panel"));
             Assert.Equal("Level 1", Find<Text>("Level/result_panel/title").text);
-            Assert.Equal("Total: 11070", Find<Text>("Level/result_panel/score").text);
+            // all that came in counts, the wood spent on the house too: 10 food, the sandwatch, 5 wood, 3 gold
+            Assert.Equal("19", Find<Text>("Level/result_panel/resources").text);
+            Assert.Equal("Total: 11095", Find<Text>("Level/result_panel/score").text);
             Assert.True(Find<Image>("Level/result_panel/medals/medal_3").enabled);
             var stats = gc.Profile.GetLevelStats(1);
             Assert.Equal(3, stats.Medal);
-            Assert.Equal(11070, stats.BestScore);
+            Assert.Equal(11095, stats.BestScore);
             Assert.Equal(1, stats.CompleteCount);
-            Assert.Equal(11070, gc.Profile.TotalScore);
+            Assert.Equal(11095, gc.Profile.TotalScore);
             Assert.Equal($"0:{(int)stats.LastCompleteTime:00}", Find<Text>("Level/result_panel/time").text);
 
             Click("Level/result_panel/continue_button");
@@ -231,6 +233,11 @@ namespace Game.Tests
             Assert.Equal(80f, stats.LastCompleteTime);
             Assert.Equal(3, stats.Medal);
             Assert.Equal(2, stats.CompleteCount);
+
+            // a better score counts as one improvement: the same score again starts the count over
+            result.Show(new LevelData { ResourcesCollected = 200, Medal = 2 });
+            result.Show(new LevelData { ResourcesCollected = 200, Medal = 2 });
+            Assert.Equal(1, gc.Profile.GetIntParam("score-improve-count"));
         }
     }
 }

@@ -184,6 +184,7 @@ namespace Game.Tests
             var sum = list + LevelScene.Resources((LevelScene.Wood, 2));
             Assert.Equal(2, sum[LevelScene.Wood]);
             Assert.Equal(0, list[LevelScene.Wood]);
+            Assert.Equal(-2, (list - LevelScene.Resources((LevelScene.Wood, 2)))[LevelScene.Wood]);
         }
     }
 }

@@ -164,7 +164,7 @@ namespace game
                 return;
             }
 
-            _bubbleRectTransform.position = new Vector3(_bubbleInfo.Position.x, _bubbleInfo.Position.y, -25);
+            _bubbleRectTransform.position = new Vector3(_bubbleRectTransform.position.x, _bubbleRectTransform.position.y, -25);
             var position = _bubbleRectTransform.anchoredPosition;
             var uiMinSize = transform.parent.GetComponent<RectTransform>().sizeDelta / 2f;
             if (position.y + _bubbleRectTransform.sizeDelta.y + 80 >= uiMinSize.y)

@@ -72,6 +72,7 @@ namespace game
                     var scoreImproveCount = _gc.Profile.GetIntParam("score-improve-count");
                     var scoreImprAward = GameController.Instance.GetAwardsController().GetAwardInfo(AwardType.IMPROVE_RESULTS_X);
                     scoreImproveCount++;
+                    _gc.Profile.SetIntParam("last-level-score", stats.LastScore);
                     
                     if (scoreImprAward != null && scoreImproveCount >= scoreImprAward.CollectableAmount)
                     {

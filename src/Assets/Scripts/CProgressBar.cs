@@ -33,6 +33,7 @@ namespace game
 
         private void Awake()
         {
+            _baseColor = Image.color;
             if (!ManualMode)
             {
                 Image.fillAmount = 0;

@@ -14,21 +14,21 @@ namespace game {
         protected override Vector3 GetRandomPoint(Rect rectangle) {
             float probe = Random.Range(0f, (rectangle.width + rectangle.height) * 2f);
             if(probe < rectangle.width) {
-                return new Vector3(probe, rectangle.yMax);
+                return new Vector3(rectangle.xMin + probe, rectangle.yMax);
             }
             probe -= rectangle.width;
 
             if (probe < rectangle.height) {
-                return new Vector3(rectangle.xMax, probe);
+                return new Vector3(rectangle.xMax, rectangle.yMin + probe);
             }
             probe -= rectangle.height;
 
             if (probe < rectangle.width) {
-                return new Vector3(probe, rectangle.yMin);
+                return new Vector3(rectangle.xMin + probe, rectangle.yMin);
             }
             probe -= rectangle.width;
 
-            return new Vector3(rectangle.xMin, probe);
+            return new Vector3(rectangle.xMin, rectangle.yMin + probe);
         }
     }
 }

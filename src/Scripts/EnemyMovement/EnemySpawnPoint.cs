@@ -171,6 +171,7 @@ namespace game
             if (SpawnAnimator != null)
             {
                 var animationCallback = SpawnAnimator.GetComponent<AnimationCallback>().CallbackEvent;
+                animationCallback.RemoveListener(SpawnEnemy);
                 animationCallback.AddListener(SpawnEnemy);
                 SpawnAnimator.Play("Spawn");
                 yield return null;

@@ -131,6 +131,9 @@ namespace game
         public Point GetRoadDangerousPoint(Point from, Point to, bool isEnemy = false)
         {
             var path = GetPath(from, to);
+            if (path.Count == 0)
+                return to;
+
             var index = GetRoadDangerousPointIndex(path, isEnemy);
             if (index < 0)
                 return null;

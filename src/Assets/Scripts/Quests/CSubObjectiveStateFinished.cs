@@ -13,6 +13,8 @@ namespace game
         public int TargetCount;
         public bool CanRollback;
 
+        private readonly HashSet<StateData> _finishedStates = new HashSet<StateData>();
+
         public override int InEditorCounter => TargetCount > 0 ? TargetCount : TargetObjects.Count;
 
         public override void Init(CObjective cObjective)
@@ -27,7 +29,7 @@ namespace game
                 {
                     obj.StatesApi.OnNewCurrentState.AddListener(stateInfo =>
                     {
-                        if (stateInfo.State.StateName == TargetStateName)
+                        if (stateInfo.State.StateName == TargetStateName && _finishedStates.Remove(stateInfo.State))
                             IncreaseCounter();
                     });
                 }
@@ -40,6 +42,7 @@ namespace game
 
             transition.OnTransitionFinished.AddListener(t =>
             {
+                _finishedStates.Add(t.State);
                 DecreaseCounter();
                 if (Counter == 0)
                     Complete();

@@ -544,8 +544,6 @@ namespace game
 			_levelData.BuildingsBuild = CalcBuiltBuildings();
 			_levelData.UpgradesCount = CalcUpgradesCount();
 
-			_levelData.ResourcesCollected = Resources.Sum(r => r.Value);
-			
 			_levelResultPanel.Show(_levelData);
 		}
 		

@@ -85,6 +85,7 @@ namespace Interactable
 				Income = ReflectionHelper.DeepCopy(Income),
 				RequiredWorkers = ReflectionHelper.DeepCopy(RequiredWorkers),
 				WorkTime = WorkTime,
+				_initialDuration = _initialDuration,
 				Interaction = new Interaction
 				{
 					StartInteraction = ReflectionHelper.DeepCopy(Interaction.StartInteraction),

@@ -15,8 +15,11 @@ namespace game
 
         public void Shake(float time)
         {
-            _originalPos = transform.localPosition;
-            StartCoroutine(CameraShake(time));
+            if (_cameraShakeCoroutine != null)
+                StopCoroutine(_cameraShakeCoroutine);
+            else
+                _originalPos = transform.localPosition;
+            _cameraShakeCoroutine = StartCoroutine(CameraShake(time));
         }
 
         IEnumerator CameraShake(float time)
@@ -26,11 +29,12 @@ namespace game
                 time -= Time.deltaTime;
                 float offsetX = Random.Range(-1f, 1f) * Magnitude;
                 float offsetY = Random.Range(-1f, 1f) * Magnitude;
-                transform.localPosition = new Vector3(offsetX, offsetY, _originalPos.z);
+                transform.localPosition = new Vector3(_originalPos.x + offsetX, _originalPos.y + offsetY, _originalPos.z);
                 yield return null;
             }
 
             transform.localPosition = _originalPos;
+            _cameraShakeCoroutine = null;
         }
 
         

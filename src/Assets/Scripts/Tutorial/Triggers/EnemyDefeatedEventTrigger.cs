@@ -13,7 +13,7 @@ namespace game
 
         private void OnEnemyDefeated(IEnemy enemy)
         {
-            if (IsTriggered)
+            if (IsTriggered || enemy.Config.Type != Type)
             {
                 return;
             }

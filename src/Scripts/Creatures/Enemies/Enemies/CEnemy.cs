@@ -365,7 +365,7 @@ namespace game
                 return;
             }
 
-            if (CharacterController.StateMachine.CurrentState.GetType() != typeof(EnemyAnimatedScareState))
+            if (CharacterController.StateMachine.CurrentState.GetType() == typeof(EnemyAnimatedScareState))
             {
                 ScareWorkers();
             }

@@ -43,7 +43,7 @@ namespace game
                 return;
             }
 
-            if (gameObject.activeSelf && _weatherType != WeatherTypes.BREAK)
+            if (gameObject.activeSelf && weatherType != _weatherType)
             {
                 Deactivate();
                 _interactableObject.CancelInteraction();

@@ -89,7 +89,7 @@ namespace game
             if (_characterController.StateMachine.CurrentState.GetType() == typeof(MovingToWorkState) ||
                 _characterController.StateMachine.CurrentState.GetType() == typeof(FlyingToWork))
             {
-                StateMachine.SetState(new IdleState(this));
+                ToDefaultState();
             }
         }
 

@@ -47,7 +47,7 @@ namespace game
 
         private void Update()
         {
-            _uc.GetWorkersInZone(BorderRenderer.transform.position, ZoneRadius, E_PEOPLE_TYPE.E_WORKER).ForEach(worker =>
+            _uc.GetWorkersInZone((BorderRenderer != null ? BorderRenderer.transform : transform).position, ZoneRadius, E_PEOPLE_TYPE.E_WORKER).ForEach(worker =>
             {
                 if (IsEnt)
                 {

@@ -29,6 +29,7 @@ namespace game
                     null)
                 {
                     _enemy.PatrolIndex = 0;
+                    yield return null;
                     continue;
                 }
 
