@@ -55,12 +55,15 @@ namespace CardGame
             {
                 stats.Counter1 = data.Counter1;
             }
-            stats.LastCompleteTime = data.LevelTime;
-            if (stats.BestCompleteTime.Equals(0f) || stats.BestCompleteTime > data.LevelTime)
+            if (data.Win)
             {
-                stats.BestCompleteTime = data.LevelTime;
+                stats.LastCompleteTime = data.LevelTime;
+                if (stats.BestCompleteTime.Equals(0f) || stats.BestCompleteTime > data.LevelTime)
+                {
+                    stats.BestCompleteTime = data.LevelTime;
+                }
+                ++stats.CompleteCount;
             }
-            ++stats.CompleteCount;
             gc.Profile.SetLevelStats(currentLevel, stats);
 
             var thisPanel = GetComponent<game.Panel>();

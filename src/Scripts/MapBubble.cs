@@ -61,7 +61,7 @@ namespace game
             _puzzleOk = _puzzle.GetChildGameObject("ok");
 
             _completeCountText = _bubbleBody.GetChildGameObject("complete_count").GetComponent<Text>();
-            string[] countArr = _textReplaceController.GetTextByKey("Complete_count").Split(new[] { "#p" }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] countArr = _textReplaceController.GetTextByKey("Complete_count").Split(new[] { "#p" }, System.StringSplitOptions.None);
             _bubbleBody.GetChildGameObject("complete_prefix").GetComponent<Text>().text = countArr.Length > 0 ? countArr[0] : "";
             _bubbleBody.GetChildGameObject("complete_postfix").GetComponent<Text>().text = countArr.Length > 1 ? countArr[1] : "";
 

@@ -121,13 +121,13 @@ namespace Game.Tests
 
         private static GridCell Cell(string grid, int x, int y) => Find<GridCell>($"Canvas/{grid}/cell_{x}_{y}");
 
-        // the player drags a ship from its dock and lets it go over a cell
+        // the player drags a ship from its dock and lets it go over a cell, or over nothing
         private static void DragShip(int length, GridCell onto)
         {
             var dock = Find<ShipDeployUi>("Canvas/dock_" + length);
             var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = dock.gameObject } };
             ExecuteEvents.Execute(dock.gameObject, data, ExecuteEvents.beginDragHandler);
-            data.pointerCurrentRaycast = new RaycastResult { gameObject = onto.gameObject, worldPosition = onto.transform.position };
+            data.pointerCurrentRaycast = onto == null ? new RaycastResult() : new RaycastResult { gameObject = onto.gameObject, worldPosition = onto.transform.position };
             ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
             Host.Frame();
         }
@@ -141,6 +141,8 @@ namespace Game.Tests
 
         private static void DeployTheFleet()
         {
+            DragShip(1, null);
+            Assert.Equal("4", Find<Text>("Canvas/dock_1/count").text);
             foreach (var (length, x, y) in Fleet)
             {
                 DragShip(length, Cell("player_grid", x, y));

@@ -145,6 +145,15 @@ namespace Game.Tests
             Assert.Equal("These profiles are damaged and have been removed: Anna", Find<Text>("Canvas/message_panel/message").text);
             Assert.Empty(gc.GetProfileManager().CommonGameData.ProfileNames);
             Assert.False(File.Exists(Path.Combine(gc.AppDataPath, "Anna.dat")));
+
+            // the list of profiles cut short by a save that was broken off: the game starts as for a new player
+            Host.Quit();
+            Host.Reset();
+            var common = Path.Combine(gc.AppDataPath, "common.dat");
+            File.WriteAllBytes(common, File.ReadAllBytes(common).Take(10).ToArray());
+            gc = StartMainMenu();
+            Assert.Empty(gc.GetProfileManager().CommonGameData.ProfileNames);
+            Assert.True(IsActive(Create));
         }
     }
 }

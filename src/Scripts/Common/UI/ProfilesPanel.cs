@@ -31,6 +31,11 @@ namespace game
                 OnUserProfileChanged();
         }
 
+        private void OnDestroy()
+        {
+            _profileManager.OnUserProfileChanged.RemoveListener(OnUserProfileChanged);
+        }
+
         private void OnUserProfileChanged()
         {
             _text.text = _textReplaceController.GetTextWithParameter<string>(

@@ -19,6 +19,12 @@ namespace game
             InvokeUiEvent();
         }
 
+        private void OnDestroy()
+        {
+            _profileManager?.OnUserProfileChanged.RemoveListener(InvokeUiEvent);
+            _profileManager?.OnUserDifficultyChanged.RemoveListener(InvokeUiEvent);
+        }
+
         private void InvokeUiEvent()
         {
             var eventStandard = _profileManager.GetLevelStats((int)ELevelList.LEVEL_E_STANDARD);

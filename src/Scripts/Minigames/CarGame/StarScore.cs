@@ -45,7 +45,7 @@ namespace CarGame
 				curentScore = 0;
 			}
 
-			SilverStar.fillAmount = (float) curentScore / NeedToSilver;
+			SilverStar.fillAmount = NeedToSilver > 0 ? (float) curentScore / NeedToSilver : 1f;
 			GoldStar.fillAmount = (float)(curentScore - NeedToSilver) / deltaSilverGold;
 			
 			Count.text = curentScore.ToString();

@@ -174,7 +174,7 @@ namespace Assets.Scripts.Minigames.BattleShips
                     }
                 }
 
-                if (cell == null)
+                if (cell == null || !EnemyGrid.CanPlaceShip(cell, ship.Length, horizontal))
                     return false;
 
                 ship.IsHorizontal = horizontal;

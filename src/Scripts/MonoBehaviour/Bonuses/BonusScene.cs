@@ -118,7 +118,7 @@ namespace game
 
             try
             {
-                string filename = $"NewYankee_Screenshot{DateTime.Now:__dd_MM_yy__hh_mm_ss}.png";
+                string filename = $"NewYankee_Screenshot{DateTime.Now:__dd_MM_yy__HH_mm_ss}.png";
                 var path = Path.Combine(GameController.Instance.ImagesSavePath, filename);
 
                 var screenshot = ScreenCapture.CaptureScreenshotAsTexture();
@@ -135,7 +135,7 @@ namespace game
                 Debug.LogError(e);
                 string errorMessage =
                     GameController.Instance.GetTextReplaceController().GetTextByKey("ErrorScreenshotMessage");
-                StartCoroutine(MessageCoroutine(errorMessage));
+                _messageCoroutine = StartCoroutine(MessageCoroutine(errorMessage));
             }
 
             yield return null; // Wait till screenshot is taken

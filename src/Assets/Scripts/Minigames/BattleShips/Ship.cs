@@ -66,7 +66,7 @@ namespace Assets.Scripts.Minigames.BattleShips
         public void OnEndDrag(PointerEventData eventData)
         {
             _activeImage.raycastTarget = true;
-            var gridCell = eventData.pointerCurrentRaycast.gameObject.GetComponent<GridCell>();
+            var gridCell = eventData.pointerCurrentRaycast.gameObject?.GetComponent<GridCell>();
             if (gridCell != null 
                 && gridCell.MouseEventsEnabled
                 && gridCell.Grid.CanPlaceShip(gridCell, Length, IsHorizontal))
@@ -79,7 +79,7 @@ namespace Assets.Scripts.Minigames.BattleShips
             else
             {
                 //return to shipdeployui
-                var deployUI = eventData.pointerCurrentRaycast.gameObject.GetComponentInParent<ShipDeployUi>();
+                var deployUI = eventData.pointerCurrentRaycast.gameObject?.GetComponentInParent<ShipDeployUi>();
                 if (deployUI != null 
                     && deployUI == _deployUi)
                 {

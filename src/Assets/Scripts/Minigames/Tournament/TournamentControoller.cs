@@ -371,7 +371,7 @@ namespace tournament
         private void ShowGameResults()
         {
             knightLeft.transform.parent.gameObject.SetActive(false);
-            knightRight.transform.gameObject.SetActive(false);
+            knightRight.transform.parent.gameObject.SetActive(false);
 
             bool win = winCount > fightCount / 2;
             StartSound(win ? SoundIndex.VICTORY : SoundIndex.LOSE);
@@ -759,7 +759,7 @@ namespace tournament
 
             for (int t = 0; t <= N; t++)
             {
-                int r = Random.Range(t, N);
+                int r = Random.Range(t, N + 1);
                 T tmp = array[t];
                 array[t] = array[r];
                 array[r] = tmp;

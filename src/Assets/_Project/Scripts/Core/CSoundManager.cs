@@ -49,6 +49,7 @@ namespace game
         private void OnDestroy()
         {
             SceneManager.sceneLoaded -= OnSceneLoaded;
+            GameController.Instance.GetProfileManager().OnUserProfileChanged.RemoveListener(ApplyProfileVolumes);
         }
 
         private void OnSceneLoaded(Scene scene, LoadSceneMode mode)

@@ -174,10 +174,10 @@ namespace game
 		{
 			string     path       = Path.Combine(GameController.Instance.AppDataPath, "common.dat");
 			var binaryFormatter = new BinaryFormatter();
-			var fileStream = File.Open(path, FileMode.Create);
-
-			binaryFormatter.Serialize(fileStream, CommonGameData);
-			fileStream.Close();
+			using (var fileStream = File.Open(path, FileMode.Create))
+			{
+				binaryFormatter.Serialize(fileStream, CommonGameData);
+			}
 		}
 
 		public bool SaveCurrentProfile()
@@ -193,10 +193,10 @@ namespace game
 				string fileName = CurrentProfile.Name + ".dat";
 				string path     = Path.Combine(GameController.Instance.AppDataPath, fileName);
 				var    binaryFormatter = new BinaryFormatter();
-				var    fileStream = File.Open(path, FileMode.Create);
-
-				binaryFormatter.Serialize(fileStream, CurrentProfile);
-				fileStream.Close();
+				using (var fileStream = File.Open(path, FileMode.Create))
+				{
+					binaryFormatter.Serialize(fileStream, CurrentProfile);
+				}
 			}
 			catch (Exception e)
 			{
@@ -286,6 +286,8 @@ namespace game
 
 			if (IsProfileLoaded && CurrentProfileName == profileName)
 				_currentProfile = null;
+			if (CommonGameData.LastUsedProfile == profileName)
+				CommonGameData.LastUsedProfile = null;
 
 			string fileName = profileName + ".dat";
 			string path     = Path.Combine(GameController.Instance.AppDataPath, fileName);
@@ -498,10 +500,18 @@ namespace game
 			else
 			{
 				var binaryFormatter = new BinaryFormatter();
-				var fileStream = File.Open(path, FileMode.Open);
-
-				CommonGameData = (CommonGameData) binaryFormatter.Deserialize(fileStream);
-				fileStream.Close();
+				try
+				{
+					using (var fileStream = File.Open(path, FileMode.Open))
+					{
+						CommonGameData = (CommonGameData) binaryFormatter.Deserialize(fileStream);
+					}
+				}
+				catch (Exception e)
+				{
+					Debug.LogError(string.Format("Error occured: {0}, while trying to load the common data.", e));
+					CommonGameData = new CommonGameData();
+				}
 			}
 		}
 	}
