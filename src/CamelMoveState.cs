@@ -49,7 +49,7 @@ namespace game
                 }
 
                 _camelRoad.CurrentWaypointIndex++;
-                yield return _camelRoad.MoveToPoint(nearTarget, _camelRoad.CurrentWaypointIndex != _camelRoad.MoveWaypoints.Count + 1, null);
+                yield return _camelRoad.MoveToPoint(nearTarget, _camelRoad.CurrentWaypointIndex != _camelRoad.MoveWaypoints.Count - 1, null);
             }
 
             GameController.Instance.GetAwardsController().AddAwardCollectableProgress(AwardCollectableType.ESCORT_X_CARAVANS, 1);

@@ -73,7 +73,7 @@ namespace game
                     if (_currentMoveIndex >= _movePoints.Count)
                     {
                         _inverseMoveDirection = !_inverseMoveDirection;
-                        _currentMoveIndex--;
+                        _currentMoveIndex -= 2;
                     }
                 }
                 else if (_moveSettings.MoveType == NpcMoveType.LOOP)

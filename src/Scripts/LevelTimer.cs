@@ -20,6 +20,7 @@ namespace game
         private float _gameCurrentTimer = 0f;
         private bool _isTimerStopped;
         private bool _isFrozen = false;
+        private Coroutine _freezeCoroutine;
 
         private GameController _gameController;
         private CLevelController _levelController;
@@ -45,7 +46,9 @@ namespace game
 
         public void FreezeTimer(float freezeTime)
         {
-            StartCoroutine(FreezeTimerCoroutine(freezeTime));
+            if (_freezeCoroutine != null)
+                StopCoroutine(_freezeCoroutine);
+            _freezeCoroutine = StartCoroutine(FreezeTimerCoroutine(freezeTime));
         }
 
         private void Awake()

@@ -18,7 +18,10 @@ namespace game
                     _lastTime += 0.5f;
                     yield return new WaitForSeconds(timeDelta);
                 }
-                _lastTime = Time.time + 0.5f;
+                else
+                {
+                    _lastTime = Time.time + 0.5f;
+                }
             }
 
             if (count > 0)

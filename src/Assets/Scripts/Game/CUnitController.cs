@@ -167,6 +167,7 @@ namespace game
                 if (worker != null)
                 {
                     _workerTargets.Remove(target);
+                    i--;
                     worker.AddTarget(target);
                 }
             }

@@ -18,6 +18,7 @@ namespace game
         private void SetTransform()
         {
             transform.localScale = Vector3.one;
+            transform.localRotation = Quaternion.identity;
 
             transform.position = _objectToPoint.transform.position + new Vector3(0, 0, _isUiObject ? 0 : -2);
 

@@ -193,7 +193,7 @@ namespace Interactable
 
       _workplaces.Clear();
 
-      var sorting = -(workerRequire - 1) / 2;
+      var sorting = -(workerRequire - 1) / 2f;
 
       for (var i = 0; i < workerRequire; i++)
       {
@@ -208,7 +208,7 @@ namespace Interactable
         var checkMarker = Instantiate(CLevelController.Instance.DefaultCheckMark,
           CheckmarkersTransform ?? Self.transform);
         checkMarker.transform.localPosition = new Vector3(i * 0.3f, 0f);
-        checkMarker.transform.localScale.Scale(
+        checkMarker.transform.localScale = Vector3.Scale(checkMarker.transform.localScale,
           new Vector3(Mathf.Sign(checkMarker.transform.lossyScale.x), 1f, 1f));
         checkMarker.SetActive(false);
         workplace.CheckMarker = checkMarker;

@@ -76,7 +76,7 @@ namespace game
             var zone = Config.VisionZoneCollider;
             
             return UnitController
-                .GetWorkersInZoneWithInterface<T>(zone.transform.position, zone.radius)
+                .GetWorkersInZoneWithInterface<T>(zone.transform.TransformPoint(zone.center), zone.radius)
                 .ConvertAll(w => w as IWorker);
         }
 

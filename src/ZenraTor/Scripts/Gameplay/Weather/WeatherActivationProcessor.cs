@@ -25,7 +25,7 @@ namespace game
                 return;
             }
 
-            if (_isWeatherActive)
+            if (_isWeatherActive && weatherType != TargetWeather)
             {
                 _isWeatherActive = false;
                 _activationEvents.OnDisable.Invoke();

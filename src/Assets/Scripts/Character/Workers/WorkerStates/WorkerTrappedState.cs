@@ -18,10 +18,7 @@ namespace game
         {
             yield return null;
 
-            _trapInteractable.StatesApi.OnAllStatesFinished.AddListener(() =>
-            {
-                _worker.StateMachine.SetState(new AwakeAnimationState(_worker));
-            });
+            _trapInteractable.StatesApi.OnAllStatesFinished.AddListener(OnTrapReleased);
             
             while (true) yield return null;
         }
@@ -40,8 +37,14 @@ namespace game
             _worker.CharacterController.SetCurrentPosition(_trapInteractable.RoadPoint.Position);
         }
 
+        private void OnTrapReleased()
+        {
+            _worker.StateMachine.SetState(new AwakeAnimationState(_worker));
+        }
+
         public override void OnStateExit()
         {
+            _trapInteractable.StatesApi.OnAllStatesFinished.RemoveListener(OnTrapReleased);
             _worker.CharacterController.Collider.enabled = true;
             CLevelController.Instance.GetUnitController().RegisterWorker(_worker);
         }

@@ -29,7 +29,6 @@ namespace game
         private void OnQuestObjectActivated(InteractableObject activatedObject)
         {
             _questProgress.Add(activatedObject);
-            if (_questProgress.Count == 1) return;
             for (int i = 0; i < _questProgress.Count; i++)
             {
                 if (_questProgress[i] != QuestInteractions[i])
@@ -48,6 +47,7 @@ namespace game
         private void OnQuestCompleted()
         {
             _self.ActivateManualTimeState();
+            _questProgress.Clear();
         }
 
         private void ResetQuestProgress()

@@ -32,7 +32,7 @@ namespace game
             float maxTime = 3;
             float passedTime = 0;
 
-            while (_enemy.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f &&
+            while (iceblock.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f &&
                    passedTime <= maxTime)
             {
                 passedTime += Time.deltaTime;
