@@ -4,7 +4,6 @@ using Example;
 using game;
 using Interactable;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -26,7 +25,7 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => (wolf = Object.FindObjectOfType<Wolf>()) != null, 600, 0.1f));
             // the bubble of the hovered wolf goes where it goes
             Host.Frame();
-            ExecuteEvents.Execute(wolf.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+            PointerEnter(wolf.name);
             Assert.True(Host.RunUntil(() => wolf.transform.position.y < 0.1f, 600, 0.1f));
             Host.Frame();
             Assert.Equal((Vector2)wolf.transform.position, (Vector2)Find<Transform>("Level/bubble").position);

@@ -26,13 +26,14 @@ namespace game
                 yield return null;
             }
 
-            iceblock.GetComponentInChildren<Animator>().Play("hide");
+            var iceblockAnimator = iceblock.GetComponentInChildren<Animator>();
+            iceblockAnimator.Play("hide");
             yield return null;
 
             float maxTime = 3;
             float passedTime = 0;
 
-            while (iceblock.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f &&
+            while (iceblockAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f &&
                    passedTime <= maxTime)
             {
                 passedTime += Time.deltaTime;
