@@ -110,6 +110,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnObjectThatKeepsItsBubbleWhenFinishedTakesClicksAgainOnceReset()
+        {
+            StartLevel();
+            var tree = LevelObject("tree");
+            Host.SetField(tree, "_keepTooltipAfterStatesFinished", true);
+            ClickObject("tree");
+            Assert.True(Host.RunUntil(() => tree.CurrentStateData == null && Workers.All(w => w.IsFree()), 600, 0.05f));
+            Assert.False(tree.MouseEvents.IsInteractionDisabled);
+
+            tree.ResetMe();
+            ClickObject("tree");
+            Host.Frame();
+            Assert.NotNull(WorkerGoingTo("tree"));
+        }
+
+        [Fact]
         public void TheNearestFreeWorkerTakesTheWork()
         {
             StartLevel();

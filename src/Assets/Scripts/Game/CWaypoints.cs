@@ -268,7 +268,10 @@ namespace game
         {
             var queue = new List<Point>();
             foreach (var pt in Points)
+            {
                 pt.Weight = int.MaxValue;
+                pt.SearchParent = null;
+            }
 
             from.Weight = 0;
             queue.Add(from);

@@ -186,6 +186,12 @@ namespace Interactable
 
 		public void ResetMe()
 		{
+			if (_keepTooltipAfterStatesFinished && CurrentStateData == null)
+			{
+				// the clicks taken away when the states finished: its own and its workplace's calling off
+				MouseEvents.OnMouseLeftDownInteraction.AddListener(OnMouseLeftDownHandler);
+				MouseEvents.OnMouseRightDownInteraction.AddListener(CancelInteraction);
+			}
 			StatesApi.ResetMe();
 			OnResetObject.Invoke();
 			MouseEvents.IsInteractionDisabled = false;
@@ -262,11 +268,13 @@ namespace Interactable
 			CollectBubbleInfoDelegates.Add(AddBubbleInfo);
 			MouseEvents.OnMouseEnterInteraction.AddListener(OnMouseEnterHandler);
 			MouseEvents.OnMouseExitInteraction.AddListener(OnMouseExitHandler);
-			MouseEvents.OnMouseLeftDownInteraction.AddListener(delegate
-			{
-				_levelController.Bubble.HideBubble();
-				HandleInteraction();
-			});
+			MouseEvents.OnMouseLeftDownInteraction.AddListener(OnMouseLeftDownHandler);
+		}
+
+		private void OnMouseLeftDownHandler()
+		{
+			_levelController.Bubble.HideBubble();
+			HandleInteraction();
 		}
 
 		private void OnAllStatesFinished()
@@ -339,9 +347,18 @@ namespace Interactable
 			}
 		}
 
+		private void OnEnable()
+		{
+			if (_dangerWeight != 0 && !RoadPoint.Objects.Contains(this))
+			{
+				DangerWeight = _dangerWeight;
+			}
+		}
+
 		private void OnDisable()
 		{
-			DangerWeight = 0;
+			RoadPoint.RemoveObject(this);
+			CLevelController.Instance.ChangeDanger();
 		}
 
 		private void OnDrawGizmosSelected()
