@@ -68,7 +68,7 @@ namespace game
         {
             if (Input.GetMouseButton(0))
             {
-                SetTragetPosition();
+                SetTargetPosition();
             }
             MoveToTarget();
 
@@ -98,7 +98,7 @@ namespace game
             CarTransform.position += _moveDirection * speed * Mathf.Sign(-_targetPosition.x + CarTransform.position.x);
         }
 
-        private void SetTragetPosition()
+        private void SetTargetPosition()
         {
             Vector2 a = Input.mousePosition;
             var camRay = Camera.main.ScreenPointToRay(a);

@@ -19,7 +19,7 @@ namespace CardGame
         {
             var gc = GameController.Instance;
             var trc = gc.GetTextReplaceController();
-            TitleText.text = gc.GetTextReplaceController().GetTextByKey(data.Win ? "Level_Complete" : "Level_Defeat");
+            TitleText.text = trc.GetTextByKey(data.Win ? "Level_Complete" : "Level_Defeat");
             ScoreText.text = trc.GetTextWithParameter("Total", data.Score);
             if (data.Type == MINIGAME_TYPE.MG_CARDS)
             {

@@ -91,11 +91,9 @@ namespace game
                 {
                     foreach (var anim in _moveSettings.PossibleIdleAnim)
                     {
-                        var rnd = Random.Range(0f, 1f);
-                        if (rnd <= anim.Value)
+                        if (Random.Range(0f, 1f) <= anim.Value)
                         {
-                            string animState = anim.Key;
-                            _characterController.Animator.Play(animState);
+                            _characterController.Animator.Play(anim.Key);
                             yield return null;
                             while (_characterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1)
                             {

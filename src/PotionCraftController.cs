@@ -165,7 +165,7 @@ namespace Minigames.PotionCraft.Scripts
             while (tween.IsActive() && tween.IsPlaying())
                 yield return null;
             _completedPotionImage.gameObject.SetActive(false);
-            _potionsUImages[_currentStageIndex].GetComponent<Image>().color = _settings.PotionColorCrafted;
+            _potionsUImages[_currentStageIndex].color = _settings.PotionColorCrafted;
             _currentStageIndex++;
             yield return null;
         }
@@ -175,9 +175,9 @@ namespace Minigames.PotionCraft.Scripts
             _currentStageIndex = 0;
             _cam = Camera.main;
 
-            Vector3 ZPadding = new Vector3(1f, 0f, 0f);
-            _dropZoneLeftMostPoint = _cam.ViewportToWorldPoint(new Vector2(0f, 1f)) + ZPadding;
-            _dropZoneRightMostPoint = _cam.ViewportToWorldPoint(new Vector3(1f, 1f)) - ZPadding;
+            Vector3 xPadding = new Vector3(1f, 0f, 0f);
+            _dropZoneLeftMostPoint = _cam.ViewportToWorldPoint(new Vector2(0f, 1f)) + xPadding;
+            _dropZoneRightMostPoint = _cam.ViewportToWorldPoint(new Vector3(1f, 1f)) - xPadding;
             _screenBottomY = _cam.ViewportToWorldPoint(new Vector2(0f, 0f)).y - 1f;
 
             var potionSprites = _settings.PotionsPool.SelectRandomDistinct(_settings.Stages.Count);
@@ -197,23 +197,23 @@ namespace Minigames.PotionCraft.Scripts
 
         private void SetPotionsUi()
         {
-            int currentStageIndex = _settings.Stages.Count - 1;
+            int lastStageIndex = _settings.Stages.Count - 1;
             for (int i = 0; i < _potionsUImages.Count; i++)
             {
-                _potionsUImages[i].sprite = i <= currentStageIndex ? _settings.Stages[i].RuntimeData.PotionSprite : null;
+                _potionsUImages[i].sprite = i <= lastStageIndex ? _settings.Stages[i].RuntimeData.PotionSprite : null;
                 _potionsUImages[i].color = _settings.PotionColorInactive;
-                _potionsUImages[i].rectTransform.parent.gameObject.SetActive(i <= currentStageIndex);
+                _potionsUImages[i].rectTransform.parent.gameObject.SetActive(i <= lastStageIndex);
             }
         }
 
         private void SetRecipeUi(List<Sprite> recipe)
         {
-            int recipeLength = recipe.Count - 1;
+            int lastRecipeIndex = recipe.Count - 1;
             for (int i = 0; i < _recipeUImages.Count; i++)
             {
-                _recipeUImages[i].sprite = i <= recipeLength ? recipe[i] : null;
+                _recipeUImages[i].sprite = i <= lastRecipeIndex ? recipe[i] : null;
                 _recipeUImages[i].color = Color.white;
-                _recipeUImages[i].rectTransform.parent.gameObject.SetActive(i <= recipeLength);
+                _recipeUImages[i].rectTransform.parent.gameObject.SetActive(i <= lastRecipeIndex);
             }
         }
 
@@ -251,8 +251,7 @@ namespace Minigames.PotionCraft.Scripts
 
         private int CalcScore()
         {
-            var score = _settings.Stages.Count(s => s.StageCompleted) * _settings.PointsPerStage;
-            return score;
+            return _settings.Stages.Count(s => s.StageCompleted) * _settings.PointsPerStage;
         }
 
         private IEnumerator FinishGameCoroutine()
@@ -282,15 +281,15 @@ namespace Minigames.PotionCraft.Scripts
                     // spawn new ingredient at random position
                     var spGo = new GameObject();
                     spGo.transform.SetParent(_ingredientsTransform);
-                    var col = spGo.AddComponent<SpriteRenderer>();
-                    col.sprite = CurrentStage.IngredientsPool.SelectRandom();
-                    col.AddPolygonCollider2D();
+                    var ingredient = spGo.AddComponent<SpriteRenderer>();
+                    ingredient.sprite = CurrentStage.IngredientsPool.SelectRandom();
+                    ingredient.AddPolygonCollider2D();
                     float ingrY = _dropZoneLeftMostPoint.y;
                     float ingrX = Random.Range(_dropZoneLeftMostPoint.x, _dropZoneRightMostPoint.x);
                     Vector3 ingrPos = new Vector3(ingrX, ingrY, 0f);
-                    col.transform.position = ingrPos;
-                    col.transform.localScale = Vector3.one * _settings.IngredientsScale;
-                    _fallingIngredients.Add(col);
+                    ingredient.transform.position = ingrPos;
+                    ingredient.transform.localScale = Vector3.one * _settings.IngredientsScale;
+                    _fallingIngredients.Add(ingredient);
                 }
                 if (Input.GetMouseButtonDown(0))
                 {

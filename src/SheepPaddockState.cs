@@ -54,9 +54,9 @@ namespace game
             var radius = _sheepPaddock.WolfsRadar.size.x / 2;
             while (true)
             {
-                var wolves = unitController.GetEnemiesInAZone(zoneCenter, radius)
+                var wolf = unitController.GetEnemiesInAZone(zoneCenter, radius)
                     .Find(e => e.Config.Type == EnemyType.WOLF || e.Config.Type == EnemyType.APOLLO_WOLF);
-                if (wolves != null)
+                if (wolf != null)
                 {
                     _sheep.SetState("SheepMoveBehavior");
                 }

@@ -136,8 +136,8 @@ namespace game
 
             AudioClip nextTrack = _musicListItems[index].TrackDataItem.MusicTrack;
 
-            var nextTracKeyValuePair = _playTogglesToTrackDict.FirstOrDefault(x => x.Value == nextTrack);
-            nextTracKeyValuePair.Key.isOn = true;
+            var nextTrackKeyValuePair = _playTogglesToTrackDict.FirstOrDefault(x => x.Value == nextTrack);
+            nextTrackKeyValuePair.Key.isOn = true;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace game
 
         public void MarkAsUploaded(bool isUploaded)
         {
-            _uploadMarker.gameObject.SetActive(isUploaded);
+            _uploadMarker.SetActive(isUploaded);
         }
 
         private void Awake()

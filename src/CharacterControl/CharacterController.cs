@@ -294,10 +294,10 @@ namespace game
             yield return MoveTo(stopCondition);
         }
 
-        public IEnumerator FlyToPoint(Vector3 targetPos, bool skipStartFleAnimation = false)
+        public IEnumerator FlyToPoint(Vector3 targetPos, bool skipStartFlyAnimation = false)
         {
 
-            if (Animator.HasState(0, StartFlyState) && !skipStartFleAnimation)
+            if (Animator.HasState(0, StartFlyState) && !skipStartFlyAnimation)
             {
                 Animator.Play(StartFlyState);
                 yield return null;

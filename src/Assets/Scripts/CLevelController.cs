@@ -118,10 +118,10 @@ namespace game
 		public void OnIceSphereReceived(Sprite sprite)
 		{
 			var wife = _unitController.GetWorkerByType(E_PEOPLE_TYPE.E_WIFE);
-			var palka2 = wife.transform.Find("image/palka_02");
-			palka2.gameObject.SetActive(false);
-			var palka = wife.transform.Find("image/palka_01");
-			palka.gameObject.SetActive(true);
+			var stick2 = wife.transform.Find("image/palka_02");
+			stick2.gameObject.SetActive(false);
+			var stick = wife.transform.Find("image/palka_01");
+			stick.gameObject.SetActive(true);
 		}
 
 		/// <summary>
@@ -619,9 +619,9 @@ namespace game
 
 				var buildingPoints = BuildingsBuild * PointsPerBuilding;
 
-				var mastersPoints = UpgradesCount * PointsPerUpgrade;
+				var upgradePoints = UpgradesCount * PointsPerUpgrade;
 
-				return ResourcesCollected * PointsPerResource + medalPoints + buildingPoints + mastersPoints;
+				return ResourcesCollected * PointsPerResource + medalPoints + buildingPoints + upgradePoints;
 			}
 		}
 	}

@@ -81,8 +81,8 @@ namespace game
 			}
 
 			var ceLevelsWithoutRange = new List<int> {69, 70, 401, 402, 403};
-			var numb = _gc.Profile.GetIntParam("last_loaded_level");
-			var shouldSwitchToCe = numb >= 46 && numb <= 60 || ceLevelsWithoutRange.Contains(numb);
+			var lastLoadedLevel = _gc.Profile.GetIntParam("last_loaded_level");
+			var shouldSwitchToCe = lastLoadedLevel >= 46 && lastLoadedLevel <= 60 || ceLevelsWithoutRange.Contains(lastLoadedLevel);
 
 			SwitchToView(!shouldSwitchToCe);
 		}
@@ -205,7 +205,7 @@ namespace game
 			}
 			else
 			{
-				Finger.gameObject.SetActive(false);
+				Finger.SetActive(false);
 			}
 		}
 	
@@ -213,7 +213,7 @@ namespace game
 		{
 			Finger.transform.position = mapButton.transform.position;
 			Finger.GetComponentInChildren<Image>().sprite = mapButton.SelectionSprite;
-			Finger.gameObject.SetActive(true);
+			Finger.SetActive(true);
 		}
 	
 		private void GatherLevelButtons()

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Interactable;
 using UnityEngine;
 using UnityEngine.Events;
 using game;
@@ -67,15 +66,15 @@ namespace Interactable
 
 		private HitCircle _hitCircle;
 
-		public Point RoadPoint => CWaypoints.Instance.GetNearPoint((!(_offsetTransform != null)) ? base.transform.position : _offsetTransform.position);
+		public Point RoadPoint => CWaypoints.Instance.GetNearPoint(_offsetTransform == null ? transform.position : _offsetTransform.position);
 
 		public Vector3 OffsetPoint
 		{
 			get
 			{
-				if (!(_offsetTransform != null))
+				if (_offsetTransform == null)
 				{
-					return base.transform.position;
+					return transform.position;
 				}
 				return _offsetTransform.position;
 			}
@@ -85,9 +84,9 @@ namespace Interactable
 		{
 			get
 			{
-				if (!(_lookDirectionTransform != null))
+				if (_lookDirectionTransform == null)
 				{
-					return base.transform.position;
+					return transform.position;
 				}
 				return _lookDirectionTransform.position;
 			}
@@ -97,12 +96,7 @@ namespace Interactable
 		{
 			get
 			{
-				E_PEOPLE_TYPE? eType = CurrentStateData?.RequiredWorkers.FirstOrDefault()?.WorkerType;
-				if (!eType.HasValue)
-				{
-					return E_PEOPLE_TYPE.E_TIME;
-				}
-				return eType.GetValueOrDefault();
+				return CurrentStateData?.RequiredWorkers.FirstOrDefault()?.WorkerType ?? E_PEOPLE_TYPE.E_TIME;
 			}
 		}
 
@@ -155,19 +149,13 @@ namespace Interactable
 
 		public void HandleInteraction()
 		{
-			if (InteractionAllowedChecks.All((BoolDelegate check) => check()))
+			if (InteractionAllowedChecks.All(check => check()))
 			{
-				HandleInteractionDelegates.ForEach(delegate(VoidDelegate d)
-				{
-					d();
-				});
+				HandleInteractionDelegates.ForEach(d => d());
 			}
 			else
 			{
-				FailedInteractionDelegates.ForEach(delegate(VoidDelegate d)
-				{
-					d();
-				});
+				FailedInteractionDelegates.ForEach(d => d());
 			}
 		}
 
@@ -223,28 +211,18 @@ namespace Interactable
 
 		public void CancelInteraction()
 		{
-			List<VoidDelegate> ds = new List<VoidDelegate>(CancelInteractionDelegates);
-			ds.ForEach(delegate(VoidDelegate d)
-			{
-				d();
-			});
+			new List<VoidDelegate>(CancelInteractionDelegates).ForEach(d => d());
 		}
 
 		public void OnWorkerArrived(IWorker worker)
 		{
-			WorkerArrivedDelegates.ForEach(delegate(WorkerDelegate d)
-			{
-				d(worker);
-			});
+			WorkerArrivedDelegates.ForEach(d => d(worker));
 		}
 
 		private void ShowBubble()
 		{
 			BubbleInfo info = new BubbleInfo();
-			CollectBubbleInfoDelegates.ForEach(delegate(BubbleInfoDelegate exec)
-			{
-				exec(info);
-			});
+			CollectBubbleInfoDelegates.ForEach(exec => exec(info));
 			_levelController.Bubble.ShowBubble(info);
 		}
 
@@ -260,10 +238,7 @@ namespace Interactable
 			{
 				RoadPoint.AddObject(this);
 			}
-			CancelInteractionDelegates.Add(delegate
-			{
-				CurrentStateData?.Transition.Pause();
-			});
+			CancelInteractionDelegates.Add(() => CurrentStateData?.Transition.Pause());
 			StatesApi.OnAllStatesFinished.AddListener(OnAllStatesFinished);
 			CollectBubbleInfoDelegates.Add(AddBubbleInfo);
 			MouseEvents.OnMouseEnterInteraction.AddListener(OnMouseEnterHandler);
@@ -291,13 +266,13 @@ namespace Interactable
 		private void AddBubbleInfo(BubbleInfo info)
 		{
 			info.Title = _nameTitle;
-			info.Position = ((!(_bubbleTransform != null)) ? MainImage.transform.position : _bubbleTransform.position);
+			info.Position = _bubbleTransform == null ? MainImage.transform.position : _bubbleTransform.position;
 			if (CurrentStateData != null)
 			{
 				info.NeedRes = CurrentStateData.Price.Resources;
 				info.IncomeRes = CurrentStateData.Income.Resources;
 				info.RequiredRes = CurrentStateData.RequiredResSprites;
-				info.Heroes = CurrentStateData.RequiredWorkers.Select((RequiredWorker rw) => rw.WorkerType).ToList();
+				info.Heroes = CurrentStateData.RequiredWorkers.Select(rw => rw.WorkerType).ToList();
 				if (!string.IsNullOrEmpty(CurrentStateData.TitleOverride))
 				{
 					info.Title = CurrentStateData.TitleOverride;
@@ -307,7 +282,7 @@ namespace Interactable
 
 		private void OnMouseEnterHandler()
 		{
-			if (BubbleAllowedChecks.All((BoolDelegate check) => check()))
+			if (BubbleAllowedChecks.All(check => check()))
 			{
 				ShowBubble();
 			}
@@ -334,7 +309,7 @@ namespace Interactable
 		{
 			if (CurrentStateData != null)
 			{
-				return InteractionAllowedChecks.All((BoolDelegate check) => check());
+				return InteractionAllowedChecks.All(check => check());
 			}
 			return false;
 		}
@@ -363,12 +338,11 @@ namespace Interactable
 
 		private void OnDrawGizmosSelected()
 		{
-			if (!(CWaypoints.Instance == null) && RoadPoint != null)
+			if (CWaypoints.Instance != null && RoadPoint != null)
 			{
 				float r = 0.15f;
-				Point pos = RoadPoint;
 				Gizmos.color = Color.blue;
-				Gizmos.DrawSphere(pos.Position, r);
+				Gizmos.DrawSphere(RoadPoint.Position, r);
 			}
 		}
 	}

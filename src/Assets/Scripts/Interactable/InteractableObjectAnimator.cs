@@ -31,11 +31,8 @@ namespace Interactable
 		{
 			InteractableObject.StatesApi.OnStateTransitionStarted.AddListener(OnStateTransitionStarted);
 			InteractableObject.StatesApi.OnNewCurrentState.AddListener(OnNewCurrentState);
-			InteractableObject.StatesApi.OnAllStatesFinished.AddListener(OnALlStatesFinished);
-			InteractableObject.MouseEvents.OnMouseLeftDownInteraction.AddListener(delegate
-			{
-				Animator.SetTrigger(ClickTrigger);
-			});
+			InteractableObject.StatesApi.OnAllStatesFinished.AddListener(OnAllStatesFinished);
+			InteractableObject.MouseEvents.OnMouseLeftDownInteraction.AddListener(() => Animator.SetTrigger(ClickTrigger));
 			_progressLayerIndex = Animator.GetLayerIndex("Progress");
 			_idleLayerIndex = Animator.GetLayerIndex("Idle");
 		}
@@ -87,7 +84,7 @@ namespace Interactable
 			}
 		}
 
-		private void OnALlStatesFinished()
+		private void OnAllStatesFinished()
 		{
 			Animator.SetInteger(StateIndexParameter, -1);
 			Animator.SetFloat(CurrentProgressParameter, 0f);

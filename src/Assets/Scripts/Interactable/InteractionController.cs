@@ -5,7 +5,7 @@ using game;
 
 namespace Interactable
 {
-	public class InteractionController : MonoBehaviour, IPointerEnterHandler, IEventSystemHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IMouseEvents
+	public class InteractionController : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IMouseEvents
 	{
 		public bool DisableOnStart;
 
@@ -87,7 +87,7 @@ namespace Interactable
 		public void OnPointerEnter(PointerEventData eventData)
 		{
 			_isMouseOver = true;
-			if (!IsInteractionDisabled && !(CommonIncludes.LastMouseEnterFrameNumber == Time.frameCount))
+			if (!IsInteractionDisabled && CommonIncludes.LastMouseEnterFrameNumber != Time.frameCount)
 			{
 				CommonIncludes.LastMouseEnterFrameNumber = Time.frameCount;
 				OnMouseEnterInteraction.Invoke();

@@ -10,8 +10,7 @@ namespace Interactable
 		{
 			"", "chop", "search", "build", "dig", "pick", "mana_collect", "hide", "attack", "magic",
 			"drink", "fishing"
-		}
-		;
+		};
 
 		public game.E_PEOPLE_TYPE WorkerType;
 
@@ -19,11 +18,7 @@ namespace Interactable
 
 		private bool IsAnimationFieldVisible()
 		{
-			if (WorkerType != game.E_PEOPLE_TYPE.E_TIME)
-			{
-				return WorkerType != game.E_PEOPLE_TYPE.E_TIME_MANUAL;
-			}
-			return false;
+			return WorkerType != game.E_PEOPLE_TYPE.E_TIME && WorkerType != game.E_PEOPLE_TYPE.E_TIME_MANUAL;
 		}
 	}
 }

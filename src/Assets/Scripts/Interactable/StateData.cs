@@ -37,7 +37,7 @@ namespace Interactable
 
 		public string GetAnimationByWorkerType(E_PEOPLE_TYPE type)
 		{
-			int index = RequiredWorkers.FindIndex((RequiredWorker w) => w.WorkerType == type);
+			int index = RequiredWorkers.FindIndex(w => w.WorkerType == type);
 			if (index == -1)
 			{
 				throw new Exception($"GetAnimationByWorkerType - no worker of type {type} was found in StateData.");
@@ -47,12 +47,12 @@ namespace Interactable
 
 		public bool IsAutostart()
 		{
-			return RequiredWorkers.Select((RequiredWorker rw) => rw.WorkerType).Contains(E_PEOPLE_TYPE.E_TIME);
+			return RequiredWorkers.Select(rw => rw.WorkerType).Contains(E_PEOPLE_TYPE.E_TIME);
 		}
 
 		public bool IsTimeState()
 		{
-			return RequiredWorkers.Select((RequiredWorker rw) => rw.WorkerType).Any((E_PEOPLE_TYPE el) => el == E_PEOPLE_TYPE.E_TIME || el == E_PEOPLE_TYPE.E_TIME_MANUAL);
+			return RequiredWorkers.Select(rw => rw.WorkerType).Any(el => el == E_PEOPLE_TYPE.E_TIME || el == E_PEOPLE_TYPE.E_TIME_MANUAL);
 		}
 
 		public void TriggerAnimationSync()

@@ -53,9 +53,9 @@ namespace game
         {
             if (BuildingTargetToEnemyDict.ContainsValue(this))
             {
-                var token = BuildingTargetToEnemyDict
+                var building = BuildingTargetToEnemyDict
                     .FirstOrDefault(pair => pair.Value == this).Key;
-                BuildingTargetToEnemyDict.Remove(token);
+                BuildingTargetToEnemyDict.Remove(building);
             }
         }
     }

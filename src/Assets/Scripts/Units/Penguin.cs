@@ -23,7 +23,7 @@ namespace game
         }
         private void OnValidate()
         {
-            _radarImage = transform.Find("radar_image").gameObject.GetComponent<SpriteRenderer>();
+            _radarImage = transform.Find("radar_image").GetComponent<SpriteRenderer>();
             if (_radarImage.sprite == null)
             {
                 return;

@@ -41,9 +41,9 @@ namespace game
         {
             if (!WorkerTargetToEnemyDict.ContainsValue(this)) return;
 
-            var token = WorkerTargetToEnemyDict
+            var worker = WorkerTargetToEnemyDict
                 .FirstOrDefault(pair => pair.Value == this).Key;
-            WorkerTargetToEnemyDict.Remove(token);
+            WorkerTargetToEnemyDict.Remove(worker);
         }
 
         protected override void Update()

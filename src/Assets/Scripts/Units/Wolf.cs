@@ -54,9 +54,9 @@ namespace game
         {
             if (!WorkerTargetToEnemyDict.ContainsValue(this)) return;
 
-            var token = WorkerTargetToEnemyDict
+            var worker = WorkerTargetToEnemyDict
                 .FirstOrDefault(pair => pair.Value == this).Key;
-            WorkerTargetToEnemyDict.Remove(token);
+            WorkerTargetToEnemyDict.Remove(worker);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace game
             {
                 if (_weathers.Count > 1)
                 {
-                    return _currentWeatherActivetime / _weathers[_currentWeatherIndex].WeatherCycleLength;
+                    return _currentWeatherActiveTime / _weathers[_currentWeatherIndex].WeatherCycleLength;
                 }
 
                 return 1;
@@ -61,7 +61,7 @@ namespace game
         }
 
         private int _currentWeatherIndex;
-        private float _currentWeatherActivetime;
+        private float _currentWeatherActiveTime;
 
         void SetWeather(WeatherData weatherData)
         {
@@ -92,13 +92,13 @@ namespace game
                     _currentWeatherIndex = 0;
                 }
 
-                _currentWeatherActivetime = 0;
+                _currentWeatherActiveTime = 0;
                 var newWeather = _weathers[_currentWeatherIndex];
                 SetWeather(newWeather);
 
-                while (_currentWeatherActivetime < newWeather.WeatherCycleLength)
+                while (_currentWeatherActiveTime < newWeather.WeatherCycleLength)
                 {
-                    _currentWeatherActivetime += Time.deltaTime;
+                    _currentWeatherActiveTime += Time.deltaTime;
                     yield return null;
                 }
 

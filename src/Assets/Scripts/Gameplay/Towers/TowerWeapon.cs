@@ -30,7 +30,7 @@ namespace game
 
         private void OnValidate()
         {
-            _radarImage = transform.Find("radar_image").gameObject.GetComponent<SpriteRenderer>();
+            _radarImage = transform.Find("radar_image").GetComponent<SpriteRenderer>();
             if (_radarImage.sprite == null)
                 return;
         
@@ -62,7 +62,7 @@ namespace game
         private void Awake()
         {
             _damage = BaseDmg;
-            _radarImage = transform.Find("radar_image").gameObject.GetComponent<SpriteRenderer>();
+            _radarImage = transform.Find("radar_image").GetComponent<SpriteRenderer>();
             _radarImage.transform.localScale = new Vector3(
                 (2 * AttackRadius) / _radarImage.sprite.bounds.size.x,
                 (2 * AttackRadius) / _radarImage.sprite.bounds.size.y,
@@ -167,7 +167,7 @@ namespace game
         {
             OnAttack.Invoke(targetPos);
             _attackParticles.Play();
-            _bullet.gameObject.SetActive(true);
+            _bullet.SetActive(true);
             GetComponent<AudioSource>()?.Play();
 
             var timePassed = 0f;
@@ -177,7 +177,7 @@ namespace game
                 timePassed += Time.deltaTime;
                 yield return null;
             }
-            _bullet.gameObject.SetActive(false);
+            _bullet.SetActive(false);
             _bullet.transform.position = _bulletInitialPos;
         }
 
