@@ -52,7 +52,7 @@ namespace Example
         {
             var root = Ui.Object("tournament", null, false);
             root.AddComponent<InGameDialog>();
-            var game = root.AddComponent<tournament.TournamentControoller>();
+            var game = root.AddComponent<tournament.TournamentController>();
             root.AddComponent<CLevelCheats>().cheatsResources = new Sprite[0];
             game.StartDistance = 10f;
             game.GGName = "John";

@@ -276,7 +276,7 @@ namespace Game.Tests
 
     public class TournamentTests : MinigameTest
     {
-        private static TournamentControoller Game => Object.FindObjectOfType<TournamentControoller>();
+        private static TournamentController Game => Object.FindObjectOfType<TournamentController>();
 
         // a round: the countdown, the spurs all through the gallop, then a click on the target when the sight is
         // at the given place (a zone's middle, or a gap between zones)

@@ -16,7 +16,7 @@ namespace game
             public HitMenuState Hit;
         }
 
-        public TournamentControoller Tournament;
+        public TournamentController Tournament;
         public RectTransform Sight;
         public List<HitZone> Zones = new List<HitZone>();
         public float SightSpeed = 300f;

@@ -9,7 +9,7 @@ namespace tournament
     using UnityEngine.UI;
     using CardGame;
 
-    public class TournamentControoller : MonoBehaviour, ICheat
+    public class TournamentController : MonoBehaviour, ICheat
     {
         public float SpeedLeft;
         public float SpeedRight;
