@@ -39,13 +39,13 @@ namespace game
             {
                 CLevelController.Instance.OnLevelStarted.AddListener(() =>
                 {
-                    _hints.ForEach((h) => { h.InitListners(); });
+                    _hints.ForEach((h) => { h.InitListeners(); });
                     StartCoroutine(StartTutorialCoroutine());
                 });
             }
             else
             {
-                _hints.ForEach((h) => { h.InitListners(); });
+                _hints.ForEach((h) => { h.InitListeners(); });
                 StartCoroutine(StartTutorialCoroutine());
             }
         }

@@ -162,7 +162,7 @@ namespace game
             }
         }
 
-        public void InitListners()
+        public void InitListeners()
         {
             List<GameEventTrigger> triggers = GetComponents<GameEventTrigger>().ToList();
 

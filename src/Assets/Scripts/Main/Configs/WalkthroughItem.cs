@@ -42,10 +42,10 @@ namespace game
                 textBuilder.AppendLine(replaceController.GetTextByKey("Goals"));
             }
             
-            foreach (KeyValuePair<string, int> objectice in LevelObjectives)
+            foreach (KeyValuePair<string, int> objective in LevelObjectives)
             {
                 textBuilder.Append(" - ");
-                textBuilder.AppendLine(replaceController.GetTextWithParameter(objectice.Key, objectice.Value));
+                textBuilder.AppendLine(replaceController.GetTextWithParameter(objective.Key, objective.Value));
             }
             
             textBuilder.AppendLine();

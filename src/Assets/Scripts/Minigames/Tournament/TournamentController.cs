@@ -60,8 +60,8 @@ namespace tournament
         private int stopId = Animator.StringToHash("stop");
         private int runId = Animator.StringToHash("run");
 
-        private float leftCurentDistance;
-        private float rightCurentDistance;
+        private float leftCurrentDistance;
+        private float rightCurrentDistance;
 
         private string textureName = "_MainTex";
         private Vector2 ZeroOffset;
@@ -78,7 +78,7 @@ namespace tournament
         private int totalPoints;
 
         private float _normalSpeed = 6f;
-        private float _hightSpeed = 9f;
+        private float _highSpeed = 9f;
 
         private float _difficultyTimeScale;
 
@@ -135,13 +135,13 @@ namespace tournament
             RightLayers = new Material[layerCount];
             LeftLayers = new Material[layerCount];
 
-            Transform layers_l = transform.Find("left");
-            Transform layers_r = transform.Find("right");
+            Transform leftLayersRoot = transform.Find("left");
+            Transform rightLayersRoot = transform.Find("right");
 
             for (int i = 0; i < layerCount; i++)
             {
-                LeftLayers[i] = layers_l.GetChild(i).GetComponent<Renderer>().material;
-                RightLayers[i] = layers_r.GetChild(i).GetComponent<Renderer>().material;
+                LeftLayers[i] = leftLayersRoot.GetChild(i).GetComponent<Renderer>().material;
+                RightLayers[i] = rightLayersRoot.GetChild(i).GetComponent<Renderer>().material;
             }
 
             SpritePositionSet();
@@ -249,11 +249,11 @@ namespace tournament
             }
 
 
-            float time_final = (leftCurentDistance + rightCurentDistance) / (SpeedLeft + SpeedRight);
-            float offset = leftCurentDistance - (time_final * SpeedLeft);
+            float finalTime = (leftCurrentDistance + rightCurrentDistance) / (SpeedLeft + SpeedRight);
+            float offset = leftCurrentDistance - (finalTime * SpeedLeft);
             ZeroOffset = new Vector2(offset, 0f);
            
-            while (-leftCurentDistance < rightCurentDistance)
+            while (-leftCurrentDistance < rightCurrentDistance)
             {
 
                 MoveStep();
@@ -261,11 +261,11 @@ namespace tournament
                 yield return null;
             }
 
-            float newDistance = (-leftCurentDistance + rightCurentDistance)/2f;
+            float newDistance = (-leftCurrentDistance + rightCurrentDistance)/2f;
 
 
-            leftCurentDistance = -newDistance;
-            rightCurentDistance = newDistance;
+            leftCurrentDistance = -newDistance;
+            rightCurrentDistance = newDistance;
 
             transform.Find("Canvas").Find("Center").gameObject.SetActive(false);
 
@@ -330,7 +330,7 @@ namespace tournament
 
             pointsFromResult(result);
 
-            wins[fightNumber - 1] = ((int)result) < 4;
+            wins[fightNumber - 1] = result < FightResult.LEFT_FALL;
             if (wins[fightNumber - 1])
             {
                 winCount++;
@@ -416,31 +416,31 @@ namespace tournament
 
         private void SetEnemyColors()
         {
-            Pair<int,Sprite> blueAndHorse = getSincPair<int, Sprite>(horseRemap, Blanket, fightNumber - 1);
-            Pair<Sprite, Sprite> head_shild = getSincPair<Sprite, Sprite>(KnightHeads, KnightShild, fightNumber - 1);
+            Pair<int,Sprite> horseAndBlanket = GetSyncPair<int, Sprite>(horseRemap, Blanket, fightNumber - 1);
+            Pair<Sprite, Sprite> headAndShield = GetSyncPair<Sprite, Sprite>(KnightHeads, KnightShild, fightNumber - 1);
             Sprite spear = KnightSpears[ Random.Range(0, KnightSpears.Length)];
 
-            SpriteRenderer[] renderersFor_horse_right = horseRight.GetComponentsInChildren<SpriteRenderer>();
-            foreach(SpriteRenderer r in renderersFor_horse_right)
+            SpriteRenderer[] horseRightRenderers = horseRight.GetComponentsInChildren<SpriteRenderer>();
+            foreach(SpriteRenderer r in horseRightRenderers)
             {
                 if (r.name.Contains("hoof"))
                 {
-                    r.sprite = HorseLeg[blueAndHorse.First];
+                    r.sprite = HorseLeg[horseAndBlanket.First];
                 }
                 else
                 if (r.name == "horse")
                 {
-                    r.sprite = blueAndHorse.Second;
+                    r.sprite = horseAndBlanket.Second;
                 }
                 else
                 if (r.name.Contains("head"))
                 {
-                    r.sprite = HorseHeads[blueAndHorse.First];
+                    r.sprite = HorseHeads[horseAndBlanket.First];
                 }
             }
 
-            SpriteRenderer[] renderersFor_knight_right = knightRight.GetComponentsInChildren<SpriteRenderer>();
-            foreach(SpriteRenderer r in renderersFor_knight_right)
+            SpriteRenderer[] knightRightRenderers = knightRight.GetComponentsInChildren<SpriteRenderer>();
+            foreach(SpriteRenderer r in knightRightRenderers)
             {
                 if (r.name == "spear")
                 {
@@ -449,12 +449,12 @@ namespace tournament
                 else
                 if (r.name == "head")
                 {
-                    r.sprite = head_shild.First;
+                    r.sprite = headAndShield.First;
                 }
                 else
                 if (r.name.Contains("shield"))
                 {
-                    r.sprite = head_shild.Second;
+                    r.sprite = headAndShield.Second;
                 }
             }
         }
@@ -520,7 +520,7 @@ namespace tournament
             {
                 text = _textReplaceController.GetText("%Weak_hit%") + " ";
             } else
-            if (speed > _hightSpeed)
+            if (speed > _highSpeed)
             {
                 text = _textReplaceController.GetText("%Strong_hit%") + " ";
             }
@@ -541,7 +541,7 @@ namespace tournament
                     text += _textReplaceController.GetText("%Head_hit%");
                     break;
                 case HitMenuState.HIT_HEAD_THROUGH_SHILD:
-                    if (speed > _hightSpeed)
+                    if (speed > _highSpeed)
                     {
                         text = _textReplaceController.GetText("%Shild_break%");
                     }
@@ -559,8 +559,8 @@ namespace tournament
         {
             AccelerationTime = 3f;
 
-            leftCurentDistance = StartDistance;
-            rightCurentDistance = StartDistance;
+            leftCurrentDistance = StartDistance;
+            rightCurrentDistance = StartDistance;
 
             SpritePositionSet();
 
@@ -615,13 +615,13 @@ namespace tournament
             panel.gameObject.SetActive(true);
             panel.GetComponentInChildren<Text>().text = _textReplaceController.GetTextByKey(key);
             
-            Transform panel_mouse = panel.Find("Mouse");
-            panel_mouse.gameObject.SetActive(mouseHint != MouseClick.none);
+            Transform mousePanel = panel.Find("Mouse");
+            mousePanel.gameObject.SetActive(mouseHint != MouseClick.none);
 
             if (mouseHint != MouseClick.none)
             {
-                panel_mouse.Find("Left").gameObject.SetActive(mouseHint == MouseClick.left || mouseHint == MouseClick.both);
-                panel_mouse.Find("Right").gameObject.SetActive(mouseHint == MouseClick.right || mouseHint == MouseClick.both);
+                mousePanel.Find("Left").gameObject.SetActive(mouseHint == MouseClick.left || mouseHint == MouseClick.both);
+                mousePanel.Find("Right").gameObject.SetActive(mouseHint == MouseClick.right || mouseHint == MouseClick.both);
             }
 
         }
@@ -647,23 +647,23 @@ namespace tournament
 
         private void MoveStep()
         {
-            leftCurentDistance -= SpeedLeft * Time.deltaTime;
-            rightCurentDistance -= SpeedRight * Time.deltaTime;
+            leftCurrentDistance -= SpeedLeft * Time.deltaTime;
+            rightCurrentDistance -= SpeedRight * Time.deltaTime;
         }
 
         private void SpritePositionSet()
         {
             float textureWidth = RightLayers[0].GetTextureScale(textureName).x;
 
-            LeftLayers[0].SetTextureOffset(textureName, ZeroOffset + new Vector2(-leftCurentDistance * multiplierLayerSpeed[0], 0f));
-            RightLayers[0].SetTextureOffset(textureName, ZeroOffset + new Vector2(textureWidth + rightCurentDistance * multiplierLayerSpeed[0], 0f));
+            LeftLayers[0].SetTextureOffset(textureName, ZeroOffset + new Vector2(-leftCurrentDistance * multiplierLayerSpeed[0], 0f));
+            RightLayers[0].SetTextureOffset(textureName, ZeroOffset + new Vector2(textureWidth + rightCurrentDistance * multiplierLayerSpeed[0], 0f));
 
 
             for (int i = 1; i < layerCount; i++)
             {
                 textureWidth = RightLayers[i].GetTextureScale(textureName).x;
-                LeftLayers[i].SetTextureOffset(textureName, new Vector2(-leftCurentDistance * multiplierLayerSpeed[i], 0f));
-                RightLayers[i].SetTextureOffset(textureName, new Vector2(textureWidth + rightCurentDistance * multiplierLayerSpeed[i], 0f));
+                LeftLayers[i].SetTextureOffset(textureName, new Vector2(-leftCurrentDistance * multiplierLayerSpeed[i], 0f));
+                RightLayers[i].SetTextureOffset(textureName, new Vector2(textureWidth + rightCurrentDistance * multiplierLayerSpeed[i], 0f));
             }
         }
 
@@ -702,7 +702,7 @@ namespace tournament
                 case HitMenuState.HIT_BODY:
                     return _normalSpeed > SpeedLeft ?  FightResult.LEFT_SHILD : FightResult.RIGHT_SPEAR;
                 case HitMenuState.HIT_HEAD_THROUGH_SHILD:
-                    return _hightSpeed > SpeedLeft ?  FightResult.LEFT_SPEAR : FightResult.RIGHT_SHILD;
+                    return _highSpeed > SpeedLeft ?  FightResult.LEFT_SPEAR : FightResult.RIGHT_SHILD;
                 case HitMenuState.HIT_HEAD:
                     return _normalSpeed > SpeedLeft ?  FightResult.RIGHT_SPEAR : FightResult.RIGHT_FALL;
                 default:
@@ -768,7 +768,7 @@ namespace tournament
             return array;
         }
 
-        private Pair<T,U> getSincPair<T, U> (T[] a, U[] b, int index)
+        private Pair<T,U> GetSyncPair<T, U> (T[] a, U[] b, int index)
         {
             int length = System.Math.Min(a.Length, b.Length);
             index *= length + 1;

@@ -123,9 +123,9 @@ namespace game
                 Destroy(characterHolder.GetChild(i).gameObject);
             }
             var charData = _charactersDataSo.Characters[statement.CharacterAssetKey];
-            var chatacterObj = Instantiate(charData.DialogPrefab, characterHolder);
+            var characterObj = Instantiate(charData.DialogPrefab, characterHolder);
             var localScaleX = (statement.ShowFromRight ^ charData.RightSidePosDefault) ? -1f : 1f;
-            var rectTransform = chatacterObj.GetComponent<RectTransform>();
+            var rectTransform = characterObj.GetComponent<RectTransform>();
             rectTransform.localScale = Vector3.Scale(rectTransform.localScale, new Vector3(localScaleX, 1f, 1f));
             rectTransform.anchoredPosition = rectTransform.anchoredPosition * new Vector2(localScaleX, 1f);
 
