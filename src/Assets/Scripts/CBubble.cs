@@ -121,13 +121,13 @@ namespace game
                 {
                     if (heroCount > 0)
                     {
-                        square.gameObject.GetComponent<Image>().sprite = PeopleTypeToSprite[heroesInBubble[heroCount - 1]];
+                        square.GetComponent<Image>().sprite = PeopleTypeToSprite[heroesInBubble[heroCount - 1]];
                         square.gameObject.SetActive(true);
                         heroCount--;
                     }
                     else if (bubbleInfoRequiredResCount > 0)
                     {
-                        square.gameObject.GetComponent<Image>().sprite = _bubbleInfo.RequiredRes[bubbleInfoRequiredResCount - 1];
+                        square.GetComponent<Image>().sprite = _bubbleInfo.RequiredRes[bubbleInfoRequiredResCount - 1];
                         square.gameObject.SetActive(true);
                         bubbleInfoRequiredResCount--;
                     }

@@ -27,7 +27,7 @@ namespace game
             _textReplaceController = _gc.GetTextReplaceController();
 
             _levelResultData = data;
-            TitleText.text = _gc.GetTextReplaceController().GetCurrentLevelNameText();
+            TitleText.text = _textReplaceController.GetCurrentLevelNameText();
 
             TimeText.text = $"{(int)data.LevelTime / 60}:{(int)data.LevelTime % 60:00}";
             ScoreText.text = _textReplaceController.GetTextWithParameter("Total", data.Score);
@@ -141,9 +141,9 @@ namespace game
 
             if (!_gc.Profile.IsAwardCompleted(AwardType.X_TOURNAMENTS))
             {
-                var cardLvlNums = new List<int> { 401, 402, 403, 404 };
+                var tournamentLvlNums = new List<int> { 401, 402, 403, 404 };
 
-                if (cardLvlNums.All(lvlNum => _gc.Profile.GetLevelStats(lvlNum).Medal > 0))
+                if (tournamentLvlNums.All(lvlNum => _gc.Profile.GetLevelStats(lvlNum).Medal > 0))
                 {
                     awardManager.SetAwardCompleted(AwardType.X_TOURNAMENTS);
                 }

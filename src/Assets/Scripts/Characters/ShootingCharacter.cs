@@ -78,7 +78,7 @@ namespace game
 
         private IEnumerator BulletFlyCoroutine(IScare target)
         {
-            Bullet.gameObject.SetActive(true);
+            Bullet.SetActive(true);
             Vector3 targetPosition = ((IWorker)target).CharacterController.transform.position;
             
             float timePassed = 0.0f;
@@ -90,7 +90,7 @@ namespace game
                 yield return null;
             }
 
-            Bullet.gameObject.SetActive(false);
+            Bullet.SetActive(false);
             Bullet.transform.localPosition = _bulletInitialPos;
             target.ScareMe();
             _bulletFlyCoroutine = null;
@@ -99,7 +99,7 @@ namespace game
         private void OnValidate()
         {
             var tr = transform;
-            _radarImage = tr.Find("radar_image").gameObject.GetComponent<SpriteRenderer>();
+            _radarImage = tr.Find("radar_image").GetComponent<SpriteRenderer>();
             if (_radarImage.sprite == null)
             {
                 return;

@@ -23,7 +23,7 @@ namespace game
         private void ToggleInvisibility(bool isOn)
         {
             CharacterController.SetEffectByName(CharacterController.ParticleEffects.INVISIBLE,isOn);
-            var mesh = CharacterController.transform.Find("image/worker").gameObject
+            var mesh = CharacterController.transform.Find("image/worker")
                 .GetComponent<SkinnedMeshRenderer>();
             List<string> colors = new List<string>
             {

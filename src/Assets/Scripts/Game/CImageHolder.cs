@@ -95,10 +95,10 @@ namespace game
                 yield break;
 
             var count = Sprites.Count - _currentIndex - 1;
-            float wait_timer = time / count;
+            float waitTime = time / count;
             for (int i = 0; i < count; i++)
             {
-                yield return new WaitForSeconds(wait_timer);
+                yield return new WaitForSeconds(waitTime);
                 NextSprite();
             }
         }

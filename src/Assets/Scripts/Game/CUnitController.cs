@@ -77,11 +77,11 @@ namespace game
 
         public ResourcesDropPoint GetResourceDropPoint(ResourceList resourceList)
         {
-            var yankBuildings = FindObjectsOfType<YankeeBuilding>().ToList();
-            var nifig = yankBuildings.Find(b => b.CanTakeResources(resourceList));
-            if (nifig != null &&  nifig.ResourcesDropPoint != null && _waypoints.GetRoadDangerousPoint(DoorPoint, nifig.ResourcesDropPoint.Point ) == null)
+            var yankeeBuildings = FindObjectsOfType<YankeeBuilding>().ToList();
+            var building = yankeeBuildings.Find(b => b.CanTakeResources(resourceList));
+            if (building != null &&  building.ResourcesDropPoint != null && _waypoints.GetRoadDangerousPoint(DoorPoint, building.ResourcesDropPoint.Point ) == null)
             {
-                return nifig.ResourcesDropPoint;
+                return building.ResourcesDropPoint;
             }
 
             return _resourcesDropPoint;

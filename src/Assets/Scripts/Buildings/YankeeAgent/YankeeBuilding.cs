@@ -80,9 +80,9 @@ namespace game
 
         private void Awake()
         {
-            _workplaceIO = _workplace.gameObject.GetComponent<InteractableObject>();
-            Point parent = gameObject.transform.parent.gameObject.GetComponent<InteractableObject>().RoadPoint;
-            ResourcesDropPoint = new ResourcesDropPoint(parent)
+            _workplaceIO = _workplace.GetComponent<InteractableObject>();
+            Point parentRoadPoint = transform.parent.GetComponent<InteractableObject>().RoadPoint;
+            ResourcesDropPoint = new ResourcesDropPoint(parentRoadPoint)
             {
                 AddResourcesOnDrop = false
             };

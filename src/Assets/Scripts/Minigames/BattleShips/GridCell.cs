@@ -59,7 +59,7 @@ namespace Assets.Scripts.Minigames.BattleShips
 
         void Awake()
         {
-            _highlight = transform.Find("highlight").gameObject.GetComponent<Image>();
+            _highlight = transform.Find("highlight").GetComponent<Image>();
         }
 
         public void Highlight(bool isOn, HighlightColor type = HighlightColor.GREEN)
