@@ -53,19 +53,19 @@ namespace game
             PanelOnMouseExit();
         }
 
-        public void OnMouseDownImage(Image curent)
+        public void OnMouseDownImage(Image current)
         {
-            var index = getIndexByImage(curent);
+            var index = getIndexByImage(current);
             if (index < 0) return;
             PanelOnMouseDown(index);
         }
 
-        public void OnMouseOverImage(Image curent)
+        public void OnMouseOverImage(Image current)
         {
-            var index = getIndexByImage(curent);
+            var index = getIndexByImage(current);
             if (index < 0) return;
             if(lastIndex != index) OnMouseExit();
-            ShowTip(curent.transform.position);
+            ShowTip(current.transform.position);
             PanelOnMouseOver(index);
             lastIndex = index;
         }
@@ -83,12 +83,12 @@ namespace game
         {
             if (Tip == null) return;
             Tip.transform.position = position;
-            Tip.gameObject.SetActive(true);
+            Tip.SetActive(true);
         }
 
         internal virtual void OnMouseExit()
         {
-            Tip.gameObject.SetActive(false);
+            Tip.SetActive(false);
             PanelOnMouseExit();
         }
 

@@ -39,17 +39,17 @@ namespace game {
 
                 yield return null;
 
-                var animationLength = _penguin.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
-                while (animationLength < _penguin.AttackAnimationAttackMark) {
+                var normalizedTime = _penguin.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                while (normalizedTime < _penguin.AttackAnimationAttackMark) {
                     yield return null;
-                    animationLength = _penguin.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                    normalizedTime = _penguin.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
                 }
 
                 target.ScareMe();
-                animationLength = _penguin.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
-                while (animationLength < 1f) {
+                normalizedTime = _penguin.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                while (normalizedTime < 1f) {
                     yield return null;
-                    animationLength = _penguin.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                    normalizedTime = _penguin.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
                 }
 
                 _penguin.CharacterController.StopMoving();

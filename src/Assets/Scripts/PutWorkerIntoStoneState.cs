@@ -16,10 +16,10 @@ namespace game {
 
             yield return null;
 
-            var animationLength = _spirit.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
-            while (animationLength < 1f) {
+            var normalizedTime = _spirit.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+            while (normalizedTime < 1f) {
                 yield return null;
-                animationLength = _spirit.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                normalizedTime = _spirit.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
             }
 
             _worker.StateMachine.SetState(new WorkerStonedState(_worker, _spirit.AbilityPrefabType));

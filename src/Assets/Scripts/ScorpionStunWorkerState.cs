@@ -17,10 +17,10 @@ namespace game {
 
             yield return null;
 
-            var animationLength = _scorpion.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
-            while (animationLength < 1f) {
+            var normalizedTime = _scorpion.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+            while (normalizedTime < 1f) {
                 yield return null;
-                animationLength = _scorpion.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                normalizedTime = _scorpion.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
             }
 
             _worker.StateMachine.SetState(new EmptyState());

@@ -10,7 +10,7 @@ namespace game
     public class DucksQuest : MonoBehaviour
     {
         public List<Interactable.InteractableObject> Ducks;
-        private readonly ReadOnlyDictionary<string, DucksColors> StateNameToLampColorDict = new ReadOnlyDictionary<string, DucksColors>(new Dictionary<string, DucksColors>()
+        private readonly ReadOnlyDictionary<string, DucksColors> StateNameToDuckColorDict = new ReadOnlyDictionary<string, DucksColors>(new Dictionary<string, DucksColors>()
         {
             {"red", DucksColors.Red},
             {"green", DucksColors.Green},
@@ -30,7 +30,7 @@ namespace game
         public void Activate(string color)
         {
 
-            if (!StateNameToLampColorDict.ContainsKey(color))
+            if (!StateNameToDuckColorDict.ContainsKey(color))
             {
                 Debug.LogError("DucksQuests:Activate - missing color");
                 return;
@@ -42,8 +42,8 @@ namespace game
                 if (duck.CurrentStateData == null) continue;
                 
                 string stateName = duck.CurrentStateData.StateName;
-                if (StateNameToLampColorDict.ContainsKey(stateName) &&
-                    StateNameToLampColorDict[stateName] == StateNameToLampColorDict[color])
+                if (StateNameToDuckColorDict.ContainsKey(stateName) &&
+                    StateNameToDuckColorDict[stateName] == StateNameToDuckColorDict[color])
                 {
                     duck.StatesApi.NextState();
                 }

@@ -28,8 +28,7 @@ namespace Interactable
     {
       var res = Self.CurrentStateData.Price.Resources.First();
       var cost = new ResourceList();
-      var value = ResourcesPerSecond;
-      cost.AddResource(res.Key, value);
+      cost.AddResource(res.Key, ResourcesPerSecond);
       return cost;
     }
 
@@ -186,7 +185,7 @@ namespace Interactable
 
       _workplaces.ForEach(w =>
       {
-        Destroy(w.CheckMarker.gameObject);
+        Destroy(w.CheckMarker);
         Destroy(w.Icon.gameObject);
         w.Worker?.StopWorking();
       });

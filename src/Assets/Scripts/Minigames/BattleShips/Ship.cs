@@ -133,7 +133,7 @@ namespace Assets.Scripts.Minigames.BattleShips
         public void ProcessDamage(GridCell gridCell)
         {
             //play particle
-            var particle = Instantiate(_firePrefab, gridCell.transform.Find("highlight"));
+            Instantiate(_firePrefab, gridCell.transform.Find("highlight"));
         }
 
         void OnGameStateChanged(BattleShipsController.GameStates state)

@@ -13,13 +13,13 @@ namespace game
 
         void LoadLogoSprite()
         {
-            string LogoPath = Application.streamingAssetsPath + "/Logos/logo.png";
-            if (!File.Exists(LogoPath))
+            string logoPath = Application.streamingAssetsPath + "/Logos/logo.png";
+            if (!File.Exists(logoPath))
             {
                 return;
             }
 
-            gameObject.GetComponent<Image>().sprite = CommonIncludes.LoadNewSprite(LogoPath);
+            gameObject.GetComponent<Image>().sprite = CommonIncludes.LoadNewSprite(logoPath);
         }
     }
 }

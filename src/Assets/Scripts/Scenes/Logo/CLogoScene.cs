@@ -30,13 +30,13 @@ namespace game
         {
             _gc = GameController.Instance;
             _resolutionController = _gc.GetScreenResolutionController();
-            var paths = _gc.GetLogosPathes();
+            var paths = _gc.GetLogosPaths();
             foreach (var path in paths)
             {
-                var LogoPath = Application.streamingAssetsPath + "/" + path;
-                if (File.Exists(LogoPath))
+                var logoPath = Application.streamingAssetsPath + "/" + path;
+                if (File.Exists(logoPath))
                 {
-                    _sprites.Add(CommonIncludes.LoadNewSprite(LogoPath));
+                    _sprites.Add(CommonIncludes.LoadNewSprite(logoPath));
                     _times.Add(2000);
                     _skippables.Add(true);
                 }
@@ -65,7 +65,7 @@ namespace game
             mainImage.color = _fadeColor;
             mainImage.sprite = _sprites[index];
             _currentSkippable = _skippables[index];
-            _currentTime = (float)_times[index] / 1000f + 2f * timeToHide;
+            _currentTime = _times[index] / 1000f + 2f * timeToHide;
             _middleTime = _currentTime / 2f;
         }
 

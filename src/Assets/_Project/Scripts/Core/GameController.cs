@@ -81,7 +81,7 @@ namespace game
 
         public CProfileManager GetProfileManager() => _profileManager;
 
-        public string[] GetLogosPathes() => Config.LogosPath.ToArray();
+        public string[] GetLogosPaths() => Config.LogosPath.ToArray();
 
         public void SetDefaultCursor()
         {

@@ -4,7 +4,7 @@
  using WorkerController = Interactable.WorkerController;
 
  namespace game {
-    public class KirenianDoeWorkerController : WorkerController {
+    public class KireneanDoeWorkerController : WorkerController {
         private KireneanDoe _doe;
 
         private void Start() {
