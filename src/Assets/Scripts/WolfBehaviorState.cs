@@ -50,10 +50,10 @@ namespace game {
             _wolf.CharacterController.Animator.Play(SummonAction);
             yield return null;
 
-            var animationLength = _wolf.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
-            while (animationLength < 1f) {
+            var normalizedTime = _wolf.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+            while (normalizedTime < 1f) {
                 yield return null;
-                animationLength = _wolf.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                normalizedTime = _wolf.CharacterController.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
             }
 
             _wolf.SpawnPoint.Summon(_wolf.SummonPrefab, _wolf.SummonCount);

@@ -149,7 +149,7 @@ namespace game
             foreach (GameObject obj in ObjectsToPoint)
             {
                 var disableTutorial = DisableForEasyMode && GameController.Instance.Profile.Difficulty == DIFFICULTY_NAMES.EASY;
-                if (obj == null || !obj.gameObject.activeSelf || disableTutorial)
+                if (obj == null || !obj.activeSelf || disableTutorial)
                 {
                     Hide();
                     return;

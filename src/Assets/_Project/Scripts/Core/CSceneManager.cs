@@ -62,13 +62,13 @@ namespace game
         
         public void MoveToRelatedMapScene()
         {
-	        MoveToScene($"MapScene", false);
+	        MoveToScene("MapScene", false);
         }
         
         public void MoveToCeMapScene()
         {
 	        MapSceneCeViewFlag = true;
-	        MoveToScene($"MapScene", false);
+	        MoveToScene("MapScene", false);
         }
         
         public void MoveToScene(string sceneName, bool immediately = false)

@@ -20,7 +20,7 @@ namespace game
 			_gameController = GameController.Instance;
 			_profileManager = _gameController.GetProfileManager();
 			bool isFs = _profileManager.CommonGameData.IsFullScreen;
-			StartCoroutine(CheckWindowHeght(isFs));
+			StartCoroutine(CheckWindowHeight(isFs));
 		}
 
 		void SetFullScreen()
@@ -53,10 +53,10 @@ namespace game
 				_gameController.GetTextReplaceController().SetPanelParameter(_warningPanel);
 				return ;
 			}
-			_warningPanel.gameObject.SetActive(true);
+			_warningPanel.SetActive(true);
 		}
 
-		IEnumerator CheckWindowHeght(bool FS)
+		IEnumerator CheckWindowHeight(bool isFullScreen)
 		{
 			PlayerPrefs.SetInt("UnitySelectMonitor", 0);
 			_fullScreenResolution = new Resolution {width = 320, height = 240};
@@ -93,7 +93,7 @@ namespace game
 			high = Mathf.Min(high, wide);
 			_lowResolution = new Resolution {height = high * 9, width = high * 16};
 			_profileManager.CommonGameData.IsWindowModeAllowed = _lowResolution.height > 500;	
-			if (FS)
+			if (isFullScreen)
 				SetFullScreen();
 			else
 				SetWindowMode();
