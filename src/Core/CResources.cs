@@ -204,8 +204,8 @@ namespace game
         {
             foreach (var k2 in r2.Keys)
             {
-                var k1_v = r1.ContainsKey(k2) ? r1[k2] : 0;
-                if (k1_v < r2[k2])
+                var value1 = r1.ContainsKey(k2) ? r1[k2] : 0;
+                if (value1 < r2[k2])
                 {
                     return false;
                 }

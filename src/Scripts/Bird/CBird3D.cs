@@ -29,16 +29,16 @@ namespace game {
 	        _screenBorderRightUp = (Vector2)Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height));
 	        _screenBorderRightUp += new Vector2(SaveDistanse, SaveDistanse);
 
-			GenerateRandomPass();
+			GenerateRandomPath();
 		}
 
 		private void Update() {
-			if (!_interpolation.isActiv || IsFarFarAway()) {
-				GenerateRandomPass();
+			if (!_interpolation.IsActive || IsFarFarAway()) {
+				GenerateRandomPath();
 				return;
 			}
-			_transform.position = _interpolation.CurentPosition;
-			var q = Quaternion.FromToRotation(Vector3.left, new Vector3(_interpolation.CurentSpeed.x, 0, _interpolation.CurentSpeed.y * _sqrt2));
+			_transform.position = _interpolation.CurrentPosition;
+			var q = Quaternion.FromToRotation(Vector3.left, new Vector3(_interpolation.CurrentSpeed.x, 0, _interpolation.CurrentSpeed.y * _sqrt2));
 			_transform.localRotation = q;
 		}
 
@@ -46,7 +46,7 @@ namespace game {
 			return Mathf.Abs(_transform.position.x) > 20 || Mathf.Abs(_transform.position.y) > 20;
 		}
 
-		private void GenerateRandomPass() {
+		private void GenerateRandomPath() {
 			var start = RandomOutCamPosition();
 			var end = RandomOutCamPosition();
 

@@ -7,31 +7,31 @@ namespace game {
 		private float[] _speeds;
 		private float _t;
 
-		public bool isActiv { get; private set; }
-		public Vector3 CurentPosition { get; private set; }
-		public Vector3 CurentSpeed { get; private set; }
+		public bool IsActive { get; private set; }
+		public Vector3 CurrentPosition { get; private set; }
+		public Vector3 CurrentSpeed { get; private set; }
 
 		public void StartInterpolating(Vector3[] points, float[] speeds) {
 			_points = points;
 			_speeds = speeds;
 			_t = 0f;
-			CurentPosition = points[0];
-			isActiv = points.Length > 1;
+			CurrentPosition = points[0];
+			IsActive = points.Length > 1;
 		}
 
 		private void Update() {
-			if (!isActiv) {
+			if (!IsActive) {
 				return;
 			}
 			var tangent = Tangent(_t);
 			var speed = Mathf.Lerp(_speeds[0], _speeds[_speeds.Length - 1], _t);
-			CurentSpeed = tangent.normalized * speed;
+			CurrentSpeed = tangent.normalized * speed;
 			_t += tangent.magnitude > 0f ? speed * Time.deltaTime / tangent.magnitude : 1f;
 			if (_t >= 1f) {
 				_t = 1f;
-				isActiv = false;
+				IsActive = false;
 			}
-			CurentPosition = Point(_t);
+			CurrentPosition = Point(_t);
 		}
 
 		private Vector3 Point(float t) {

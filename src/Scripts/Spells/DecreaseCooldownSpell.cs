@@ -21,8 +21,8 @@ namespace game
         {
             float duration = _altar.StatesApi.GetStateByName("cast_duration").WorkTime;
             
-            var targObjs = GameObject.FindGameObjectsWithTag("Field");
-            var fieldsIO = targObjs.Select(t => t.GetComponent<InteractableObject>()).ToList();
+            var targetObjects = GameObject.FindGameObjectsWithTag("Field");
+            var fieldsIO = targetObjects.Select(t => t.GetComponent<InteractableObject>()).ToList();
             fieldsIO.ForEach(o =>
             {
                 if (o.StatesApi.CurrentStateData.StateName == "blocked") o.StatesApi.ResetMe();

@@ -146,7 +146,7 @@ namespace game
             _audioSource.Play();
             StartCoroutine(BulletMove());
             StartCoroutine(CommonIncludes.UniversalPingPongLerp(1f, 0.9f, 0.25f
-                , true, (float v) =>
+                , true, v =>
                 {
                     _staffRect.localScale = new Vector3(1, v, 1);
                 }));
@@ -197,7 +197,7 @@ namespace game
         {
             _gc.SetDefaultCursor();
             var killedEnemiesCount = 0; 
-            Enemies.ForEach((Bat b) =>
+            Enemies.ForEach(b =>
             {
                 killedEnemiesCount += b.down_bat_count;
                 b.gameObject.SetActive(false);

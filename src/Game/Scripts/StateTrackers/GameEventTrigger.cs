@@ -18,7 +18,7 @@ namespace game
         {
             return HideTrigger ? Color.white : Color.green;
         }
-        public string TriggerTypeTile
+        public string TriggerTypeTitle
         {
             get { return HideTrigger ? "HIDE TRIGGER" : "SHOW TRIGGER"; }
         }

@@ -26,10 +26,10 @@ namespace game
                     });
                 } else
                 {
-                    obj.StatesApi.OnStateTransitionStarted.AddListener((StateTransition transition) => {
+                    obj.StatesApi.OnStateTransitionStarted.AddListener(transition => {
                         if (transition.State.StateName == StateName)
                         {
-                            transition.OnTransitionFinished.AddListener((StateTransition data) => {
+                            transition.OnTransitionFinished.AddListener(data => {
                                 if (IsTriggered)
                                 {
                                     return;

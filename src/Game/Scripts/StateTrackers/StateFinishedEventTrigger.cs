@@ -16,7 +16,7 @@ namespace game
         {
             if (transition.State.StateName == StateName)
             {
-                transition.OnTransitionFinished.AddListener((StateTransition data) => {
+                transition.OnTransitionFinished.AddListener(data => {
                     if (IsTriggered)
                     {
                         return;

@@ -32,10 +32,10 @@ namespace CarGame
 			transform.position += direction * deltaTime;
 		}
 
-		public void SetActive(float _speed, bool _isActiv)
+		public void SetActive(float speedFactor, bool isActivated)
 		{
-			direction *= _speed;
-			isActive = _isActiv;
+			direction *= speedFactor;
+			isActive = isActivated;
 			isHit = false;
 		}
 

@@ -35,7 +35,7 @@ namespace CarGame
         private Collider2D _dragonCollider;
         private float _toNextPatternLeft;
         private int _patternIndex;
-        private Transform _bordersConteiner;
+        private Transform _bordersContainer;
         private int _score;
         private int _fullScore;
         private RaceTutorial _tutorial;
@@ -45,7 +45,7 @@ namespace CarGame
         {
             _gc = GameController.Instance;
             _toNextPatternLeft = PatternRoadLength;
-            _bordersConteiner = transform.Find("Borders");
+            _bordersContainer = transform.Find("Borders");
             
             ScoreText = GetComponentInChildren<Text>();
             
@@ -100,17 +100,17 @@ namespace CarGame
                 _startBorders.Add(i);
             }
 
-            var elenment = Pattern[_patternIndex];
+            var element = Pattern[_patternIndex];
             _patternIndex++;
             if (_patternIndex >= Pattern.Count)
             {
                 _patternIndex = 0;
             }
 
-            while (elenment > 0)
+            while (element > 0)
             {
-                var border = Instantiate(BordersPrefab[elenment % 10 - 1], _bordersConteiner);
-                elenment /= 10;
+                var border = Instantiate(BordersPrefab[element % 10 - 1], _bordersContainer);
+                element /= 10;
                 border.transform.position = StartBordersPositions[GetFreeIndex(_startBorders)].position;
                 border.SetActive(1, true);
                 border.ControllerUpdate(Random.Range(-2f, 0));

@@ -8,7 +8,7 @@ namespace CarGame
 	{
 		public int NeedToGold;
 		
-		private int curentScore = 0;
+		private int currentScore = 0;
 		private int deltaSilverGold = 10;
 		private int NeedToSilver = 0;
 
@@ -39,24 +39,24 @@ namespace CarGame
 		
 		public void ChangeScore(int delta)
 		{
-			curentScore += delta;
-			if (curentScore < 0)
+			currentScore += delta;
+			if (currentScore < 0)
 			{
-				curentScore = 0;
+				currentScore = 0;
 			}
 
-			SilverStar.fillAmount = NeedToSilver > 0 ? (float) curentScore / NeedToSilver : 1f;
-			GoldStar.fillAmount = (float)(curentScore - NeedToSilver) / deltaSilverGold;
+			SilverStar.fillAmount = NeedToSilver > 0 ? (float) currentScore / NeedToSilver : 1f;
+			GoldStar.fillAmount = (float)(currentScore - NeedToSilver) / deltaSilverGold;
 			
-			Count.text = curentScore.ToString();
+			Count.text = currentScore.ToString();
 		}
 
-		public int getCurentResult()
+		public int GetCurrentResult()
 		{
-			if (NeedToGold <= curentScore)
+			if (NeedToGold <= currentScore)
 				return 2;
 			
-			if (NeedToSilver <= curentScore)
+			if (NeedToSilver <= currentScore)
 				return 1;
 			
 			return 0;
