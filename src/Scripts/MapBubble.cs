@@ -339,7 +339,7 @@ namespace game
                         BestScore = button.Stats.BestScore;
                         break;
                     case MINIGAME_TYPE.MG_POTIONCRAFT:
-                        _miniPotionCraftInfo.ForEach(f => f.gameObject.SetActive(true));
+                        _miniPotionCraftInfo.ForEach(f => f.SetActive(true));
                         CompleteCount = button.Stats.CompleteCount;
                         LastTime = (int)button.Stats.LastCompleteTime;
                         BestTime = (int)button.Stats.BestCompleteTime;

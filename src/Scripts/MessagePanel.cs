@@ -18,7 +18,7 @@ namespace game
         {
             if (!_isInitialized)
             {
-                _simpleMessagePanelText = SimpleMessagePanel.gameObject.GetComponentInChildren<Text>();
+                _simpleMessagePanelText = SimpleMessagePanel.GetComponentInChildren<Text>();
                 _isInitialized = true;
             }
         }
@@ -26,13 +26,13 @@ namespace game
         public void ShowSimpleMessagePanel()
         {
             gameObject.SetActive(true);
-            SimpleMessagePanel.gameObject.SetActive(true);
+            SimpleMessagePanel.SetActive(true);
         }
 
         public void HideSimpleMessagePanel()
         {
             gameObject.SetActive(false);
-            SimpleMessagePanel.gameObject.SetActive(false);
+            SimpleMessagePanel.SetActive(false);
         }
 
         public void ShowMessage(string message)

@@ -20,7 +20,7 @@ namespace game
             var awards = _gameController.AwardsConfig.FindAll(a =>
                 a.AwardCollectableType == collectableType && !_profile.IsAwardCompleted(a.Name));
 
-            awards.ForEach(delegate(AwardInfo award)
+            awards.ForEach(award =>
             {
                 if (_profile.GetCollectable(collectableType) >= award.CollectableAmount)
                 {

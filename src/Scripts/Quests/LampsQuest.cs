@@ -30,13 +30,13 @@ namespace game
         
         private void Start()
         {
-            foreach (InteractableObject pillar in Lamps)
+            foreach (InteractableObject lamp in Lamps)
             {
-                pillar.StatesApi.OnNewCurrentState.AddListener(OnQuestPillarNewState);
+                lamp.StatesApi.OnNewCurrentState.AddListener(OnQuestLampNewState);
             }
         }
 
-        private void OnQuestPillarNewState(StateInfo stateInfo)
+        private void OnQuestLampNewState(StateInfo stateInfo)
         {
             if (_questCompleted) return;
             CheckQuestCompletion();
@@ -45,9 +45,9 @@ namespace game
         private void CheckQuestCompletion()
         {
             var tempColors = new List<LampColors>(RequiredColors);
-            foreach (InteractableObject pillar in Lamps)
+            foreach (InteractableObject lamp in Lamps)
             {
-                var stateName = pillar.CurrentStateData.StateName;
+                var stateName = lamp.CurrentStateData.StateName;
                 if (!StateNameToLampColorDict.ContainsKey(stateName)) return;
                 var color = StateNameToLampColorDict[stateName];
                 tempColors.Remove(color);

@@ -6,20 +6,20 @@ using System.Linq;
 using UnityEngine;
 namespace game
 {
-    public class FirerainSpell : MonoBehaviour
+    public class FireRainSpell : MonoBehaviour
     {
         public List<InteractableObject> Flames;
         public int ActivatePerCycle = 5;
         public float FlameFallAnimationTime = 0.5f;
         public void Activate()
         {
-            List<InteractableObject> tmp = new List<InteractableObject>(Flames);
+            List<InteractableObject> candidates = new List<InteractableObject>(Flames);
             int actNum = ActivatePerCycle;
-            while(tmp.Count > 0 && actNum > 0)
+            while(candidates.Count > 0 && actNum > 0)
             {
-                int idx = UnityEngine.Random.Range(0, tmp.Count);
-                var flame = tmp[idx];
-                tmp.RemoveAt(idx);
+                int idx = UnityEngine.Random.Range(0, candidates.Count);
+                var flame = candidates[idx];
+                candidates.RemoveAt(idx);
                 if (!flame.gameObject.activeSelf)
                 {
                     actNum--;

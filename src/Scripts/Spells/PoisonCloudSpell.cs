@@ -20,16 +20,16 @@ namespace game
         {
             if (_radarImage.sprite == null) return;
             _radarImage.transform.localScale = new Vector3
-                ((float)2 * AttackRadius / _radarImage.sprite.bounds.size.x,
-                        (float)2 * AttackRadius / _radarImage.sprite.bounds.size.y,
+                (2 * AttackRadius / _radarImage.sprite.bounds.size.x,
+                        2 * AttackRadius / _radarImage.sprite.bounds.size.y,
                         1f);
         }
 
         private void Start()
         {
             _radarImage.transform.localScale = new Vector3
-                ((float)2 * AttackRadius / _radarImage.sprite.bounds.size.x,
-                        (float)2 * AttackRadius / _radarImage.sprite.bounds.size.y,
+                (2 * AttackRadius / _radarImage.sprite.bounds.size.x,
+                        2 * AttackRadius / _radarImage.sprite.bounds.size.y,
                         1f);
             _radarImage.gameObject.SetActive(false);
             var mouseEvents = GetComponentInParent<IMouseEvents>();

@@ -70,12 +70,12 @@ namespace game
             _saveWallpaperText = GameController.Instance.GetTextReplaceController().GetTextWithParameter("saveWallpaper", Path.GetDirectoryName(GameController.Instance.ImagesSavePath));
             _selectSizeText = GameController.Instance.GetTextReplaceController().GetTextByKey("selectSize");
 
-            _toggle16X9.onValueChanged.AddListener((bool val) =>
+            _toggle16X9.onValueChanged.AddListener(val =>
             {
                 if (val)
                     Save16X9();
             });
-            _toggle5X4.onValueChanged.AddListener((bool val) =>
+            _toggle5X4.onValueChanged.AddListener(val =>
             {
                 if (val)
                     Save5X4();

@@ -10,7 +10,7 @@ namespace game
         public Color LightenColor = CommonIncludes.ConvertColor(255, 255, 255, 255);
 
         private SpriteRenderer _spriteRenderer;
-        private SpriteRenderer SpriteRenderer => _spriteRenderer ?? (_spriteRenderer = transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>());
+        private SpriteRenderer SpriteRenderer => _spriteRenderer ?? (_spriteRenderer = transform.GetChild(0).GetComponent<SpriteRenderer>());
 
         private void Awake()
         {

@@ -65,18 +65,18 @@ namespace CarGame
         {
             for (var i = ActivBorders.Count-1; i >= 0; i--)
             {
-                var _border = ActivBorders[i];
-                _border.ControllerUpdate(Time.deltaTime);
+                var border = ActivBorders[i];
+                border.ControllerUpdate(Time.deltaTime);
                 
-                if ( (!_border.isHit) && (_dragonCollider.OverlapPoint( _border.transform.position)))
+                if ( (!border.isHit) && (_dragonCollider.OverlapPoint( border.transform.position)))
                 {
-                    _border.Effect.Invoke();
-                    _border.isHit = true;
+                    border.Effect.Invoke();
+                    border.isHit = true;
                 }
                 
-                if (RemoveCollider.OverlapPoint(_border.transform.position))
+                if (RemoveCollider.OverlapPoint(border.transform.position))
                 {
-                    Destroy(_border.gameObject);
+                    Destroy(border.gameObject);
                     ActivBorders.RemoveAt(i);
                 }
             }
@@ -93,11 +93,11 @@ namespace CarGame
             _tutorial.incStep();
             _toNextPatternLeft = PatternRoadLength;
             
-            List<int> _startBorders = new List<int>();
+            List<int> startBorders = new List<int>();
             
             for (var i = 0; i < StartBordersPositions.Count; i++)
             {
-                _startBorders.Add(i);
+                startBorders.Add(i);
             }
 
             var element = Pattern[_patternIndex];
@@ -111,7 +111,7 @@ namespace CarGame
             {
                 var border = Instantiate(BordersPrefab[element % 10 - 1], _bordersContainer);
                 element /= 10;
-                border.transform.position = StartBordersPositions[GetFreeIndex(_startBorders)].position;
+                border.transform.position = StartBordersPositions[GetFreeIndex(startBorders)].position;
                 border.SetActive(1, true);
                 border.ControllerUpdate(Random.Range(-2f, 0));
                 border.gameObject.SetActive(true);

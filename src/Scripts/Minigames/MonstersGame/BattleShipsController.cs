@@ -129,12 +129,12 @@ namespace Assets.Scripts.Minigames.BattleShips
                 return 3;
             
             int medal = 1;
-            int curentPlayers = PlayerShips.Count(s => s.IsDestroyed != true);
+            int currentPlayers = PlayerShips.Count(s => s.IsDestroyed != true);
             
-            if (curentPlayers >= 3)
+            if (currentPlayers >= 3)
                 medal = 3;
             
-            else if (curentPlayers == 2)
+            else if (currentPlayers == 2)
                 medal = 2;
             
             return medal;
@@ -142,12 +142,12 @@ namespace Assets.Scripts.Minigames.BattleShips
 
         private int CalcScore()
         {
-            int curentPlayers = PlayerShips.Count(s => s.IsDestroyed != true);
+            int currentPlayers = PlayerShips.Count(s => s.IsDestroyed != true);
 
-            if (curentPlayers == 0)
+            if (currentPlayers == 0)
                 return 0;
             
-            return 10000 + curentPlayers * 2500;
+            return 10000 + currentPlayers * 2500;
         }
 
         private bool PositionEnemyShips(HashSet<Ship> ships)

@@ -29,19 +29,19 @@ namespace game
             else
             {
                 _button.interactable = true;
-                BonusChapterRequirementsTooltip.gameObject.SetActive(false);
+                BonusChapterRequirementsTooltip.SetActive(false);
             }
         }
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (_button.interactable || BonusChapterRequirementsTooltip.gameObject.activeSelf)
+            if (_button.interactable || BonusChapterRequirementsTooltip.activeSelf)
             {
                 return;
             }
             
-            BonusChapterRequirementsTooltip.gameObject.SetActive(true);
-            this.ExecAfterDelay(() => BonusChapterRequirementsTooltip.gameObject.SetActive(false), 3);
+            BonusChapterRequirementsTooltip.SetActive(true);
+            this.ExecAfterDelay(() => BonusChapterRequirementsTooltip.SetActive(false), 3);
         }
     }
 }

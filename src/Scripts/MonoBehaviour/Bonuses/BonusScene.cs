@@ -87,7 +87,7 @@ namespace game
         private IEnumerator ActivateBonusCoroutine(BonusItem bonusItem)
         {
             BonusActivationEffect.transform.position = bonusItem.transform.position;
-            BonusActivationEffect.gameObject.SetActive(true);
+            BonusActivationEffect.SetActive(true);
             bonusItem.gameObject.SetActive(true);
 
             Image itemImage = bonusItem.transform.Find("image").GetComponent<Image>();
@@ -95,7 +95,7 @@ namespace game
 
             yield return CommonIncludes.UniversalTimeLerp(0, 1, 2, v => itemImage.color = new Color(1, 1, 1, v)); //Display Bonus for 2 sec
 
-            BonusActivationEffect.gameObject.SetActive(false);
+            BonusActivationEffect.SetActive(false);
 
             if (GameController.Instance.Profile.HasPendingBonus())
             {

@@ -69,10 +69,10 @@ namespace game
                     
                 this.CharacterController.StopMoving();
 
-                var go = GameController.Instance;
+                var gc = GameController.Instance;
                 var lc = CLevelController.Instance;
             
-                go.GetSoundManager().PlayOneShotSound(Config.DefeatSound);
+                gc.GetSoundManager().PlayOneShotSound(Config.DefeatSound);
                 lc.GetUnitController().RemoveActiveEnemy(this);
             
                 lc.OnEnemyDefeated.Invoke(this);
