@@ -90,7 +90,7 @@ namespace game
 		void Awake()
 		{
             PropertyId = Shader.PropertyToID("_TintColor");
-			AddNodeMaterial(gameObject.transform);
+			AddNodeMaterial(transform);
 			_normalColor = _singleMaterial.GetColor(PropertyId);
 		}
 

@@ -42,7 +42,7 @@ namespace game
         void Awake()
         {
             var spawnPoint = transform.Find(SpawnPointName);
-            SpawnPoint = spawnPoint?.transform.position ?? transform.position;
+            SpawnPoint = spawnPoint?.position ?? transform.position;
             RoadPoint = CWaypoints.Instance.GetNearPoint(SpawnPoint);
             MovingGraph.Points.ForEach(point => {
                 MovingGraphWaypoints.Add(CWaypoints.Instance.GetNearPoint(MovingGraph.transform.TransformPoint(point.Point)));

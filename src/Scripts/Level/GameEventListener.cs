@@ -11,9 +11,9 @@ namespace game
 
         void Awake()
         {
-            foreach (var subscribtion in Subscribtions)
+            foreach (var subscription in Subscribtions)
             {
-                subscribtion.OnTriggerActivated.AddListener(() =>
+                subscription.OnTriggerActivated.AddListener(() =>
                 {
                     OnTrigger.Invoke();
                 });
